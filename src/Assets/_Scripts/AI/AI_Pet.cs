@@ -1,0 +1,8 @@
+using Pathfinding;
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+
+public class AI_Pet : AIController
+{
+}

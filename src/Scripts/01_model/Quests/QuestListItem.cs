@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class QuestListItem : MonoBehaviour {
+
+	void Start ()
+	{
+	}
+
+	void Update ()
+	{
+	}
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class SO_ItemAmulet : SO_ItemEquip {
+}

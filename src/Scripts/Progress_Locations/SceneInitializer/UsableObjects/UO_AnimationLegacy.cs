@@ -1,0 +1,51 @@
+using System.Xml.Serialization;
+using UnityEngine;
+
+public class UO_AnimationLegacy : IUO
+{
+    public GameObject disableOnUse;
+    public GameObject enableOnUse;
+
+    public float timeUseOffset;
+
+    float _time;
+    bool used = false;
+
+    public override bool Condition(Creature t)
+    {
+        if (used && Time.time > _time)
+        {
+            disableOnUse.SetActive(true);
+            enableOnUse.SetActive(false);
+
+            used = false;
+        }
+
+        return Time.time > _time;
+    }
+
+    public override void OnUse()
+    {
+        GetComponent<Animation>().Play();
+        OnUseDisable();
+    }
+
+    public void OnUseDisable()
+    {
+        disableOnUse.SetActive(false);
+        enableOnUse.SetActive(true);
+
+        _time = Time.time + timeUseOffset;
+        used = true;
+    }
+
+
+    void FixedUpdate()
+    {
+        if (!disableOnUse.activeInHierarchy && Time.time > _time)
+        {
+            disableOnUse.SetActive(true);
+            enableOnUse.SetActive(false);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using SmartLocalization;
+using UnityEngine;
+
+public class SO_ItemRing : SO_ItemEquip 
+{
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class HelpTable : MonoBehaviour
+{
+    public string tutorialID;
+    public string[] randomTutorials;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LocationManager : MonoBehaviour
+{
+    public virtual void OnPlayerInstanced(GameObject Player)
+    {
+
+    }
+}

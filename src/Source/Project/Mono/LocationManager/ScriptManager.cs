@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ScriptManager : MonoBehaviour
+{
+    public virtual void EndOfTutorial()
+    {
+    }
+}
