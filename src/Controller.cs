@@ -5,9 +5,6 @@ using UnityEngine;
 
 public partial class Controller : MonoBehaviour
 {
-    protected float slowlyChance;
-    protected float defenceDebuffChance;
-
     #region Prefs LOAD
 
     public void LoadPlayerPrefs_RPC(string value)
@@ -294,7 +291,7 @@ public partial class Controller : MonoBehaviour
     #endregion
 
     #region attack
-    public void Attack(int index)
+    public void Attack(int index = 0)
     {
         if (BoltNetwork.IsConnected && _creature.BoltEntityCreature.entity.IsAttached)
         {
@@ -331,7 +328,7 @@ public partial class Controller : MonoBehaviour
                 #region WARRRIOR
                 case 0:     //attack Fast
                     attackDamageMod = 1f + 0.030f * warSpAtck1 * (_creature.ST_cur > _creature.attackSTPrice ? 1f : 0.65f);
-                    if (this is AIController && !(this is BossAI) && !((AIController)this).defaultAttackAnimation && _creature.faction != Creature.Faction.player)
+                    if (this is AIController && !(this is BossAI) && !((AIController)this).defaultAttackAnimation && _creature.faction != c.Factions.player)
                         anim.SetTrigger("AttackSlow");
                     else
                         anim.SetTrigger("Attack");
@@ -340,7 +337,7 @@ public partial class Controller : MonoBehaviour
 
                 case 1:     //attack stun
                     attackDamageMod = 1f + 0.030f * warSpAtck2 * (_creature.ST_cur > _creature.attackSTPrice ? 1f : 0.65f);
-                    if (this is AIController && !(this is BossAI) && !((AIController)this).defaultAttackAnimation && _creature.faction != Creature.Faction.player)
+                    if (this is AIController && !(this is BossAI) && !((AIController)this).defaultAttackAnimation && _creature.faction != c.Factions.player)
                         anim.SetTrigger("AttackSlow");
                     else
                         anim.SetTrigger("Attack");
@@ -349,7 +346,7 @@ public partial class Controller : MonoBehaviour
 
                 case 2:     //attack add dmg
                     attackDamageMod = 1f + 0.030f * warSpAtck3 * (_creature.ST_cur > _creature.attackSTPrice ? 1f : 0.65f);
-                    if (this is AIController && !(this is BossAI) && !((AIController)this).defaultAttackAnimation && _creature.faction != Creature.Faction.player)
+                    if (this is AIController && !(this is BossAI) && !((AIController)this).defaultAttackAnimation && _creature.faction != c.Factions.player)
                         anim.SetTrigger("AttackSlow");
                     else
                         anim.SetTrigger("Attack");
@@ -552,7 +549,7 @@ public partial class Controller : MonoBehaviour
                 case 36:     //attackslow
                     attackDamageMod = 1f + 0.05f * bersSpAtck1 * (_creature.ST_cur > _creature.attackSTPrice ? 1f : 0.65f);
                     slowlyChance = 0.15f + 0.03f * bersSpAtck1 * (_creature.ST_cur > _creature.attackSTPrice ? 1f : 0.65f);
-                    if (this is AIController && !(this is BossAI) && !((AIController)this).defaultAttackAnimation && _creature.faction != Creature.Faction.player)
+                    if (this is AIController && !(this is BossAI) && !((AIController)this).defaultAttackAnimation && _creature.faction != c.Factions.player)
                         anim.SetTrigger("AttackSlow");
                     else
                         anim.SetTrigger("Attack");
@@ -562,7 +559,7 @@ public partial class Controller : MonoBehaviour
                 case 37:     //attackDeff
                     attackDamageMod = 1f + 0.04f * bersSpAtck2 * (_creature.ST_cur > _creature.attackSTPrice ? 1f : 0.65f);
                     defenceDebuffChance = 0.15f + 0.03f * bersSpAtck2 * (_creature.ST_cur > _creature.attackSTPrice ? 1f : 0.65f);
-                    if (this is AIController && !(this is BossAI) && !((AIController)this).defaultAttackAnimation && _creature.faction != Creature.Faction.player)
+                    if (this is AIController && !(this is BossAI) && !((AIController)this).defaultAttackAnimation && _creature.faction != c.Factions.player)
                         anim.SetTrigger("AttackSlow");
                     else
                         anim.SetTrigger("Attack");
@@ -571,7 +568,7 @@ public partial class Controller : MonoBehaviour
 
                 case 38:     //attackHP
                     attackDamageMod = 1f + 0.06f * bersSpAtck3 * (_creature.ST_cur > _creature.attackSTPrice ? 1f : 0.65f);
-                    if (this is AIController && !(this is BossAI) && !((AIController)this).defaultAttackAnimation && _creature.faction != Creature.Faction.player)
+                    if (this is AIController && !(this is BossAI) && !((AIController)this).defaultAttackAnimation && _creature.faction != c.Factions.player)
                         anim.SetTrigger("AttackSlow");
                     else
                         anim.SetTrigger("Attack");
@@ -657,7 +654,7 @@ public partial class Controller : MonoBehaviour
 
     #region special skill
 
-    public void ArchSpecial(bool press)
+    public void ArchSpecial(bool press = false)
     {
         ArcherSkillsSpecial classSpec;
 

@@ -229,7 +229,7 @@ public partial class Controller : MonoBehaviour
 		canMove = true;
 	}
 
-	public void PushMeFromPoint(Vector2 point, float str)
+	public void PushMeFromPoint(Vector2 point, float str = 1f)
 	{
 		if (rigid.bodyType == RigidbodyType2D.Dynamic && base.gameObject.activeInHierarchy && _creature.HP_cur > 0f && !(this is BossAI))
 		{
@@ -277,7 +277,7 @@ public partial class Controller : MonoBehaviour
 		}
 	}
 
-	public void UpdTarget(Vector2 offset)
+	public void UpdTarget(Vector2 offset = default)
 	{
 		if ((bool)playerTarget && this is PlayerController && ((PlayerController)this).lockTarget)
 		{
@@ -357,7 +357,7 @@ public partial class Controller : MonoBehaviour
 		}
 	}
 
-	public void Staing(float mod)
+	public void Staing(float mod = 0f)
 	{
 		if (_creature.BoltConfirm)
 		{

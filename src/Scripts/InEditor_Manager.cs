@@ -1141,7 +1141,7 @@ public class InEditor_Manager : MonoBehaviour
         }
     }
 
-    public static void DestroyChildsAfter(Transform parent, int childCount)
+    public static void DestroyChildsAfter(Transform parent, int childCount = 0)
     {
         if (parent != null && parent.childCount > childCount)
         {

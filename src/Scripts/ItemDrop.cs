@@ -50,7 +50,10 @@ public class ItemDrop : MonoBehaviour {
          EXPLOSION,
          EVENT,
          ADD_CRYSTALL,
-         ADD_XP
+         ADD_XP,
+         fallingFromTop = ITEM_EQUIP,
+         fadingRandomMovment = ITEM_USABLE,
+         nothingJustInMove = ITEM_TRASH
     }
     void Start () {
         DefInit();
@@ -191,7 +194,7 @@ public class ItemDrop : MonoBehaviour {
         DefInit(true);
     }
 
-    public void Init(float str)
+    public void Init(float str = 0f)
     {
         inited = false;
         if (!GM)
@@ -662,7 +665,7 @@ public class ItemDrop : MonoBehaviour {
 
 
 
-                        else if (character.inventory.Count < (character.invSize + character.inv_mod))
+                        else if (character.inventory.Count < ((int)character.invSize + character.inv_mod))
                         {
 
 
@@ -746,7 +749,7 @@ public class ItemDrop : MonoBehaviour {
                     {
                         if (SFXController.Instance)
                             SFXController.Instance.PlaySFX(SFX_OnGet, transform.position);
-                        if (item != null && character.inventory.Count < character.invSize)
+                        if (item != null && character.inventory.Count < (int)character.invSize)
                         {
                             dieNow = true;
 

@@ -483,7 +483,7 @@ public partial class Controller : MonoBehaviour
     {
         if (shieldThrowTemp)
         {
-            shieldThrowTemp.Init(Vector3.zero, Factions.Human, 0, 0, 0, 0, 0, 0, 0, null, false, this, null);
+            shieldThrowTemp.Init(Vector3.zero, c.Factions.Human, 0, 0, 0, 0, 0, 0, 0, null, false, this, null);
         }
     }
 

@@ -107,6 +107,7 @@ public class BloodManager : MonoBehaviour
     public enum BloodType
     {
         _none,
+        NONE = _none,
         normal,
         poison,
         plasma,

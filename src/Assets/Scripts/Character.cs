@@ -112,6 +112,8 @@ public class Character : Creature
     public int Att_Intelegence { get { return _attIntelegence + Att_Intelegence_Mod; } set { _attIntelegence = value; } }
     public int _attIntelegence { get; private set; }
 
+    public new PlayerController ctrl { get { return base.ctrl as PlayerController; } set { base.ctrl = value; } }
+
     public CharacterPhotonController BoltEntityCharacter
     {
         get

@@ -62,7 +62,7 @@ public class DungObject
 		this.drop = drop;
 		this.path = path;
 	}
-	public DungObject(Transform t, DungItem item, bool drop)
+	public DungObject(Transform t, DungItem item, bool drop = true)
 	{
 		SetTransform(t);
 		this.drop = drop;

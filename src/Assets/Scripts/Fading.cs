@@ -24,8 +24,9 @@ public class Fading : MonoBehaviour
 		StartCoroutine(FadeToClear());
 	}
 
-	public static void LoadScene(string sceneName, bool destroyCamera = false, bool useLoadingScreen = true, bool useRandomEvents = true)
+	public static void LoadScene(string sceneName, bool destroyCamera = false, bool useLoadingScreen = true, bool useRandomEvents = true, bool isRestore = false)
 	{
+		useRandomEvents &= !isRestore;
 		Instance.StopAllCoroutines();
 
 		FileBasedPrefs.SetString("loc", sceneName);

@@ -99,7 +99,7 @@ public partial class Controller : MonoBehaviour
                                 if (_creature.HP_cur < _creature.HP_max)
                                 {
                                     var amount = 0f;
-                                    if (_creature.faction == Creature.Faction.PLAYER)
+                                    if (_creature.faction == c.Factions.PLAYER)
                                     {
                                         if (cr.ctrl is BossAI)
                                         {

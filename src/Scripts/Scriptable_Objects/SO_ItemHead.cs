@@ -18,7 +18,7 @@ public class SO_ItemHead : SO_ItemEquip
 
     #region Copy
 
-    public static SO_ItemHead Copy(SO_ItemHead item, SO_ItemHead itemOut)
+    public static SO_ItemHead Copy(SO_ItemHead item, SO_ItemHead itemOut = null)
 	{
 		if (itemOut == null)
 			itemOut = CreateInstance<SO_ItemHead>();

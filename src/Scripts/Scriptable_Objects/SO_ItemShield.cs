@@ -51,7 +51,7 @@ public class SO_ItemShield : SO_ItemEquip
 
     #region Copy
 
-    public static SO_ItemShield Copy(SO_ItemShield item, SO_ItemShield itemOut)
+    public static SO_ItemShield Copy(SO_ItemShield item, SO_ItemShield itemOut = null)
 	{
 		if (itemOut == null)
 			itemOut = CreateInstance<SO_ItemShield>();

@@ -13,7 +13,7 @@ public class SO_ItemTrash : SO_Item
 
     #region Copy
 
-    public static SO_ItemTrash Copy(SO_ItemTrash item, SO_ItemTrash itemOut)
+    public static SO_ItemTrash Copy(SO_ItemTrash item, SO_ItemTrash itemOut = null)
     {
         if (itemOut == null)
             itemOut = CreateInstance<SO_ItemTrash>();

@@ -9,7 +9,7 @@ public class SO_ItemUsable : SO_Item
     public int count = 1;
     public AudioClip useSound;
 
-    public static SO_ItemUsable Copy(SO_ItemUsable item, SO_ItemUsable itemOut)
+    public static SO_ItemUsable Copy(SO_ItemUsable item, SO_ItemUsable itemOut = null)
     {
         if (itemOut == null)
             itemOut = CreateInstance<SO_ItemUsable>();

@@ -68,7 +68,7 @@ public class SO_ItemWeapon : SO_ItemEquip
 
     #region Copy
 
-    public static SO_ItemWeapon Copy(SO_ItemWeapon item, SO_ItemWeapon itemOut)
+    public static SO_ItemWeapon Copy(SO_ItemWeapon item, SO_ItemWeapon itemOut = null)
 	{
 		if (itemOut == null)
 			itemOut = CreateInstance<SO_ItemWeapon>();

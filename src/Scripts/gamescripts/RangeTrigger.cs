@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using c = PR_Constants;
+using c;
 
 public class RangeTrigger : MonoBehaviour
 {

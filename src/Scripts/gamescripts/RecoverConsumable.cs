@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using PathologicalGames;
-using c = PR_Constants;
+using c;
 
 public class UsableSlot : MonoBehaviour
 {

@@ -23,7 +23,7 @@ public class PlayerContainer : MonoBehaviour
     public bool initialized;
     public CustomDropdown choseColorDD;
 
-    public void Initialize(BoltEntity playerInfo,  int index, bool isMine, bool isServer)
+    public void Initialize(BoltEntity playerInfo,  int index, bool isMine = false, bool isServer = false)
     {
         if (playerInfo != null && index >= 0)
         {

@@ -69,7 +69,7 @@ public class Container : MonoBehaviour {
 			CNC = transform.parent.GetComponent<ContainerNetworkController>();
 	}
 
-	public void SetDamage(float dmg, bool notPlayerDamage = false, bool containerDestrEffect = false, BoltEntity source = null) {
+	public void SetDamage(float dmg = 1f, bool notPlayerDamage = false, bool containerDestrEffect = false, BoltEntity source = null) {
 		if (EDITOR_OBJECT) return;
 
 		DamageReaction(dmg, notPlayerDamage);
@@ -360,7 +360,7 @@ public class Container : MonoBehaviour {
 
 			if (Master != null) {
 				if (!BoltNetwork.IsConnected || DungeonNetworkManager.Instance.state.DungIsActive) {
-					Master.faction  = Faction.HumanNoFriendly;
+					Master.faction  = c.Factions.HumanNoFriendly;
 					Master.GetComponent<AIController>().OverlapTargets(false);
 					Master.atFight = true;
 					Master.GetComponent<Rigidbody2D>().mass = 1;

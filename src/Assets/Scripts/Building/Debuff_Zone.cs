@@ -5,7 +5,7 @@ public class DeBuffZone : MonoBehaviour
 	public Debuff effect;
 	public bool removeOnExit;
 	public bool needBeVisible;
-	public Faction parentFaction;
+	public c.Factions parentFaction;
 
 	public void Init() {
 		Debuff d = ScriptableObject.CreateInstance<Debuff>();

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using c;
 using SmartLocalization;
 
 using MoreMountains.NiceVibrations;
@@ -455,7 +456,7 @@ public class Creature : MonoBehaviour
 
     #endregion
     #region damage/ death
-    public void SetDamage(float dmg, float critical = 1f, bool notPlayerDamage = false, UnityEngine.Object source = null, bool strAttack = false, bool ignoreShield = false, ArrowController arrowSource = null, List<ItemEffectWeapon> effects = null, float ignoreDefencePersent = 0)
+    public void SetDamage(float dmg, float critical = 1f, bool notPlayerDamage = false, UnityEngine.Object source = null, bool strAttack = false, bool ignoreShield = false, ArrowController arrowSource = null, List<ItemEffectWeapon> effects = null, float ignoreDefencePersent = 0, bool ignoreRedFur = false)
     {
         try
         {
@@ -967,7 +968,7 @@ public class Creature : MonoBehaviour
                         }
                         else if (source is AIController && ((AIController)source)._creature is Mob)
                         {
-                            if (((Mob)((AIController)source)._creature).upper != Mob.MobUppers.NORMAL)
+                            if (((Mob)((AIController)source)._creature).upper != Mob.MobUppers.normal)
                                 ((Character)this).DamageSourceUpper = "mobUpper_" + (((Mob)((AIController)source)._creature)._fem ? "fem_" : "") + ((Mob)((AIController)source)._creature).upper.ToString();
 
                             dSource = "mobName_" + ((AIController)source)._creature.creatureID;

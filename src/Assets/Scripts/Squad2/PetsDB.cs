@@ -54,7 +54,7 @@ public class PetsDB : MonoBehaviour
     }
 
     // пересчет статов в зависимости от вложенных очков
-    public GameObject LoadPet(Pets pet, bool instance)
+    public GameObject LoadPet(Pets pet, bool instance = true)
     {
         GameObject o = InstantiatePet(pet, instance);
         Mob mob = o.GetComponent<Mob>();

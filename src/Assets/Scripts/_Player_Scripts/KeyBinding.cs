@@ -30,6 +30,7 @@ public class KeyBinding : MonoBehaviour
     public static KeyBinding Instance; 
 
     public PlayerActions playerActions;     
+    public static class KEY { public const int I = 11; } //индекс Inventory в playerActions.Actions
     string saveData;
 
     private void OnEnable()
@@ -72,6 +73,11 @@ public class KeyBinding : MonoBehaviour
     public void Button_RemoveBinding()
     {
         playerActions.Reset();
+    }
+
+    public static bool GetButtonDown(PlayerAction action)
+    {
+        return action != null && action.WasPressed;
     }
 
     public static bool GetButtonDown(int button, bool onlyGamepad = false)

@@ -306,7 +306,7 @@ public class BestiaryDetailsManager : MonoBehaviour
             case DescrTabs.locations:
                 if (ignoreLevelsDEBUG || FileBasedPrefs.GetInt("bld_bestiary") >=2)
                 {
-                    if ((tempCreature as Mob).locations.Length > 0)
+                    if ((tempCreature as Mob).locations.Count > 0)
                     {
                         foreach (LocationData ld in (tempCreature as Mob).locations)
                         {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using PathologicalGames;
-using c = PR_Constants;
+using c;
 
 public class PlayerController : Controller
 {
@@ -34,6 +34,8 @@ public class PlayerController : Controller
 	public CharacterStats customSkill_Spec_stat;
 
 	public bool lockTarget;
+
+	public new Character _creature { get { return base._creature as Character; } set { base._creature = value; } }
 
 	[Header ("Sounds")]
 	public AudioClip[] DushSounds;

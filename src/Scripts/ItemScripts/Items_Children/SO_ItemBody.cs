@@ -12,7 +12,7 @@ public class SO_ItemBody : SO_ItemEquip {
     public List<ItemEffectArmor> effects;
     public List<ItemEffectArmor> allEffects;
 
-    public static SO_ItemBody Copy(SO_ItemBody item, SO_ItemBody itemOut)
+    public static SO_ItemBody Copy(SO_ItemBody item, SO_ItemBody itemOut = null)
     {
         if (itemOut == null) itemOut = ScriptableObject.CreateInstance<SO_ItemBody>();
         itemOut = (SO_ItemBody)SO_ItemEquip.Copy(item, itemOut);

@@ -18,7 +18,7 @@ public class BossAI_Ghost : BossAI
     private skills currentSkill;
     private IEnumerator Start()
     {
-        _creature = GetComponent<Creature>();
+        _creature = GetComponent<Mob>();
         mob = (Mob)(object)_creature;
         _creature.lvl = FileBasedPrefs.GetInt("GhostBoss");
         _creature.HP_max += (_creature.HP_max * _creature.lvl / 2f) + (FileBasedPrefs.GetInt("realLvl_" + FileBasedPrefs.GetInt("curChar")) * 3);

@@ -23,6 +23,7 @@ public class Mob : Creature
     public enum MobPriority
     {
         normal,
+        NONE = normal,
         upper,
         elite,
         hero,
@@ -425,7 +426,7 @@ public class Mob : Creature
         {
             case MobUppers.ghostly:
                 {
-                    if (faction != ControllerFaction.Pet && !((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.NO_BODY) &&
+                    if (faction != c.Factions.Pet && !((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.NO_BODY) &&
                         (((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.COMBAT_MELEE) || ((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.COMBAT_PIKEMAN)))
                     {
                         mobClass = MobClassess.undead;
@@ -534,7 +535,7 @@ public class Mob : Creature
 
             case MobUppers.poison_2:
                 {
-                    if (faction != ControllerFaction.Pet && !((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.POISON_ATTACK) &&
+                    if (faction != c.Factions.Pet && !((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.POISON_ATTACK) &&
                         (((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.COMBAT_MELEE) || ((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.COMBAT_PIKEMAN)))
                     {
                         HP_max *= 0.7f;
@@ -753,7 +754,7 @@ public class Mob : Creature
             _sfPolygon.enabled = active;
     }
 
-    public void UpdateTargetProperties(bool selected, bool torch = false)
+    public void UpdateTargetProperties(bool selected = false, bool torch = false)
     {
         if (selected && torch)
         {
@@ -836,7 +837,7 @@ public class Mob : Creature
                 Destroy(Instantiate(deadParticles, transform.position - Vector3.forward, Quaternion.identity), 25f);
             }
 
-            if (faction == ControllerFaction.Pet)
+            if (faction == c.Factions.Pet)
             {
                 GameManager.Instance.PetUI.OnDie(this);
                 GameManager.Instance.Player_Mine().ctrl.Invoke("UpdateSpawnedMobsList", 0.1f);

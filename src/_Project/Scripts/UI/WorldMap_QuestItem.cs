@@ -21,7 +21,7 @@ public class WorldMap_QuestItem : MonoBehaviour
         title.text = SmartLocalization.LanguageManager.Instance.GetTextValue("questType_" + quest.QType.ToString());
         description.text = quest.DescriptionID();
 
-        description.GetComponent<Button>().interactable = quest.QType == QuestType.KILLING_MONSTERS &&
+        description.GetComponent<Button>().interactable = quest.QType == QuestTypes.KILLING_MONSTERS &&
             FileBasedPrefs.GetInt("bld_bestiary") > 1 && FileBasedPrefs.GetInt("besty_count_" + quest.conditionString) > 0;
 
         reward.text = "+" + quest.rewardValue.ToString();

@@ -148,7 +148,7 @@ public class AIController : Controller {
 
     float teleportCooldown;
     Transform particle;
-    Creature.Factions oldFaction;
+    c.Factions oldFaction;
     IEnumerator control_IE;
     
     private void OnEnable()
@@ -378,7 +378,7 @@ public class AIController : Controller {
             }
             if (speed_move > 0)
             {
-                if (!firstTarget && speed_mod > 0.5f && _creature.faction != Creature.Factions.Human)
+                if (!firstTarget && speed_mod > 0.5f && _creature.faction != c.Factions.Human)
                 {
                     speed_mod = 0.65f;
                 }
@@ -911,7 +911,7 @@ public class AIController : Controller {
         
         if (behaviorsList.Contains(BEHAVIORS.NOT_PLAYER_KILLER) && _target.GetComponent<Character>() && (_target.GetComponent<Character>().HP_cur - 5f < _target.GetComponent<Character>().HP_max * (notPlayerKiller_HP * 0.01)))
         {
-            _creature.faction = Creature.Factions.Human;
+            _creature.faction = c.Factions.Human;
             if (_creature is NPC)
             {
                 ((NPC)_creature).atFight = false;
@@ -1683,7 +1683,7 @@ public class AIController : Controller {
     
     public void OnDeath()
     {
-        if (_creature.faction == Creature.Factions.Human)
+        if (_creature.faction == c.Factions.Human)
         {
             foreach(var i in GameManager.Instance.playerList)
             {

@@ -172,7 +172,7 @@ public class CreaturePhotonController : EntityEventListener<ICreatureState>
         }
     }
 
-    public void SendEvent_GetDamage(float damage, Controller source, ArrowController arrowSource, bool showPopup = true)
+    public void SendEvent_GetDamage(float damage, Controller source = null, ArrowController arrowSource = null, bool showPopup = true)
     {
         if (BoltNetwork.IsConnected && entity.IsAttached)
         {
@@ -204,7 +204,7 @@ public class CreaturePhotonController : EntityEventListener<ICreatureState>
                 }
             }
 
-            creature.SetDamageRPC(evnt.Damage, 1, false, (evnt.Source == null) ? null : evnt.Source.GetComponent<Controller>(), false, false, (evnt.ArrowSource == null) ? null : evnt.ArrowSource.GetComponentInChildren<ArrowController>(), showPopup: evnt.showPopup);
+            creature.SetDamageRPC(evnt.Damage, 1, false, (evnt.Source == null) ? null : evnt.Source.GetComponent<Controller>(), false, false, (evnt.ArrowSource == null) ? null : evnt.ArrowSource.GetComponentInChildren<ArrowController>(), sendPopup: evnt.showPopup);
 
             if (entity && entity.IsAttached && entity.IsControllerOrOwner)
             {
@@ -368,7 +368,7 @@ public class CreaturePhotonController : EntityEventListener<ICreatureState>
         }
     }
 
-    public void SendEvent_SetAsControlled(bool controlled, float time, BoltEntity wizard)
+    public void SendEvent_SetAsControlled(bool controlled, float time = 0f, BoltEntity wizard = null)
     {
         if (BoltNetwork.IsConnected)
         {

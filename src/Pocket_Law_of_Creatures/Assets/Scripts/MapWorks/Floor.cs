@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using c;
 
@@ -6,7 +7,7 @@ using c;
 /// Classes for creating procedural levels.
 /// </summary>
 [System.Serializable]
-public class Floor
+public partial class Floor
 {
     /// <summary>
     /// 2D matrix of texture blocks.

@@ -179,7 +179,7 @@ public class QuestManagerUI : MonoBehaviour
             FollowButton.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("questFollowON");
         }
 
-        BestyButton.gameObject.SetActive( selected && selected.QType == Quest.QuestType.GoalMobKill && FileBasedPrefs.GetInt("bld_bestiary") > 1 && FileBasedPrefs.GetInt("besty_count_" + selected.conditionString) > 0);
+        BestyButton.gameObject.SetActive( selected && selected.QType == QuestTypes.KILLING_MONSTERS && FileBasedPrefs.GetInt("bld_bestiary") > 1 && FileBasedPrefs.GetInt("besty_count_" + selected.conditionString) > 0);
     }
 
     /// <summary>
@@ -232,7 +232,7 @@ public class QuestManagerUI : MonoBehaviour
         }
         FollowButton.SetActive(true);
         selected = q;
-        BestyButton.gameObject.SetActive(selected && selected.QType == Quest.QuestType.GoalMobKill && FileBasedPrefs.GetInt("bld_bestiary") > 1 && FileBasedPrefs.GetInt("besty_count_" + selected.conditionString) > 0);
+        BestyButton.gameObject.SetActive(selected && selected.QType == QuestTypes.KILLING_MONSTERS && FileBasedPrefs.GetInt("bld_bestiary") > 1 && FileBasedPrefs.GetInt("besty_count_" + selected.conditionString) > 0);
 
         UpdateFollowedQuests();
     }

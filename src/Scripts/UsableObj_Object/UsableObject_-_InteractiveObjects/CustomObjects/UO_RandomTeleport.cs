@@ -139,7 +139,7 @@ public class UO_RandomTeleport : IUO
                 int index = teleports.Count == 1 ? 0 : Random.Range(0, teleports.Count);
                 obj.transform.position = teleports[index].transform.position;
                 obj.GetComponent<ArrowController>().dmg /= 2;
-                obj.GetComponent<ArrowController>().parent = Factions._NoFaction;
+                obj.GetComponent<ArrowController>().parent = c.Factions._NoFaction;
                 Vector2 forward = teleports[index].transform.right;
                 obj.GetComponent<Rigidbody2D>().velocity = forward * 12f * obj.GetComponent<ArrowController>().speedMod;
                 obj.transform.rotation = teleports[index].transform.rotation;

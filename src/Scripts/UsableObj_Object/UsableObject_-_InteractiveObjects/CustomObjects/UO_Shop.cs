@@ -25,7 +25,7 @@ public class UO_Shop : IUO
     }
     public override bool Condition(Creature t)
     {
-        return npc.faction == Factions.Human;
+        return npc.faction == c.Factions.Human;
     }
     public override void OnStay()
     {

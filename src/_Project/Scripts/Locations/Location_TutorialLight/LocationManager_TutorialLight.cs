@@ -304,7 +304,7 @@ public class LocationManager_TutorialLight : ScriptManager
             float s = t.sqrMagnitude;
             if (s > 3f)
             {
-                Mentor.ctrl.MoveMain(GM.Player_Mine(true).transform.position, s);
+                ((AIController)Mentor.ctrl).MoveMain(GM.Player_Mine(true).transform.position, s);
                 Mentor.ctrl.Rotate(GM.Player_Mine(true).transform.position - Mentor.transform.position);
             }
         }
@@ -312,14 +312,14 @@ public class LocationManager_TutorialLight : ScriptManager
         {
             if (Mentor.gameObject.activeInHierarchy)
             {
-                if (!Mentor.ctrl.HasTarget())
+                if (!((AIController)Mentor.ctrl).HasTarget())
                 {
                     if (!stairs) stairs = FindObjectOfType<UO_Stairs>().transform;
                     Vector3 t = Mentor.transform.position - stairs.position;
                     float s = t.sqrMagnitude;
                     if (s > 1f)
                     {
-                        Mentor.ctrl.MoveMain(new Vector2(72.5f, 24.5f), s);
+                        ((AIController)Mentor.ctrl).MoveMain(new Vector2(72.5f, 24.5f), s);
                         Mentor.ctrl.Rotate(stairs.transform.position - Mentor.transform.position);
                     }
                     else
@@ -401,7 +401,7 @@ public class LocationManager_TutorialLight : ScriptManager
                 StatsAndInvMask.SetActive(false);
                 RightUpMask.SetActive(false);
 
-                Dummy.faction = Creature.Factions.Human;
+                Dummy.faction = c.Factions.Human;
 
                 door.needKey = true;
 
@@ -434,7 +434,7 @@ public class LocationManager_TutorialLight : ScriptManager
                 AtckSpd.SetActive(true);
                 AtckSpd2.SetActive(true);
                 NewAim(FileBasedPrefs.GetInt("lang", 0) == 0 ? "Hit the dummy" : "Навалять манекену");
-                Dummy.faction = Creature.Factions.Monster;
+                Dummy.faction = c.Factions.Monster;
                 Dummy.lockAsTarget = true;
                 arrow.ChangeTarget(Dummy.transform, false, 1.5f);
                 tutorial.HideTutorialMessage();
@@ -664,7 +664,7 @@ public class LocationManager_TutorialLight : ScriptManager
 
                 GM.Player_Mine(true).GetComponent<PlayerController>().attackRotateRange = 2f;
 
-                Mentor.ctrl.OverlapTargets(false);
+                ((AIController)Mentor.ctrl).OverlapTargets(false);
                 Mentor.atFight = false;
                 Mentor.RangeObj.SetActive(true);
                 Mentor.RangeObj.GetComponent<CircleCollider2D>().radius = 1f;

@@ -100,7 +100,7 @@ public class PocketRoguesMap
         }
     }
 
-    public void LoadObjects(bool inEditor)
+    public void LoadObjects(bool unloadAfter)
     {
         if (savingObjects != null && savingObjects.Count > 0)
         {
@@ -108,13 +108,13 @@ public class PocketRoguesMap
             {
                 string[] sp = o.path.Split('/');
                 var obj = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(sp[sp.Length - 1]), o.position, o.rotation);
-                if (inEditor)
+                if (unloadAfter)
                 {
                     obj.transform.SetParent(obj.GetComponent<Mob>() ? InEditor_Manager.Instance.CreaturesParent : InEditor_Manager.Instance.ObjectsParent);
                 }
                 obj.transform.localScale = o.size;
 
-                if (inEditor)
+                if (unloadAfter)
                 {
                     Rigidbody2D[] bodies = obj.GetComponentsInChildren<Rigidbody2D>();
                     if (bodies != null)
@@ -283,7 +283,7 @@ public class PocketRoguesMap
         }
     }
 
-    public bool CheckPoint(int x, int y, bool useBorder, int borderMod = 0)
+    public bool CheckPoint(int x, int y, bool useBorder = false, int borderMod = 0)
     {
         if (!isInitialized)
             return false;

@@ -525,7 +525,7 @@ public class PlayerInputManager : MonoBehaviour {
 					{
 					    if (GameManager.Instance.Player_Mine().ctrl.playerTarget is Mob mob)
 					    {
-					        if (mob.upper != MobUpperType.simple)
+					        if (mob.upper != Mob.MobUppers.normal)
 					        {
 					            mobStatsText.text += SmartLocalization.LanguageManager
 					                .Instance.GetTextValue("mobUpper_" + (mob._fem ? "fem_" : "") + mob.upper);

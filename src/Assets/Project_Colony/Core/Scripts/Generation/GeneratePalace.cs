@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using static Floor;
 
 public class GeneratePalace : Generation {
     private enum Directions {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Tilemaps;
+using c;
 
 [RequireComponent(typeof(Tilemap))]
 public class GenerateContextTilemap : MonoBehaviour

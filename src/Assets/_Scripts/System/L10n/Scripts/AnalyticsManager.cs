@@ -41,7 +41,7 @@ public class AnalyticsManager : MonoBehaviour
 
     public static void OnKillingMob(Creature creature)
     {
-        if (creature is Mob && (creature as Mob).faction != Faction.Player)
+        if (creature is Mob && (creature as Mob).faction != c.Factions.Player)
         {
             int n = (FileBasedPrefs.GetInt("besty_count_" + creature.creatureID, 0) + 1);
             if ((int)(creature as Mob).mobPriority < 3 && (creature as Mob).locations.Count > 0 && (n == 1 || n == 50 || n == 200))
@@ -54,7 +54,7 @@ public class AnalyticsManager : MonoBehaviour
                 FileBasedPrefs.SetInt("besty_max_" + creature.creatureID, creature.lvl);
             }
 
-            if ((creature as Mob).upper != Upper.None)
+            if ((creature as Mob).upper != Mob.MobUppers.normal)
             {
                 FileBasedPrefs.SetInt("besty_upper_" + (creature as Mob).upper.ToString() + "_" + creature.creatureID, (FileBasedPrefs.GetInt("besty_upper_" + (creature as Mob).upper.ToString() + "_" + creature.creatureID, 0) + 1));
                 Debug.Log("saving string : 'besty_upper_" + (creature as Mob).upper.ToString() + "_" + creature.creatureID + "'");

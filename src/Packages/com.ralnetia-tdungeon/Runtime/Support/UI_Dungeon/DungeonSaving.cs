@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.IO;
 using c;
+using static Floor;
 using System.Text;
 using System;
 using System.Collections.Generic;
@@ -669,7 +670,7 @@ public class DungeonSaving : MonoBehaviour
 		Debug.Log("Path: " + path);
 	}
 
-	public void SaveFloor(bool fullSaving)
+	public void SaveFloor(bool doClearOnly)
 	{
 		if (!GM)
 		{
@@ -699,7 +700,7 @@ public class DungeonSaving : MonoBehaviour
 		dung.rotation = GM.Player_Mine().transform.rotation;
 		dung.inv_mod = GM.Player_Mine().inv_mod;
 		dung.petAlive = GM.Player_Mine().ctrl.HasOwnPet();
-		dung.fullSaving = fullSaving;
+		dung.fullSaving = !doClearOnly;
 		dung.staticLocation = false;
 		if ((bool)GameManager.Instance)
 		{

@@ -24,6 +24,8 @@ public class PlayerActions : PlayerActionSet
 
 	public PlayerAction NextRightMenu;
 
+	public PlayerAction NextPage => NextRightMenu;
+
 	public PlayerAction Attack_Spd;
 
 	public PlayerAction Attack_Str;

@@ -1,0 +1,105 @@
+// The typed commands of the start: frames, click, key, type, show, quit.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Commands
+{
+    public static bool Run(string line)
+    {
+        if (line.Length == 0)
+            return true;
+        string[] parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        switch (parts[0])
+        {
+            case "quit":
+                return false;
+            case "frames":
+                Host.RunFrames(parts.Length > 1 ? int.Parse(parts[1]) : 1);
+                break;
+            case "click":
+                Click(parts.Length > 1 ? line.Substring(6).Trim() : "");
+                break;
+            case "key":
+                Key(parts[1], parts.Length > 2 ? int.Parse(parts[2]) : 1);
+                break;
+            case "type":
+                Type(parts[1], parts.Length > 2 ? parts[2] : "");
+                break;
+            case "show":
+                Show();
+                break;
+            default:
+                Console.WriteLine("unknown command: " + parts[0]);
+                break;
+        }
+        return !Host.QuitRequested;
+    }
+
+    public static GameObject FindActive(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+            .FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+    }
+
+    public static bool Click(string name)
+    {
+        GameObject go = FindActive(name);
+        if (go == null)
+        {
+            Console.WriteLine("no active object named " + name);
+            return false;
+        }
+        if (!UIClick.Click(go))
+            Console.WriteLine(name + " takes no click");
+        Host.RunFrames(1);
+        return true;
+    }
+
+    public static void Key(string key, int frames)
+    {
+        KeyCode code;
+        if (!Enum.TryParse(key, true, out code))
+        {
+            Console.WriteLine("no key named " + key);
+            return;
+        }
+        Input.PressKey(code);
+        Host.RunFrames(Math.Max(1, frames));
+        Input.ReleaseKey(code);
+        Host.RunFrames(1);
+    }
+
+    public static bool Type(string name, string text)
+    {
+        GameObject go = FindActive(name);
+        InputField field = go == null ? null : go.GetComponent<InputField>();
+        if (field == null)
+        {
+            Console.WriteLine("no active input field named " + name);
+            return false;
+        }
+        field.Type(text);
+        Host.RunFrames(1);
+        return true;
+    }
+
+    public static void Show()
+    {
+        Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
+            Show(t, 0);
+    }
+
+    static void Show(Transform t, int depth)
+    {
+        if (!t.gameObject.activeSelf)
+            return;
+        Text text = t.GetComponent<Text>();
+        Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? ": " + text.text : ""));
+        for (int i = 0; i < t.childCount; i++)
+            Show(t.GetChild(i), depth + 1);
+    }
+}

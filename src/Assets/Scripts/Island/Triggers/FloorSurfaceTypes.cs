@@ -1,0 +1,6 @@
+// What a creature stands on; Ground by default.
+public enum FloorSurfaceTypes
+{
+    Ground,
+    Water,
+}

@@ -1,0 +1,7 @@
+// Weapon kinds, in class order: warrior swords, archer bows, wizard staffs.
+public enum WeaponTypes
+{
+    swords,
+    bows,
+    stuffs,
+}

@@ -1,0 +1,5 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class LocationSpriteDictionary : UnitySerializedDictionary<Locations, Sprite> { }

@@ -1,0 +1,6 @@
+// The currency a base upgrade costs.
+public enum MoneyType
+{
+    Coins,
+    Crystals,
+}
