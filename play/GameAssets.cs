@@ -5,5 +5,18 @@ public static partial class GameAssets
 {
     public static void Register()
     {
+        RegisterMenu();
+        RegisterItems();
+        RegisterDungeon();
+        RegisterCamp();
+        RegisterEditor();
+        RegisterOnline();
     }
+
+    static partial void RegisterMenu();
+    static partial void RegisterItems();
+    static partial void RegisterDungeon();
+    static partial void RegisterCamp();
+    static partial void RegisterEditor();
+    static partial void RegisterOnline();
 }
