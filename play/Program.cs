@@ -9,7 +9,7 @@ public static class Program
         string data = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("PLAY_DATA");
         if (string.IsNullOrEmpty(data))
             data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PocketRogues");
-        Boot.Start(data);
+        Boot.Start(data, args.Length > 1 ? args[1] : "mainMenu");
         string line;
         while ((line = Console.ReadLine()) != null)
         {

@@ -9,8 +9,8 @@ using UnityEngine.UI;
 public class InEditor_System : MonoBehaviour {
 
     public static InEditor_System Instance;
-    readonly string path_defFolder = @"/PocketRogues Data/";
-    readonly string path_defMapsFolder = @"/CustomMaps/";
+    readonly string path_defFolder = @"PocketRogues Data/";
+    readonly string path_defMapsFolder = @"CustomMaps/";
     readonly string mapsExtension = ".prm";
     string path_defDirectory { get { return Application.dataPath; } }
     string Path_MapsFolder { get { return Path.Combine(path_defDirectory, path_defFolder, path_defMapsFolder); } }

@@ -13,7 +13,21 @@ namespace Bolt.Matchmaking
     public static class BoltMatchmaking
     {
         internal static readonly List<UdpSession> s_Sessions = new List<UdpSession>();
+        static readonly List<UdpSession> s_Remote = new List<UdpSession>();
         static UdpSession s_Current;
+
+        /// <summary>Host hook: a room another server in this process hosts (the loopback's other peer): listed to clients here and joinable, until cleared.</summary>
+        public static UdpSession AddRemoteSession(string sessionID, IProtocolToken token, int connectionsCurrent = 1, int connectionsMax = 2)
+        {
+            UdpSession session = new UdpSession { HostName = sessionID, Id = MakeId(sessionID), m_Token = token == null ? null : token.ToByteArray(), ConnectionsCurrent = connectionsCurrent, ConnectionsMax = connectionsMax, IsOpen = true };
+            s_Remote.Add(session);
+            return session;
+        }
+
+        public static void ClearRemoteSessions()
+        {
+            s_Remote.Clear();
+        }
 
         /// <summary>The session this machine hosts or joined; null when none.</summary>
         public static UdpSession CurrentSession { get { return BoltNetwork.IsRunning ? s_Current : null; } }
@@ -66,7 +80,7 @@ namespace Bolt.Matchmaking
             }
             BoltNetwork.Post(() =>
             {
-                bool open = session != null && session.IsOpen && s_Sessions.Contains(session) && session.ConnectionsCurrent < session.ConnectionsMax;
+                bool open = session != null && session.IsOpen && (s_Sessions.Contains(session) || s_Remote.Contains(session)) && session.ConnectionsCurrent < session.ConnectionsMax;
                 if (!open || BoltNetwork.Server != null)
                 {
                     foreach (GlobalEventListenerBase l in BoltNetwork.Listeners()) l.SessionConnectFailed(session, token);
@@ -85,6 +99,7 @@ namespace Bolt.Matchmaking
         {
             Map<Guid, UdpSession> map = new Map<Guid, UdpSession>();
             foreach (UdpSession s in s_Sessions) if (s.IsOpen) map.Add(s.Id, s);
+            foreach (UdpSession s in s_Remote) if (s.IsOpen) map.Add(s.Id, s);
             return map;
         }
 

@@ -53,7 +53,7 @@ public class GenerationManager : MonoBehaviour
             return;
         }
         DungeonSaving saving = GameManager.Instance ? GameManager.Instance.GetComponent<DungeonSaving>() : null;
-        if (saving && FileBasedPrefs.GetInt("NeedLoading", 0) == 1 && DungeonSaving.HaveSave() && !DungeonSaving.GetDungFromFile().staticLocation)
+        if (saving && FileBasedPrefs.GetInt("NeedLoading", 0) == 1 && DungeonSaving.HaveSave())
         {
             FileBasedPrefs.SetInt("NeedLoading", 0);
             GEN.Init();

@@ -14,7 +14,7 @@ using Random = UnityEngine.Random;
 public class GameManager : MonoBehaviour
 {
     public enum ScreenStates { NONE = 0, GAME = 0, PLAY = 0, INVENTORY = 1, PAUSE = 2, DEATHSCREEN = 3, INPUT_SETTINGS = 4, MAP = 5 }
-    public enum InputTypes { PC, GAMEPAD, TOUCHSMART, ARROWS }
+    public enum InputTypes { TOUCHSMART, ARROWS, GAMEPAD, PC }
     public enum PenMessages { bestiary }
 
     public static GameManager Instance;
@@ -74,7 +74,7 @@ public class GameManager : MonoBehaviour
 
     [Header("Input")]
     public InputTypes inputType;
-    public GameObject[] inputGO = new GameObject[4]; // PC tips, gamepad tips, touch UI, minimal touch UI
+    public GameObject[] inputGO = new GameObject[4]; // stick, arrows, gamepad/PC UI, minimal gamepad/PC UI
     public GameObject sensChangeTargetButton;
     public Transform Stick;
     Vector3 stickDefaultPosition;
@@ -123,7 +123,7 @@ public class GameManager : MonoBehaviour
         curMoney = FileBasedPrefs.GetInt("money", 0);
         autoTarget = PlayerPrefs.GetInt("autoTarget", 1) == 1;
         showFPS = PlayerPrefs.GetInt("fps", 0) == 1;
-        inputType = (InputTypes)PlayerPrefs.GetInt("input", 0);
+        inputType = (InputTypes)PlayerPrefs.GetInt("input", (int)InputTypes.PC);
         if (Stick) stickDefaultPosition = Stick.localPosition;
 
         if (UseButton) UseButton.onClick.AddListener(UseObject);
@@ -383,6 +383,13 @@ public class GameManager : MonoBehaviour
         mobsGo.RemoveAll(g => g == null);
         if (check && counted)
             mobsCount = Mathf.Max(0, mobsCount - 1);
+        Mob killed = mob && !escaped ? mob.GetComponent<Mob>() : null;
+        if (killed) AnalyticsManager.OnKillingMob(killed);
+        if (killed && QM && QM.QL && killed.faction != c.Factions.Player && killed.faction != c.Factions.Pet)
+        {
+            QM.SendCondition(QuestTypes.KILLING_MONSTERS, killed.creatureID);
+            QM.SendCondition(QuestTypes.KILLING_MONSTERS_CLASS, killed.mobClass.ToString());
+        }
         if (check && mobsCount == 0 && !floorWasCleared && !BossArena)
             FloorCleared();
     }
@@ -657,7 +664,7 @@ public class GameManager : MonoBehaviour
     public void ChangeInputType(int index)
     {
         inputType = (InputTypes)index;
-        bool touch = index >= (int)InputTypes.TOUCHSMART;
+        bool touch = index >= (int)InputTypes.GAMEPAD;
         bool hide = PlayerPrefs.GetInt("uiHide", 0) == 1;
         bool min = PlayerPrefs.GetInt("uiMin", 0) == 1;
         for (int i = 0; i < inputGO.Length; i++)

@@ -29,7 +29,7 @@ namespace UnityEngine
 
         public static string persistentDataPath { get { return s_Persistent; } }
         public static string dataPath { get { return s_Data ?? Path.Combine(s_Persistent, "Data"); } }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
+        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } } // ships beside the program, as in a build
         public static string temporaryCachePath { get { return Path.Combine(s_Persistent, "Temp"); } }
         public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
         public static bool isPlaying { get { return true; } }

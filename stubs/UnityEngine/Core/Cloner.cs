@@ -104,7 +104,7 @@ namespace UnityEngine
             return copy;
         }
 
-        static object New(Type t)
+        internal static object New(Type t)
         {
             if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
                 return Activator.CreateInstance(t, true);
@@ -140,6 +140,8 @@ namespace UnityEngine
             object mapped;
             if (v is Object uo) return map.TryGetValue(uo, out mapped) ? mapped : uo;
             Type t = v.GetType();
+            // a listener on a method of an object inside the cloned tree (a persistent call) points at the clone
+            if (v is Delegate d && d.Target is Object dt && map.TryGetValue(dt, out mapped)) return Delegate.CreateDelegate(t, mapped, d.Method);
             if (t.IsValueType || v is string || v is Delegate || v is Type) return v;
             if (map.TryGetValue(v, out mapped)) return mapped;
             if (v is Array arr)

@@ -105,7 +105,7 @@ namespace UnityEngine
                 Host.Register(nt);
                 return nt;
             }
-            Component c = (Component)Activator.CreateInstance(type, true);
+            Component c = (Component)Cloner.New(type);
             c.gameObject = this;
             m_Components.Add(c);
             Host.Register(c);
@@ -174,6 +174,9 @@ namespace UnityEngine
         {
             List<T> list = new List<T>();
             CollectInChildren(this, includeInactive, list, true);
+            if (list.Count == 0 && !includeInactive && !m_Destroyed) // as Unity: the object itself is searched even when inactive
+                foreach (Component c in m_Components)
+                    if (c is T t && !c.m_Destroyed) return t;
             return list.Count > 0 ? list[0] : default(T);
         }
 
@@ -211,9 +214,10 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        static bool CollectInChildren<T>(GameObject go, bool includeInactive, List<T> list, bool firstOnly)
+        // GetComponentInChildren (firstOnly) always searches the object it is called on, then its self-active children, as Unity does
+        static bool CollectInChildren<T>(GameObject go, bool includeInactive, List<T> list, bool firstOnly, bool root = true)
         {
-            if (!includeInactive && !go.activeInHierarchy) return false;
+            if (!includeInactive && !(firstOnly ? root || go.m_Active : (Host.IsAssetTree(go) ? go.m_Active : go.activeInHierarchy))) return false;
             foreach (Component c in go.m_Components)
             {
                 if (c is T t && !c.m_Destroyed)
@@ -223,7 +227,7 @@ namespace UnityEngine
                 }
             }
             foreach (Transform child in go.m_Transform.m_Children.ToArray())
-                if (CollectInChildren(child.gameObject, includeInactive, list, firstOnly) && firstOnly) return true;
+                if (CollectInChildren(child.gameObject, includeInactive, list, firstOnly, false) && firstOnly) return true;
             return false;
         }
 

@@ -78,6 +78,7 @@ namespace UnityEngine
                     Coroutines.Run(Phase.Fixed);
                     Time.s_InFixed = false;
                 }
+                MouseEvents.Run();
                 StartPass();
                 Pass("Update");
                 Coroutines.Run(Phase.Update);

@@ -35,7 +35,7 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(json)) return null;
             if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            object obj = Activator.CreateInstance(type, true);
+            object obj = New(type);
             using (JsonDocument doc = JsonDocument.Parse(json))
                 obj = ReadObject(doc.RootElement, obj);
             return obj;
@@ -46,6 +46,13 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
             using (JsonDocument doc = JsonDocument.Parse(json))
                 ReadObject(doc.RootElement, objectToOverwrite);
+        }
+
+        // Unity makes an instance without a constructor when the type has no parameterless one.
+        static object New(Type t)
+        {
+            return t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
         }
 
         // Unity: public fields, or [SerializeField] ones, not static/const/readonly/[NonSerialized].
@@ -110,7 +117,7 @@ namespace UnityEngine
             else
             {
                 if (depth > 10) { w.WriteStartObject(); w.WriteEndObject(); return; }
-                WriteObject(w, v ?? Activator.CreateInstance(t, true), depth);
+                WriteObject(w, v ?? New(t), depth);
             }
         }
 
@@ -160,7 +167,7 @@ namespace UnityEngine
                 return arr;
             }
             if (e.ValueKind != JsonValueKind.Object) return current;
-            object target = current ?? Activator.CreateInstance(t, true);
+            object target = current ?? New(t);
             return ReadObject(e, target);
         }
     }

@@ -88,10 +88,11 @@ namespace UnityEngine
             {
                 ParameterInfo[] ps = m.GetParameters();
                 if (ps.Length == 1 && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))) { best = m; break; }
-                if (ps.Length == 0 && best == null) best = m;
+                if ((ps.Length == 0 || (ps.Length == 1 && value == null && ps[0].HasDefaultValue)) && best == null) best = m; // an event with no argument: the method's default
             }
             if (best == null) return false;
-            object r = Invoke(best, target, best.GetParameters().Length == 1 ? new[] { value } : null);
+            ParameterInfo[] bp = best.GetParameters();
+            object r = Invoke(best, target, bp.Length == 1 ? new[] { value == null && bp[0].HasDefaultValue ? bp[0].DefaultValue : value } : null);
             StartIfRoutine(target, r, name);
             return true;
         }

@@ -30,4 +30,15 @@ public class HiringController : MonoBehaviour
                 + "\n" + LanguageManager.Instance.GetTextValue("skillUI_AtckSpd") + ": " + ((ai ? ai.animSpeed : 1f) * 100).ToString("F1") + "%";
         }
     }
+
+    // the hire button of the dungeon's hiring screen: pays the mercenary's price in gold and makes it the player's pet
+    public void Hire()
+    {
+        GameManager GM = GameManager.Instance;
+        if (!shownPet || !GM || GM.curMoney + GM.moneyMod < shownPet.mobPrice)
+            return;
+        GM.AddMoney(-shownPet.mobPrice);
+        MercenaryController.SetAsMercenary(shownPet);
+        gameObject.SetActive(false);
+    }
 }

@@ -1,9 +1,9 @@
-// Kinds of quest, in the order QuestManager rolls them; saved as int in the quest id, index of the quest icons; names are localization keys.
+// Kinds of quest, in the order of the quest icons (QuestButton's tooltip); saved as int in the quest id, index of the quest icons; names are localization keys.
 public enum QuestTypes
 {
     KILLING_MONSTERS,
     KILLING_MONSTERS_CLASS,
-    MOVE_TO_FLOOR,
     FIND_ITEM,
+    MOVE_TO_FLOOR,
     TELL_WITH_NPC,
 }

@@ -42,6 +42,11 @@ public class WorldManager : MonoBehaviour
         locationIndex = index;
         FileBasedPrefs.SetInt("CurLocation", locationIndex);
         UpdateUI();
+        WorldMap_Tabs tabs = FindObjectOfType<WorldMap_Tabs>();
+        if (tabs)
+        {
+            tabs.SelectTab(0);
+        }
     }
 
     public void NextLocation()

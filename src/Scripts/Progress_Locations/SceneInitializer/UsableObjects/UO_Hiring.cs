@@ -18,7 +18,7 @@ public class UO_Hiring:IUO
 
     public override bool Condition(Creature t)
     {
-        return t is Character && t.faction == c.Factions.Human;
+        return t is Character && npc.faction == c.Factions.Human;
     }
 
     public override void OnStay()

@@ -10,7 +10,7 @@ public static class ObjectSerializationExtension
             return null;
         }
 
-        return Encoding.UTF8.GetBytes(JsonUtility.ToJson(obj));
+        return Encoding.UTF8.GetBytes(obj as string ?? JsonUtility.ToJson(obj));
     }
 
     /// <summary>  
@@ -23,7 +23,7 @@ public static class ObjectSerializationExtension
             return default(T);
         }
 
-        var obj = JsonUtility.FromJson<T>(Encoding.UTF8.GetString(byteArray));
+        var obj = typeof(T) == typeof(string) ? Encoding.UTF8.GetString(byteArray) as T : JsonUtility.FromJson<T>(Encoding.UTF8.GetString(byteArray));
         return obj;
     }
 }

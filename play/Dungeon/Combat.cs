@@ -1,0 +1,158 @@
+// The combat props of the dungeon scenes: elixirs, traps, poison clouds, water, regen springs and doors.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class Combat
+{
+    static SO_ItemUsable elixir;
+    static Debuff poison;
+    static GameObject spikes, cloud, water, spring, door;
+
+    /// <summary>A usable elixir of strength: a timed damage buff with its icon.</summary>
+    public static SO_ItemUsable Elixir
+    {
+        get
+        {
+            if (elixir == null)
+            {
+                Buff buff = ScriptableObject.CreateInstance<Buff>();
+                buff.name = "StrengthElixirBuff";
+                buff.buffType = BuffTypes.damageMod;
+                buff.value = 0.2f;
+                buff.time = 10f;
+                buff.timeReal = 10f;
+                buff.icon = Make.Sprite("StrengthElixirBuff");
+                buff.Custom_TitleEN = buff.Custom_TitleRU = "Strength";
+                buff.Custom_DescrEN = buff.Custom_DescrRU = "";
+                elixir = ScriptableObject.CreateInstance<SO_ItemUsable>();
+                elixir.name = elixir.Name = "elixir_str";
+                elixir.TitleEN = elixir.TitleRU = "Elixir of strength";
+                elixir.Icon = Make.Sprite("elixir_str");
+                elixir.PriceNormal = 60;
+                elixir.itemClass = ItemsClasses.Usable;
+                elixir.savingObjectPath = "Items/elixir_str";
+                elixir.effect = buff;
+                Resources.Register(elixir.savingObjectPath, elixir);
+            }
+            return elixir;
+        }
+    }
+
+    /// <summary>The poison of the clouds: 3 damage a second for 5 s.</summary>
+    public static Debuff Poison
+    {
+        get
+        {
+            if (poison == null)
+            {
+                poison = ScriptableObject.CreateInstance<Debuff>();
+                poison.name = "PoisonDebuff";
+                poison.debuffType = DebuffTypes.Poison;
+                poison.value = 3f;
+                poison.time = 5f;
+                poison.timeReal = 5f;
+                poison.icon = Make.Sprite("PoisonDebuff");
+                poison.Custom_TitleEN = poison.Custom_TitleRU = "Poison";
+                poison.Custom_DescrEN = poison.Custom_DescrRU = "";
+            }
+            return poison;
+        }
+    }
+
+    /// <summary>Floor spikes (TrapSpikesTrigger, base damage 5).</summary>
+    public static GameObject Spikes
+    {
+        get
+        {
+            if (spikes == null)
+                spikes = Make.Prefab("TrapSpikes", p =>
+                {
+                    p.AddComponent<SpriteRenderer>();
+                    p.AddComponent<BoxCollider2D>().isTrigger = true;
+                    p.AddComponent<TrapSpikesTrigger>().damage = 5f;
+                });
+            return spikes;
+        }
+    }
+
+    /// <summary>A poison cloud (PoisonTrigger) poisoning players and living mobs.</summary>
+    public static GameObject Cloud
+    {
+        get
+        {
+            if (cloud == null)
+                cloud = Make.Prefab("PoisonCloud", p =>
+                {
+                    p.AddComponent<SpriteRenderer>();
+                    CircleCollider2D col = p.AddComponent<CircleCollider2D>();
+                    col.isTrigger = true;
+                    col.radius = 1f;
+                    PoisonTrigger trigger = p.AddComponent<PoisonTrigger>();
+                    trigger.UsePoisoning = true;
+                    trigger.AttackDebuff = Poison;
+                    trigger.classes = new List<Mob.MobClassess> { Mob.MobClassess.animal, Mob.MobClassess.humanoid };
+                });
+            return cloud;
+        }
+    }
+
+    /// <summary>Shallow water (TilemapTrigger_CustomMoveSpeed): half speed.</summary>
+    public static GameObject Water
+    {
+        get
+        {
+            if (water == null)
+                water = Make.Prefab("Water", p =>
+                {
+                    p.AddComponent<BoxCollider2D>().isTrigger = true;
+                    p.transform.localScale = new Vector3(3f, 3f, 1f);
+                    TilemapTrigger_CustomMoveSpeed t = p.AddComponent<TilemapTrigger_CustomMoveSpeed>();
+                    t.surfaceType = FloorSurfaceTypes.Water;
+                    t.useCustomSpeed = true;
+                    t.customSpeed = 0.5f;
+                    t.customStepSounds = new AudioClip[0];
+                });
+            return water;
+        }
+    }
+
+    /// <summary>A healing spring (HealthRegen, 5 HP a second).</summary>
+    public static GameObject Spring
+    {
+        get
+        {
+            if (spring == null)
+                spring = Make.Prefab("HealthSpring", p =>
+                {
+                    CircleCollider2D col = p.AddComponent<CircleCollider2D>();
+                    col.isTrigger = true;
+                    col.radius = 1f;
+                    p.AddComponent<HealthRegen>().speed = 5f;
+                });
+            return spring;
+        }
+    }
+
+    /// <summary>A door (Door) with its opened and closed looks; needKey locks it.</summary>
+    public static GameObject Door
+    {
+        get
+        {
+            if (door == null)
+                door = Make.Prefab("Door", p =>
+                {
+                    CircleCollider2D col = p.AddComponent<CircleCollider2D>();
+                    col.isTrigger = true;
+                    col.radius = 0.8f;
+                    Door d = p.AddComponent<Door>();
+                    d.Opened = Make.Go<SpriteRenderer>("Opened", p.transform).gameObject;
+                    GameObject closed = Make.Go("Closed", p.transform);
+                    closed.layer = Layers.Obstacles;
+                    closed.AddComponent<SpriteRenderer>();
+                    closed.AddComponent<BoxCollider2D>();
+                    d.Closed = closed;
+                });
+            return door;
+        }
+    }
+}

@@ -1,0 +1,261 @@
+// The dungeon scenes: generated floors (GenerationManager + Generation), boss arenas and side rooms, with their prefabs and tiles.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Tilemaps;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    static partial void RegisterDungeon()
+    {
+        Add("floor_catacombs", () => Floors.Generated(c.MapTypes.CATACOMBS));
+        Add("floor_crypt", () => Floors.Generated(c.MapTypes.PALACE));
+        Add("floor_prison", () => Floors.Generated(c.MapTypes.PRISON));
+        Add("floor_tomb", () => Floors.Generated(c.MapTypes.TOMB));
+        Add("floor_waterDung", () => Floors.Generated(c.MapTypes.WATERDUNG));
+        Add("floor_ruins", () => Floors.Generated(c.MapTypes.RUINs));
+        Add("floor_dirtDung", () => Floors.Generated(c.MapTypes.DIRT_DUNG));
+        foreach (string name in new[] { "floor_catacombsBoss", "floor_prisonBoss", "floor_waterDungBoss", "_shop", "_ambush", "_ambush2", "_treasury1", "_treasury3", "_tutorial_light" })
+        {
+            string scene = name;
+            Add(scene, () => Floors.Arena(scene));
+        }
+    }
+}
+
+public static partial class GameAssets
+{
+    static partial void RegisterDungeon()
+    {
+        Resources.Register("Prefabs/UIs/_PopupDamage", Kit.Popup);
+        Resources.Register(Floors.Stairs.name, Floors.Stairs);
+        Resources.Register(Floors.Barrel.name, Floors.Barrel);
+        foreach (GameObject mob in Floors.Mobs)
+            Resources.Register(mob.name, mob);
+    }
+}
+
+public static class Floors
+{
+    static GameObject stairs, barrel, shadow;
+    static GameObject[] mobs;
+    static TileBase floorTile, wallTile;
+    static Tile floorMini, wallMini, bgMini;
+
+    /// <summary>The stairs down (UO_Stairs, tag Stairs), made by the generation by name.</summary>
+    public static GameObject Stairs
+    {
+        get
+        {
+            if (stairs == null)
+                stairs = Make.Prefab("Stairs", p =>
+                {
+                    p.tag = "Stairs";
+                    p.AddComponent<SpriteRenderer>();
+                    CircleCollider2D col = p.AddComponent<CircleCollider2D>();
+                    col.isTrigger = true;
+                    col.radius = 0.5f;
+                    p.AddComponent<UO_Stairs>();
+                    p.AddComponent<UsableObject>();
+                });
+            return stairs;
+        }
+    }
+
+    /// <summary>A breakable barrel (Container).</summary>
+    public static GameObject Barrel
+    {
+        get
+        {
+            if (barrel == null)
+                barrel = Make.Prefab("Barrel", p =>
+                {
+                    p.layer = Layers.Obstacles;
+                    p.AddComponent<SpriteRenderer>();
+                    p.AddComponent<CircleCollider2D>().radius = 0.3f;
+                    Container box = Kit.Serialized(p.AddComponent<Container>());
+                    box.hp = 3f;
+                    box.price = 10f;
+                    GameObject gold = Resources.Load<GameObject>("_DropGold");
+                    if (gold)
+                        box.coinsDrop.Add(gold);
+                });
+            return barrel;
+        }
+    }
+
+    /// <summary>The mobs of the floors: a rat and a skeleton (AIController + Mob), then the bosses.</summary>
+    public static GameObject[] Mobs
+    {
+        get
+        {
+            if (mobs == null)
+                mobs = new[] { MobPrefab("rat", 8f, 2f, global::Mob.MobClassess.animal), MobPrefab("skeleton", 14f, 3f, global::Mob.MobClassess.undead) };
+            return mobs;
+        }
+    }
+
+    static GameObject MobPrefab(string id, float hp, float damage, global::Mob.MobClassess cls)
+    {
+        return Make.Prefab("Mob_" + id, p =>
+        {
+            p.layer = Layers.Mobs;
+            Make.Go<SpriteRenderer>("Sprite", p.transform);
+            Rigidbody2D rb = p.AddComponent<Rigidbody2D>();
+            rb.gravityScale = 0f;
+            p.AddComponent<CircleCollider2D>().radius = 0.2f;
+            Animator anim = p.AddComponent<Animator>();
+            anim.runtimeAnimatorController = new RuntimeAnimatorController { name = "Mob_" + id };
+            foreach (string state in new[] { "Attack", "AttackSlow", "AttackStr" })
+            {
+                anim.MapTrigger(state, state);
+                anim.AddStateEvent(state, "AttackEvent");
+            }
+            GameObject range = Make.Go("RangeTrigger", p.transform);
+            CircleCollider2D trigger = range.AddComponent<CircleCollider2D>();
+            trigger.isTrigger = true;
+            trigger.radius = 4f;
+            range.AddComponent<RangeTrigger>();
+            global::Mob mob = p.AddComponent<global::Mob>();
+            mob.creatureID = id;
+            mob.faction = c.Factions.Monster;
+            mob.mobClass = cls;
+            mob.SetBaseStats(hp, 10f);
+            mob.attackDamage = damage;
+            mob.attackCD = 1f;
+            mob.XP_price = 10;
+            mob.mobPrice = 10;
+            Kit.Serialized(mob);
+            mob.Coins = Resources.Load<GameObject>("_DropGold");
+            AIController ai = Kit.Serialized(p.AddComponent<AIController>());
+            ai.targets = 1 << Layers.Player;
+            ai.obstaclesLayer = (1 << Layers.Walls) | (1 << Layers.Obstacles);
+            ai.speed_move = 4f;
+            ai.behaviorsList = new List<AIController.BEHAVIORS> { AIController.BEHAVIORS.COMBAT_MELEE };
+        });
+    }
+
+    static void Tiles()
+    {
+        if (floorTile != null)
+            return;
+        floorTile = NewTile<Tile>("floor");
+        wallTile = NewTile<Tile>("wall");
+        floorMini = NewTile<Tile>("floorMinimap");
+        wallMini = NewTile<Tile>("wallMinimap");
+        bgMini = NewTile<Tile>("bgMinimap");
+        shadow = Make.Prefab("Shadow", p => p.AddComponent<SpriteRenderer>());
+    }
+
+    static T NewTile<T>(string name) where T : TileBase
+    {
+        T tile = ScriptableObject.CreateInstance<T>();
+        tile.name = name;
+        return tile;
+    }
+
+    /// <summary>A generated floor: the kit, the tilemaps, and the GenerationManager with the Generation of its map type.</summary>
+    public static GameManager Generated(c.MapTypes type)
+    {
+        Tiles();
+        GameManager gm = Kit.Gameplay();
+        Transform grid = Make.Go<Grid>("Grid").transform;
+        Tilemap floor = Map("Floor", grid);
+        Tilemap top = Map("FloorTop", grid);
+        Tilemap walls = Map("Walls", grid);
+        walls.gameObject.layer = Layers.Walls;
+        walls.gameObject.AddComponent<TilemapCollider2D>();
+        CompositeCollider2D composite = walls.gameObject.AddComponent<CompositeCollider2D>();
+        Tilemap minimap = Map("Minimap", grid);
+
+        GameObject genGo = Make.Go("Generation", gm.transform);
+        GenerationManager manager = genGo.AddComponent<GenerationManager>();
+        manager.mapType = type;
+        manager.width = 30;
+        manager.height = 30;
+        manager.roomsCount = 8;
+        Generation gen = Kit.Serialized(type == c.MapTypes.PALACE ? genGo.AddComponent<GeneratePalace>() : (Generation)genGo.AddComponent<GenerateCatacombs>());
+        gen.tilemap_Floor = floor;
+        gen.tilemap_FloorTop = top;
+        gen.tilemap_Walls = walls;
+        gen.tilemap_Minimap = minimap;
+        gen.compositeCollider = composite;
+        gen.shadowsContainer = Make.Go("Shadows").transform;
+        gen.shadowPrefab = shadow;
+        gen.ResacnPathOnStart = false;
+        gen.floorTile = floorTile;
+        gen.wallsTile = wallTile;
+        gen.floorMinimap = floorMini;
+        gen.wallsMinimap = wallMini;
+        gen.bgMinimap = bgMini;
+        gen.characters = Kit.Characters;
+        gen.stairs = Stairs;
+        LevelLists level = new LevelLists();
+        level.mobsList.AddRange(Mobs);
+        gen.monstersLevelLists = new[] { level };
+        gen.destrObjects1 = new List<GameObject> { Barrel };
+        SavesKit.Floor(gm, gen);
+        gen.Altars = UsableKit.Altars;
+        Props.Floor(gm, gen);
+        return gm;
+    }
+
+    /// <summary>A hand-made scene (boss arena, side room, tutorial): one room, the player at its centre, the stairs at its end.</summary>
+    public static GameManager Arena(string scene)
+    {
+        Tiles();
+        GameManager gm = Kit.Gameplay();
+        Transform grid = Make.Go<Grid>("Grid").transform;
+        Tilemap floor = Map("Floor", grid);
+        Tilemap walls = Map("Walls", grid);
+        walls.gameObject.layer = Layers.Walls;
+        walls.gameObject.AddComponent<TilemapCollider2D>();
+        for (int x = -8; x <= 8; x++)
+            for (int y = -6; y <= 6; y++)
+            {
+                bool edge = x == -8 || x == 8 || y == -6 || y == 6;
+                (edge ? walls : floor).SetTile(new Vector3Int(x, y, 0), edge ? wallTile : floorTile);
+            }
+        GenerationManager manager = Make.Go<GenerationManager>("Generation", gm.transform);
+        manager.generateOnStart = false;
+        manager.useCustomCP = true;
+        manager.customCharacterPosition = new Vector2(-5, 0);
+        PlacePlayer(manager.customCharacterPosition);
+        Object.Instantiate(Stairs, new Vector3(6, 0), Quaternion.identity).name = "Stairs";
+        if (scene.StartsWith("_treasury")) SavesKit.Treasury(GameObject.Find("Stairs"));
+        if (scene.StartsWith("_treasury")) Treasury();
+        if (scene == "_shop") ItemsKit.Shop(gm);
+        UsableKit.Room(scene);
+        if (scene == "_tutorial_light") InterfaceKit.TutorialLevel(manager);
+        StatsKit.Arena(scene, manager);
+        Props.Room(scene, floor, walls);
+        return gm;
+    }
+
+    // the treasury's manager (LM_TreasuryManager): greets with the dungeon's name; its two locked doors open by OpenDoorLeft/OpenDoorRight
+    static void Treasury()
+    {
+        LM_TreasuryManager lm = Make.Go<LM_TreasuryManager>("TreasuryManager");
+        lm.doorLeft = UsableKit.Door(new Vector2(-7, 5), lm.transform, true);
+        lm.doorLeft.name = "DoorLeft";
+        lm.doorRight = UsableKit.Door(new Vector2(7, 5), lm.transform, true);
+        lm.doorRight.name = "DoorRight";
+    }
+
+    // the player of a hand-made scene: the one kept from the last scene, or the chosen class's prefab
+    static void PlacePlayer(Vector2 position)
+    {
+        PlayerController kept = Object.FindObjectOfType<PlayerController>();
+        if (kept)
+            kept.transform.position = position;
+        else
+            Kit.Player(position);
+    }
+
+    static Tilemap Map(string name, Transform grid)
+    {
+        Tilemap map = Make.Go<Tilemap>(name, grid);
+        map.gameObject.AddComponent<TilemapRenderer>();
+        return map;
+    }
+}

@@ -1,0 +1,36 @@
+// Dungeon floors: generation and stairs (jobs F).
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Tilemaps;
+using Xunit;
+
+public class DungeonTests
+{
+    [Fact]
+    public void CatacombsFloorIsGeneratedWithPlayerStairsAndMobs()
+    {
+        Character p = CombatTests.Floor();
+        Generation gen = Generation.Instance;
+        Assert.True(gen.tilemap_Floor.GetUsedTilesCount() > 0 && gen.tilemap_Walls.GetUsedTilesCount() > 0 && gen.tilemap_Minimap.GetUsedTilesCount() > 0);
+        Assert.Single(Object.FindObjectsOfType<UO_Stairs>());
+        Assert.Equal(gen.floorTile, gen.tilemap_Floor.GetTile(Vector3Int.FloorToInt(p.transform.position)));
+        Assert.NotEmpty(GameManager.Instance.mobsGo);
+        Assert.All(GameManager.Instance.mobsGo, m => Assert.InRange(m.GetComponent<Mob>().lvl, 4, 25));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Theory]
+    [InlineData(2, "floor_catacombs", 3)]
+    [InlineData(5, "floor_catacombsBoss", 1)]
+    public void CatacombsStairsLeadDeeperThenToTheBoss(int deep, string next, int nextDeep)
+    {
+        World.Start("floor_catacombs", d => { PlayerPrefs.SetInt("input", 3); PlayerPrefs.SetInt("curDeep", deep); });
+        World.Frames(10);
+        GameManager.Instance.Player_Mine(true).transform.position = Object.FindObjectOfType<UO_Stairs>().transform.position;
+        World.Frames(3);
+        GameManager.Instance.UseObject();
+        World.Frames(5);
+        Assert.Equal(nextDeep, PlayerPrefs.GetInt("curDeep"));
+        Assert.Equal(next, FileBasedPrefs.GetString("loc"));
+    }
+}

@@ -1,0 +1,175 @@
+// Dungeon floors, the rest of jobs F: bad generation, palace, props, re-skinned tilemaps, walls, stairs of hand-made scenes, gates, minimap.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Tilemaps;
+using Xunit;
+
+public class FloorTests
+{
+    static void Start(string scene, System.Action<string> prefs = null)
+    {
+        World.Start(scene, d => { PlayerPrefs.SetInt("input", 3); if (prefs != null) prefs(d); });
+        World.Frames(10);
+    }
+
+    static void Use(Component usable)
+    {
+        GameManager.Instance.Player_Mine(true).transform.position = usable.transform.position;
+        World.Frames(3);
+        GameManager.Instance.UseObject();
+        World.Frames(30);
+    }
+
+    [Theory]
+    [InlineData("floor_catacombsBoss", "floor_prison")]
+    [InlineData("floor_prisonBoss", "floor_waterDung")]
+    [InlineData("floor_waterDungBoss", "floor_ruins")]
+    [InlineData("_tutorial_light", "floor_catacombs")]
+    public void StairsOfHandMadeScenesLeadOn(string scene, string next)
+    {
+        Start(scene);
+        Use(Object.FindObjectOfType<UO_Stairs>());
+        if (scene == "_tutorial_light")
+            Assert.True(Commands.Click("ClassChoice_0"));
+        World.Frames(200);
+        Assert.Equal(next, FileBasedPrefs.GetString("loc"));
+        Assert.Equal(next, World.Scene);
+        Assert.Equal(scene == "_tutorial_light" ? 1 : 0, FileBasedPrefs.GetInt("tutorialComplete"));
+    }
+
+    [Fact]
+    public void FloorWithoutRoomForStairsIsGeneratedAgain()
+    {
+        World.Start("floor_catacombs", d => PlayerPrefs.SetInt("input", 3));
+        Generation gen = Object.FindObjectOfType<Generation>();
+        gen.WasGetBoolMap = true; // a map handed in (as from the host) holds no rooms: no room for stairs
+        gen.floor = new Floor(36, 36);
+        List<string> log = new List<string>();
+        System.Action<string> sink = Debug.Sink;
+        Debug.Sink = log.Add;
+        try { World.Frames(10); } finally { Debug.Sink = sink; }
+        Assert.Contains("!!! WARNING: BAD GENERATION", log);
+        Assert.False(gen.WasGetBoolMap);
+        Assert.Single(Object.FindObjectsOfType<UO_Stairs>());
+        Assert.Single(Object.FindObjectsOfType<PlayerController>());
+        Assert.Equal(gen.floorTile, gen.tilemap_Floor.GetTile(Vector3Int.FloorToInt(GameManager.Instance.Player_Mine(true).transform.position)));
+    }
+
+    [Fact]
+    public void PalaceFloorHasRoomsJoinedByDoorsWithStartAndStairsRooms()
+    {
+        Start("floor_crypt");
+        Generation gen = Generation.Instance;
+        Assert.IsType<GeneratePalace>(gen);
+        PalaceRoom[] rooms = Object.FindObjectsOfType<PalaceRoom>();
+        Assert.Equal(8, rooms.Length);
+        UO_Door[] doors = Object.FindObjectsOfType<UO_Door>();
+        Assert.NotEmpty(doors);
+        Assert.All(doors, d => Assert.Equal(Floor.TileTypes.floor, gen.floor.GetTile(d.transform.position)));
+        PalaceRoom start = RoomAt(rooms, GameManager.Instance.Player_Mine(true).transform.position);
+        PalaceRoom end = RoomAt(rooms, Object.FindObjectOfType<UO_Stairs>().transform.position);
+        Assert.True(start && end && start != end);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    static PalaceRoom RoomAt(PalaceRoom[] rooms, Vector2 p)
+    {
+        return rooms.FirstOrDefault(r => p.x >= r.room.x1 - 1 && p.x <= r.room.x2 + 1 && p.y >= r.room.y1 - 1 && p.y <= r.room.y2 + 1);
+    }
+
+    [Fact]
+    public void HandMadeRoomsOnFloor6KeepTheFloor5ShrineAndPlaceTheirRandomProps()
+    {
+        World.Start("floor_catacombs", d => { PlayerPrefs.SetInt("input", 3); PlayerPrefs.SetInt("curDeep", 6); });
+        Generation gen = Object.FindObjectOfType<Generation>();
+        gen.changeOfAltGeneration = gen.changeOfManualRoom = 1f; // every room after the first is hand-made
+        World.Frames(10);
+        ObjectFloorRequired[] shrines = Object.FindObjectsOfType<ObjectFloorRequired>();
+        Assert.NotEmpty(shrines);
+        Assert.All(shrines, s => Assert.Equal(new[] { "Shrine_5" }, s.objects.Where(o => o.obj.activeSelf).Select(o => o.obj.name)));
+        Assert.All(Object.FindObjectsOfType<RandomChild>(), r => Assert.Equal(1, r.transform.childCount));
+        Assert.Empty(Object.FindObjectsOfType<RandomChest>());
+        Assert.Empty(Object.FindObjectsOfType<RandomMob>());
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Theory]
+    [InlineData("floor_prison", "wall_prison", "floor_prison")]
+    [InlineData("floor_nowhere", "wall_crypt", "floor_crypt")]
+    public void SideRoomTilemapsTakeTheRegionsTiles(string loc, string wall, string floor)
+    {
+        Start("_ambush", d => FileBasedPrefs.SetString("loc", loc));
+        Tilemap walls = GameObject.Find("Walls").GetComponent<Tilemap>();
+        Tilemap floors = GameObject.Find("Floor").GetComponent<Tilemap>();
+        Assert.All(walls.GetTilesBlock(walls.cellBounds).Where(t => t), t => Assert.Equal(wall, t.name));
+        Assert.All(floors.GetTilesBlock(floors.cellBounds).Where(t => t), t => Assert.Equal(floor, t.name));
+        Assert.Equal(walls.GetUsedTilesCount(), walls.transform.childCount);
+    }
+
+    [Fact]
+    public void BreakingAWallClearsItsTileAndMinimap()
+    {
+        DestroyableWall wall = null;
+        for (int i = 0; i < 10 && !wall; i++)
+        {
+            Start("floor_catacombs");
+            wall = Object.FindObjectsOfType<DestroyableWall>().FirstOrDefault();
+        }
+        Generation gen = Generation.Instance;
+        Vector3Int cell = Vector3Int.RoundToInt(wall.transform.position);
+        Assert.Equal(Floor.TileTypes.destr, gen.floor.GetTile(cell.x, cell.y));
+        wall.SetDamage(2f, wall.transform.position);
+        World.Frames(1);
+        Assert.True(wall);
+        wall.SetDamage(2f, wall.transform.position);
+        World.Frames(2);
+        Assert.False(wall);
+        Assert.Equal(Floor.TileTypes.floor, gen.floor.GetTile(cell.x, cell.y));
+        Assert.Null(gen.tilemap_Walls.GetTile(cell));
+        Assert.Equal(gen.floorMinimap, gen.tilemap_Minimap.GetTile(cell));
+    }
+
+    [Fact]
+    public void GateSavesTheFloorLoadsTheSideRoomAndTheReturnGateComesBack()
+    {
+        Start("floor_catacombs", d => PlayerPrefs.SetInt("curDeep", 3));
+        Character p = GameManager.Instance.Player_Mine(true);
+        Use(Object.Instantiate(SavesKit.Gate, p.transform.position, Quaternion.identity).transform);
+        World.Frames(200);
+        Assert.Equal("_treasury1", World.Scene);
+        Assert.Equal("floor_catacombs", PlayerPrefs.GetString("prevLocation"));
+        Assert.True(DungeonSaving.HaveSave());
+        Use(World.Find("ReturnGate").transform);
+        World.Frames(200);
+        Assert.Equal("floor_catacombs", World.Scene);
+        Assert.Equal(0, PlayerPrefs.GetInt("helloFromGates"));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Theory]
+    [InlineData(4, false)]
+    [InlineData(5, true)]
+    public void GateWithAnUnmetConditionIsRemoved(int raids, bool stays)
+    {
+        Start("_ambush", d => FileBasedPrefs.SetInt("maxRaids", raids));
+        Assert.Equal(stays, World.Find("VeteransGate") != null);
+    }
+
+    [Fact]
+    public void MinimapZoomsOutTo17AndTheArrowHidesNearTheStairs()
+    {
+        Start("floor_catacombs", d => { FileBasedPrefs.SetInt("bld_map", 1); FileBasedPrefs.SetInt("RTB_state", 1); });
+        for (int i = 0; i < 20; i++)
+            Assert.True(Commands.Click("MinimapZoomOut"));
+        Assert.Equal(17f, MinimapController.Instance.GetComponentInChildren<Camera>().orthographicSize);
+        foreach (GameObject mob in GameManager.Instance.mobsGo.ToArray())
+            mob.GetComponent<Creature>().SetDamage(10000f, 10, true, null, true, true);
+        World.Frames(60);
+        GameObject arrow = Object.FindObjectOfType<UIArrowToTarget>().transform.Find("Arrow").gameObject;
+        Assert.True(arrow.activeSelf);
+        GameManager.Instance.Player_Mine(true).transform.position = Object.FindObjectOfType<UO_Stairs>().transform.position;
+        World.Frames(2);
+        Assert.False(arrow.activeSelf);
+    }
+}

@@ -1,0 +1,149 @@
+// Jobs L1-L3: the bestiary, the tutorial and the interface pieces, run from the start through the game's own scripts.
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class InterfaceTests
+{
+    static void Prefs(params object[] pairs)
+    {
+        for (int i = 0; i < pairs.Length; i += 2)
+            FileBasedPrefs.SetInt((string)pairs[i], (int)pairs[i + 1]);
+    }
+
+    static string Text(string name)
+    {
+        return World.Find(name).GetComponent<Text>().text;
+    }
+
+    static void Click(string name)
+    {
+        Assert.True(Commands.Click(name), name);
+    }
+
+    static void OpenRat(int bestiaryLevel)
+    {
+        World.Start("Base", d => Prefs("bld_base", 1, "bld_bestiary", bestiaryLevel, "besty_count_rat", 60, "catacombs", 1));
+        World.Frames(5);
+        Click("ButtonBestiary");
+        World.Frames(3);
+        Click("BestiaryItem(Clone)");
+        World.Frames(2);
+    }
+
+    [Fact]
+    public void Bestiary_Rank2_OpensUpgrades_LocksSkills()
+    {
+        OpenRat(1);
+        Assert.Equal("60", Text("Score"));
+        Click("Tab_upgrades");
+        Assert.Equal("1 of 3", Text("UpperCount"));
+        Click("Tab_skills");
+        Assert.Contains("Requires 3rd rank", World.Find("BestiaryDescr(Clone)").GetComponent<Text>().text);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void Bestiary_LevelInput_ClampsToSliderRange()
+    {
+        OpenRat(1);
+        Slider slider = World.Find("LevelSlider").GetComponent<Slider>();
+        Assert.Equal(slider.minValue + 10, slider.maxValue);
+        Assert.True(Commands.Type("LevelInput", "999"));
+        Assert.Equal(slider.maxValue.ToString(), World.Find("LevelInput").GetComponent<InputField>().text);
+        Assert.Equal(slider.maxValue, slider.value);
+    }
+
+    [Theory]
+    [InlineData(1, true, 0)]
+    [InlineData(2, false, 1)]
+    public void Bestiary_LocationFilter_NeedsLibrary(int level, bool needLibrary, int rows)
+    {
+        OpenRat(level);
+        Click("ButtonLocations");
+        Assert.Equal(needLibrary, World.Find("NeedLibrary") != null);
+        Assert.Equal(rows, World.Find("Locations").transform.childCount);
+    }
+
+    [Fact]
+    public void OneTimeTip_ShowsOnce_WritesItsKey()
+    {
+        World.Start("Base", d => Prefs("bld_base", 1));
+        World.Frames(5);
+        Click("ButtonTip");
+        Assert.Equal("This is your camp.", Text("TutorialTipText"));
+        Click("TutorialTipText");
+        Assert.Equal("Build houses for gold.", Text("TutorialTipText"));
+        Click("TutorialTipText");
+        Assert.Equal(1, FileBasedPrefs.GetInt("tut_camp"));
+        Assert.Equal(1f, Time.timeScale);
+        World.Find("TutorialTipText").GetComponent<Text>().text = "";
+        Click("ButtonTip");
+        Assert.Equal("", Text("TutorialTipText"));
+    }
+
+    [Fact]
+    public void Tutorial_MentorPages_ThenIdleShowsWasd()
+    {
+        World.Start("_tutorial_light", d => PlayerPrefs.SetInt("input", 3));
+        World.Frames(5);
+        Assert.StartsWith("Ah, a new recruit!", Text("TutorialText"));
+        Commands.Key("E", 1);
+        World.Frames(12);
+        Assert.StartsWith("Listen carefully", Text("TutorialText"));
+        Commands.Key("E", 1);
+        World.Frames(12);
+        Commands.Key("E", 1);
+        World.Frames(200);
+        Assert.Equal("Go to the Mentor", Text("QuestText"));
+        Assert.Equal("Use WASD to move", Text("TutorialMessage"));
+    }
+
+    [Fact]
+    public void Hit_ShowsDamagePopup_AndBloodThatFades()
+    {
+        World.Start("_shop");
+        World.Frames(5);
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        player.GetComponent<Character>().SetDamage(2f);
+        World.Frames(1);
+        Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text == "-2.0" && t.gameObject.activeInHierarchy);
+        Assert.True(BloodManager.Instance.CheckStaingOnBlood(player.transform.position));
+        World.Frames(60 * 26);
+        Assert.False(BloodManager.Instance.CheckStaingOnBlood(player.transform.position));
+    }
+
+    [Theory]
+    [InlineData(6, 2)]
+    [InlineData(0, 0)]
+    public void RightTopBar_QuestsTab_SavesState(int raids, int state)
+    {
+        World.Start("_shop", d => Prefs("maxRaids", raids));
+        World.Frames(5);
+        Assert.Equal(raids > 5, World.Find("RTB_quests") != null);
+        Click(raids > 5 ? "RTB_quests" : "RTB_disabled");
+        Assert.Equal(state, FileBasedPrefs.GetInt("RTB_state"));
+        Assert.Equal(raids > 5, World.Find("RTB_bar_quests") != null);
+    }
+
+    [Fact]
+    public void MovableButton_KeepsDraggedPlace()
+    {
+        World.Start("_shop");
+        World.Frames(2);
+        World.Find("MovableButton").GetComponent<UI_move>().OnDrag(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(300, 200) });
+        UnityEngine.SceneManagement.SceneManager.LoadScene("_shop");
+        World.Frames(2);
+        Assert.Equal(new Vector3(300, 200, 0), World.Find("MovableButton").transform.position);
+    }
+
+    [Theory]
+    [InlineData(0, "Health")]
+    [InlineData(1, "Здоровье")]
+    public void TextByLanguage_FollowsPrefsLang(int lang, string text)
+    {
+        World.Start("_shop", d => Prefs("lang", lang));
+        World.Frames(2);
+        Assert.Equal(text, Text("LanguageText"));
+    }
+}

@@ -1,0 +1,204 @@
+// Section H: drops, rarity and recipe rolls, the inventory, the home chest and the trader, through play's scenes and assets.
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class ItemsTests
+{
+    static Character Start(System.Action<string> prefs = null)
+    {
+        World.Start("_shop", prefs);
+        if (!SettingsManager.Instance)
+            MenuKit.Settings(GameManager.Instance.transform).gameObject.SetActive(false);
+        WorldKit.QuestList(GameManager.Instance.QM);
+        World.Frames(10);
+        return GameManager.Instance.Player_Mine(true);
+    }
+
+    static ItemDrop Drop(SO_Item item, Vector3 at)
+    {
+        ItemDrop drop = item.CreateDrop(at, false).GetComponent<ItemDrop>();
+        GameManager.Instance.CreateLoot(new List<GameObject> { drop.gameObject }, at);
+        return drop;
+    }
+
+    static void WalkOnto(Character pl, ItemDrop drop)
+    {
+        World.Frames(30);
+        pl.transform.position = drop.transform.position;
+        World.Frames(10);
+    }
+
+    static void Click(string name)
+    {
+        Assert.True(UnityEngine.EventSystems.UIClick.Click(World.Find(name)), name);
+        World.Frames(1);
+    }
+
+    [Fact]
+    public void GoldDropAddsMoneyAndFullInventoryLeavesItem()
+    {
+        Character pl = Start();
+        ItemDrop gold = Object.Instantiate(ItemAssets.GoldDrop).GetComponent<ItemDrop>();
+        GameManager.Instance.CreateLoot(new List<GameObject> { gold.gameObject }, pl.transform.position + Vector3.right * 2);
+        WalkOnto(pl, gold);
+        Assert.Equal(10, FileBasedPrefs.GetInt("money", 0));
+        Assert.False(gold.gameObject.activeSelf);
+        Assert.Contains(Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == "+10");
+
+        for (int i = 0; i < (int)pl.invSize; i++)
+            pl.AddItem(ItemAssets.Bones, null, false);
+        ItemDrop sword = Drop(ItemAssets.Sword, pl.transform.position + Vector3.right * 2);
+        WalkOnto(pl, sword);
+        Assert.True(sword.gameObject.activeInHierarchy);
+        Assert.Equal((int)pl.invSize, pl.inventory.Count);
+    }
+
+    [Fact]
+    public void NewEquipmentDropRollsQualityAsCoded()
+    {
+        Character pl = Start();
+        bool uncommon = false;
+        for (int i = 0; i < 150; i++)
+        {
+            SO_ItemWeapon w = (SO_ItemWeapon)Drop(ItemAssets.Sword, pl.transform.position + Vector3.up * 3).item;
+            Assert.Contains(w.Quality, new[] { Qualities.COMMON1, Qualities.UNCOMMON2, Qualities.RARE3 });
+            if (w.Quality == Qualities.UNCOMMON2)
+            {
+                uncommon = true;
+                Assert.Equal(250 * 3 / 2 + 80, w.PriceNormal);
+                Assert.Equal(3.8f, w._damageMin);
+                Assert.Single(w.effects);
+            }
+            else if (w.Quality == Qualities.COMMON1)
+                Assert.Equal(250, w.PriceNormal);
+        }
+        Assert.True(uncommon);
+        Assert.Equal(250, ItemAssets.Sword.PriceNormal);
+    }
+
+    [Theory]
+    [InlineData(1, true)]
+    [InlineData(0, false)]
+    public void RecipeNeedsTheBlacksmith(int blacksmith, bool recipe)
+    {
+        Character pl = Start(d => { FileBasedPrefs.SetInt("bld_blacksmith", blacksmith); FileBasedPrefs.SetFloat("lastRecipeTime", -1000f); });
+        ItemDrop found = null;
+        for (int i = 0; i < 200 && found == null; i++)
+        {
+            ItemDrop d = Drop(ItemAssets.Sword, pl.transform.position + Vector3.up * 3);
+            if (d.recipe)
+                found = d;
+        }
+        Assert.Equal(recipe, found != null);
+        if (found == null)
+            return;
+        WalkOnto(pl, found);
+        Assert.Equal(1, FileBasedPrefs.GetInt("sword_01", 0));
+        Assert.Equal(1, FileBasedPrefs.GetInt("NewWeapon0", 0));
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void UniqueDropVanishesIfThePlayerHasIt(bool has)
+    {
+        Character pl = Start();
+        if (has)
+            pl.AddItem(ItemAssets.OldKey, null, false);
+        GameObject key = Object.Instantiate(Resources.Load<GameObject>("_DropOldKey"), pl.transform.position + Vector3.up * 3, Quaternion.identity);
+        World.Frames(2);
+        Assert.Equal(has, key == null);
+    }
+
+    [Fact]
+    public void InventoryInspectEquipUnequipUseDropDestroyAndTabs()
+    {
+        Character pl = Start(d => FileBasedPrefs.SetInt("bld_pockets", 2));
+        pl.AddItem(ItemAssets.Sword, null, false);
+        pl.AddItem(ItemAssets.Longsword, null, false);
+        pl.AddItem(ItemAssets.Potion, null, false);
+        pl.AddItem(ItemAssets.Potion, null, false);
+        GameManager.Instance.ShowInventory(true);
+        World.Frames(1);
+
+        Click("InvSlot_0");
+        Assert.EndsWith("3-5", World.Find("InvDetStats1").GetComponent<UnityEngine.UI.Text>().text);
+        Click("InvEquipButton");
+        Assert.Equal("sword_01", pl.Weapon.Name);
+        Click("InvSlot_0");
+        Assert.Contains("<color=Green>(+3.0)</color>", World.Find("InvDetStats1").GetComponent<UnityEngine.UI.Text>().text);
+
+        Click("InvEquip_Weapon");
+        Click("InvEquipButton");
+        Assert.Null(pl.Weapon);
+        Assert.Equal(3, pl.inventory.Count);
+
+        Click("InvSlot_1");
+        Click("InvUseButton");
+        Assert.Equal(1, ((SO_ItemUsable)pl.inventory[1]).count);
+        Click("InvDropButton");
+        Assert.Equal(2, pl.inventory.Count);
+        Assert.NotNull(GameObject.Find("potion_hp_drop"));
+
+        int money = FileBasedPrefs.GetInt("money", 0);
+        Click("InvSlot_0");
+        Click("InvDestroyButton");
+        if (World.Find("InvDestroyConfirm"))
+            Click("InvDestroyConfirm");
+        int got = FileBasedPrefs.GetInt("money", 0) - money;
+        Assert.Single(pl.inventory);
+        Assert.InRange(got, 500 / 5 / 10, 500 / 5 * 3 / 10);
+
+        Click("InvTab_Stats");
+        Assert.NotNull(World.Find("InvScreen_Stats"));
+        Assert.Null(World.Find("InvScreen_Inventory"));
+    }
+
+    [Fact]
+    public void HomeChestPutTakeAndBuySlot()
+    {
+        Character pl = Start(d => FileBasedPrefs.SetInt("money", 5000));
+        ItemsKit.Chest(GameManager.Instance, GameManager.Instance.transform);
+        ItemsKit.ChestObject(pl.transform.position);
+        pl.AddItem(ItemAssets.Sword, null, false);
+        World.Frames(5);
+        Click("UseButton");
+        Click("ChestSlotButton_0");
+        Click("InvSlot_0");
+        Click("InvSellButton");
+        Assert.StartsWith("Items/sword_01:e:0", FileBasedPrefs.GetString("chest0"));
+        Assert.Empty(pl.inventory);
+
+        Click("ChestSlotButton_0");
+        Assert.Equal("sword_01", pl.inventory[0].Name);
+        Assert.Equal("", FileBasedPrefs.GetString("chest0"));
+
+        Click("ChestSlotButton_5");
+        Click("ChestBuyGold");
+        Assert.Equal(6, FileBasedPrefs.GetInt("chestSlots", 5));
+        Assert.Equal(0, FileBasedPrefs.GetInt("money", 0));
+    }
+
+    [Theory]
+    [InlineData(2, false)]
+    [InlineData(3, true)]
+    public void TraderBuysEquipmentFromLevelThree(int trader, bool sells)
+    {
+        Character pl = Start(d => FileBasedPrefs.SetInt("bld_trader", trader));
+        pl.AddItem(ItemAssets.Longsword, null, false);
+        GameManager.Instance.DisplaySell();
+        World.Frames(1);
+        Click("InvSlot_0");
+        UnityEngine.UI.Button sell = World.Find("InvSellButton").GetComponent<UnityEngine.UI.Button>();
+        Assert.Equal(sells, sell.interactable);
+        if (!sells)
+        {
+            Assert.Contains("Traveling Merchant must be level 3", sell.GetComponentInChildren<UnityEngine.UI.Text>().text);
+            return;
+        }
+        Click("InvSellButton");
+        Assert.Equal(ItemAssets.Longsword.Price / 10, FileBasedPrefs.GetInt("money", 0));
+        Assert.Empty(pl.inventory);
+    }
+}

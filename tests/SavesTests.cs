@@ -1,0 +1,164 @@
+// Jobs K: the local backup, the dungeon floor save and resume through a gate, objects kept across side trips, the save editor.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SavesTests
+{
+    static void Click(params string[] names)
+    {
+        foreach (string name in names)
+        {
+            Assert.True(Commands.Click(name), name);
+            World.Frames(1);
+        }
+    }
+
+    static void Until(string scene)
+    {
+        for (int i = 0; i < 60 && World.Scene != scene; i++)
+            World.Frames(10);
+        World.Frames(30);
+        Assert.Equal(scene, World.Scene);
+    }
+
+    // a generated floor holds a gate on 30% of the floors below the first (generation seeds itself from the clock): start floors until one does
+    static GameObject FloorWithGate()
+    {
+        for (int i = 0; i < 40; i++)
+        {
+            World.Start("floor_catacombs", d => PlayerPrefs.SetInt("curDeep", 3));
+            World.Frames(30);
+            UO_Move_to_Location gate = UnityEngine.Object.FindObjectOfType<UO_Move_to_Location>();
+            if (gate)
+                return gate.gameObject;
+        }
+        throw new Exception("no gate generated");
+    }
+
+    // the player steps on the object and presses Use; the random detours of travel are seeded off
+    static void Use(GameObject target)
+    {
+        GameManager.Instance.Player_Mine().transform.position = target.transform.position;
+        World.Frames(3);
+        UnityEngine.Random.InitState(0);
+        Click("UseButton");
+    }
+
+    static string Mobs()
+    {
+        return string.Join(" ", UnityEngine.Object.FindObjectsOfType<Mob>().Select(m => m.name).OrderBy(s => s));
+    }
+
+    [Fact]
+    public void LocalSaveFromCampLoadsBack()
+    {
+        World.Start("Base", d => { FileBasedPrefs.SetInt("money", 123); FileBasedPrefs.SetInt("bld_base", 1); });
+        World.Frames(2);
+        Click("ButtonSettings", "ButtonLocalSave");
+        Assert.Equal(123, SavingDataClass.Load(Application.dataPath + SavingData.path).gold);
+        FileBasedPrefs.SetInt("money", 0);
+        Click("ButtonLocalLoad", "ButtonLoadConfirm");
+        Assert.Equal(123, FileBasedPrefs.GetInt("money", 0));
+        Until("Base");
+    }
+
+    [Fact]
+    public void LocalLoadWithoutFileWarns()
+    {
+        World.Start("Base", d => FileBasedPrefs.SetInt("bld_base", 1));
+        World.Frames(2);
+        Click("ButtonSettings", "ButtonLocalLoad");
+        Assert.NotNull(World.Find("LoadNotFound"));
+    }
+
+    [Fact]
+    public void GateSavesFloorAndStairsBackRestoreIt()
+    {
+        GameObject gate = FloorWithGate();
+        GameManager.Instance.Inventory.EquipItem(SO_ItemWeapon.Copy(ItemAssets.Sword, null));
+        Character p = GameManager.Instance.Player_Mine();
+        p.HP_cur = 13;
+        p.AddItem(ItemDrop.ItemCopy(ItemAssets.Potion), null, false);
+        string mobs = Mobs();
+        int tiles = GenerationManager.Instance.GEN.tilemap_Floor.GetUsedTilesCount();
+        Use(gate);
+        Until("_treasury3");
+        Assert.True(DungeonSaving.HaveSave());
+        p.HP_cur = 20;
+        Use(GameObject.Find("Stairs"));
+        Until("floor_catacombs");
+        Assert.Equal(13, (int)p.HP_cur);
+        Assert.Equal("Items/sword_01", p.Weapon.savingObjectPath);
+        Assert.Contains(p.inventory, i => i && i.name == "potion_hp");
+        Assert.Equal(mobs, Mobs());
+        Assert.Equal(tiles, GenerationManager.Instance.GEN.tilemap_Floor.GetUsedTilesCount());
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<UO_Move_to_Location>());
+    }
+
+    [Fact]
+    public void LoadFloorWithoutSavesSaysSo()
+    {
+        World.Start("floor_catacombs");
+        World.Frames(5);
+        string log = "";
+        Action<string> sink = Debug.Sink;
+        Debug.Sink = s => log += s + "\n";
+        GameManager.Instance.GetComponent<DungeonSaving>().LoadFloor();
+        Debug.Sink = sink;
+        Assert.Contains("I DONT SEE SAVES", log);
+    }
+
+    [Fact]
+    public void ChestOpenedInSideRoomStaysOpenAfterTripBack()
+    {
+        Use(FloorWithGate());
+        Until("_treasury3");
+        GameObject.Find("Chest").GetComponent<Container>().SetDamage(100f);
+        World.Frames(5);
+        Use(GameObject.Find("Stairs"));
+        Until("floor_catacombs");
+        Assert.Equal(-1, PlayerPrefs.GetInt("tso_treasuryChest"));
+        Use(UnityEngine.Object.FindObjectOfType<UO_Move_to_Location>().gameObject);
+        Until("_treasury3");
+        Assert.Null(World.Find("Chest"));
+    }
+
+    [Fact]
+    public void FreshVisitResetsKeptObjects()
+    {
+        World.Start("_treasury3", d => PlayerPrefs.SetInt("tso_treasuryChest", -1));
+        World.Frames(5);
+        Assert.NotNull(World.Find("Chest"));
+        Assert.Equal(0, PlayerPrefs.GetInt("tso_treasuryChest"));
+    }
+
+    [Theory]
+    [InlineData(4, false)]
+    [InlineData(5, true)]
+    public void ProgressGatedObjectShowsFromItsValue(int raids, bool shown)
+    {
+        World.Start("_treasury3", d => FileBasedPrefs.SetInt("maxRaids", raids));
+        World.Frames(2);
+        Assert.Equal(shown, World.Find("VeteranChest") != null);
+    }
+
+    [Fact]
+    public void SaveEditorLoadsAndSavesBuildingLevel()
+    {
+        World.Start("saveGenerator");
+        World.Frames(2);
+        FileBasedPrefs.SetInt("bld_war", 2);
+        FileBasedPrefs.SetInt("money", 77);
+        ((SavingData)Resources.Load("Save")).CreateSave();
+        Click("LoadButton");
+        Assert.Equal("77", World.Find("Coins").GetComponent<UnityEngine.UI.InputField>().text);
+        SaveGenerator_Item war = UnityEngine.Object.FindObjectsOfType<SaveGenerator_Item>().Single(i => i.key == "bld_war");
+        Assert.Equal("2", war.textField.text);
+        war.textField.text = "3";
+        Click("SaveButton");
+        Assert.Equal(3, SavingDataClass.Load(Application.dataPath + SavingData.path).buildingsLvls[1]);
+    }
+}
