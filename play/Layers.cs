@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static class Layers
 {
-    public const int Walls = 8, Player = 9, Door = 10, Mobs = 16, MonNoBody = 17, Pets = 18, Obstacles = 21;
+    public const int Walls = 8, Player = 9, Door = 10, Mobs = 16, MonNoBody = 17, Pets = 18, Obstacles = 21, Destructible = 25;
 
     public static void Register()
     {

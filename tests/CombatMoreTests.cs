@@ -105,9 +105,11 @@ public class CombatMoreTests
         string up = SmartLocalization.LanguageManager.Instance.GetTextValue("LEVEL_UP");
         Assert.Contains(Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == up);
 
-        p.SetDamage(1000f);
-        World.Frames(5);
-        System.Console.WriteLine("DBG alive=" + p.alive + " hp=" + p.HP_cur + " imm=" + p.Immortal + " state=" + GameManager.Instance.screenState + " ex=" + string.Join("|", Host.Exceptions.Select(e => e.ToString().Substring(0, 600))));
+        for (int i = 0; i < 20 && p.alive; i++)
+        {
+            p.SetDamage(1000f);
+            World.Frames(5);
+        }
         Assert.True(GameManager.Instance.DeathScreen.activeSelf);
         World.Frames(300);
         Assert.Equal("_ambush", World.Scene);
@@ -119,10 +121,91 @@ public class CombatMoreTests
     {
         Character p = Floor();
         Container barrel = Put<Container>(Floors.Barrel, p.transform.position + Vector3.right * 0.6f);
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(barrel.transform.position));
         World.Frames(2);
         for (int i = 0; i < 10 && barrel; i++)
             Hold(KeyCode.Mouse0, 20);
         Assert.True(barrel == null, "broken");
         Assert.NotEmpty(Object.FindObjectsOfType<ItemDrop>());
+    }
+
+    [Fact]
+    public void NecromancerSummonsSkeletonThatFollows()
+    {
+        World.Start("_ambush", d =>
+        {
+            PlayerPrefs.SetInt("input", 3);
+            FileBasedPrefs.SetInt("curChar", 5);
+        });
+        World.Frames(10);
+        Character p = GameManager.Instance.Player_Mine(true);
+        p.ST_cur = 20;
+        Hold(KeyCode.Mouse2, 2);
+        World.Frames(2);
+        Transform pet = Assert.Single(Object.FindObjectsOfType<Mob>(), m => m.faction == p.faction).transform;
+        Assert.InRange(p.ST_cur, 5.5f, 7f);
+        Input.PressKey(KeyCode.D);
+        World.Frames(60);
+        Input.ReleaseKey(KeyCode.D);
+        World.Frames(120);
+        Assert.InRange((pet.position - p.transform.position).magnitude, 0f, 1.5f);
+
+        p.ST_cur = 10;
+        Hold(KeyCode.Mouse2, 2);
+        World.Frames(2);
+        Assert.True(p.ST_cur >= 10f, "no summon under 16 stamina");
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void MobSeesWalksToAndHitsPlayerUnlessHidden(bool hidden)
+    {
+        World.Start("_ambush", d =>
+        {
+            PlayerPrefs.SetInt("input", 3);
+            FileBasedPrefs.SetInt("curChar", 1);
+        });
+        World.Frames(10);
+        Character p = GameManager.Instance.Player_Mine(true);
+        if (hidden)
+            Hold(KeyCode.Mouse2, 2);
+        Assert.Equal(hidden, p.ctrl.stealth);
+        Mob rat = Rat(p, 3f);
+        World.Frames(240);
+        Assert.Equal(hidden, (rat.transform.position - p.transform.position).magnitude > 2.5f);
+        Assert.Equal(hidden, p.HP_cur == p.HP_max);
+    }
+
+    [Theory]
+    [InlineData(20f)]
+    [InlineData(1000f)]
+    public void SpikesDamageCappedAtFiftyAndSpareTheirOwner(float hpMax)
+    {
+        Character p = Floor();
+        Mob rat = Rat(p, 3f);
+        World.Frames(2);
+        rat.HP_max = hpMax;
+        rat.HP_cur = rat.HP_max;
+        float damage = Mathf.Min(rat.HP_max * 0.15f + 5f, 50f);
+        Put<TrapSpikesTrigger>(Combat.Spikes, rat.transform.position);
+        TrapSpikesTrigger own = Put<TrapSpikesTrigger>(Combat.Spikes, p.transform.position);
+        own.ParentDamageSource = p.ctrl;
+        World.Frames(3);
+        Assert.Equal(rat.HP_max - damage, rat.HP_cur, 1);
+        Assert.Equal(p.HP_max, p.HP_cur);
+    }
+
+    [Fact]
+    public void PoisonCloudPoisonsOnceAndDoesNotStack()
+    {
+        Character p = Floor();
+        Put<PoisonTrigger>(Combat.Cloud, p.transform.position);
+        for (int i = 0; i < 600 && !p.HasDebuffDamage; i++)
+            World.Frames(1);
+        Assert.True(p.HasDebuffDamage, "poisoned");
+        World.Frames(60);
+        Assert.Single(p.buffsList, e => e is Debuff d && d.debuffType == DebuffTypes.Poison);
+        Assert.Equal(0f, p.PoisonCur);
     }
 }

@@ -1,6 +1,5 @@
 // Jobs K: the local backup, the dungeon floor save and resume through a gate, objects kept across side trips, the save editor.
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -85,7 +84,7 @@ public class SavesTests
         string mobs = Mobs();
         int tiles = GenerationManager.Instance.GEN.tilemap_Floor.GetUsedTilesCount();
         Use(gate);
-        Until("_treasury3");
+        Until("_treasury1");
         Assert.True(DungeonSaving.HaveSave());
         p.HP_cur = 20;
         Use(GameObject.Find("Stairs"));
@@ -115,21 +114,21 @@ public class SavesTests
     public void ChestOpenedInSideRoomStaysOpenAfterTripBack()
     {
         Use(FloorWithGate());
-        Until("_treasury3");
+        Until("_treasury1");
         GameObject.Find("Chest").GetComponent<Container>().SetDamage(100f);
         World.Frames(5);
         Use(GameObject.Find("Stairs"));
         Until("floor_catacombs");
         Assert.Equal(-1, PlayerPrefs.GetInt("tso_treasuryChest"));
         Use(UnityEngine.Object.FindObjectOfType<UO_Move_to_Location>().gameObject);
-        Until("_treasury3");
+        Until("_treasury1");
         Assert.Null(World.Find("Chest"));
     }
 
     [Fact]
     public void FreshVisitResetsKeptObjects()
     {
-        World.Start("_treasury3", d => PlayerPrefs.SetInt("tso_treasuryChest", -1));
+        World.Start("_treasury1", d => PlayerPrefs.SetInt("tso_treasuryChest", -1));
         World.Frames(5);
         Assert.NotNull(World.Find("Chest"));
         Assert.Equal(0, PlayerPrefs.GetInt("tso_treasuryChest"));
@@ -140,7 +139,7 @@ public class SavesTests
     [InlineData(5, true)]
     public void ProgressGatedObjectShowsFromItsValue(int raids, bool shown)
     {
-        World.Start("_treasury3", d => FileBasedPrefs.SetInt("maxRaids", raids));
+        World.Start("_treasury1", d => FileBasedPrefs.SetInt("maxRaids", raids));
         World.Frames(2);
         Assert.Equal(shown, World.Find("VeteranChest") != null);
     }

@@ -114,7 +114,6 @@ public class StatsTests
     public void MercenaryAppearsByItsRule(int waterDung, bool stays, int misses)
     {
         Start("_shop", () => { FileBasedPrefs.SetInt("waterDung", waterDung); FileBasedPrefs.SetInt("mercenary_mercenary", 4); });
-        World.Frames(10);
         Assert.Equal(stays, (bool)World.Find("Mercenary"));
         Assert.Equal(misses, FileBasedPrefs.GetInt("mercenary_mercenary"));
     }

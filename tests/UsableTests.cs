@@ -5,7 +5,7 @@ using Xunit;
 
 public class UsableTests
 {
-    static GameManager Room(System.Action<string> beforeLoad = null)
+    static void Room(System.Action<string> beforeLoad = null)
     {
         World.Start("_treasury1", d =>
         {
@@ -14,7 +14,6 @@ public class UsableTests
                 beforeLoad(d);
         });
         World.Frames(5);
-        return GameManager.Instance;
     }
 
     static Character Player
@@ -43,10 +42,7 @@ public class UsableTests
 
     static void Confirm()
     {
-        Input.PressKey(KeyCode.E);
-        World.Frames(1);
-        Input.ReleaseKey(KeyCode.E);
-        World.Frames(2);
+        Press(KeyCode.E);
     }
 
     [Fact]

@@ -8,6 +8,23 @@ public static class Combat
     static Debuff poison;
     static GameObject spikes, cloud, water, spring, door;
 
+    /// <summary>The class parts of a player prefab: the archer's hiding (DarkOn state, event ChangeAlpha), the necromancer's summoning (WizHeal state, event WizEvent(2)) and skeletons.</summary>
+    public static void Arm(PlayerController pc, Animator anim, CharacterClasses cls)
+    {
+        if (cls == CharacterClasses.ARCHER)
+        {
+            anim.MapTrigger("DarkOn", "DarkOn");
+            anim.AddStateEvent("DarkOn", "ChangeAlpha");
+        }
+        if (cls == CharacterClasses.NECROM)
+        {
+            anim.MapTrigger("WizHeal", "WizHeal");
+            anim.AddStateEvent("WizHeal", "WizEvent", 2);
+            GameObject skeleton = Floors.Mobs[1];
+            pc.Skeletons = new[] { skeleton, skeleton, skeleton, skeleton };
+        }
+    }
+
     /// <summary>A usable elixir of strength: a timed damage buff with its icon.</summary>
     public static SO_ItemUsable Elixir
     {

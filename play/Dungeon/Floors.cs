@@ -70,7 +70,7 @@ public static class Floors
             if (barrel == null)
                 barrel = Make.Prefab("Barrel", p =>
                 {
-                    p.layer = Layers.Obstacles;
+                    p.layer = Layers.Destructible;
                     p.AddComponent<SpriteRenderer>();
                     p.AddComponent<CircleCollider2D>().radius = 0.3f;
                     Container box = Kit.Serialized(p.AddComponent<Container>());

@@ -269,9 +269,11 @@ public static class Kit
             Serialized(ch);
             PlayerController pc = Serialized(p.AddComponent<PlayerController>());
             pc.wizShield = shield;
-            pc.targets = 1 << Layers.Mobs;
+            pc.darkFlame = Make.Go("DarkFlame", p.transform, false);
+            pc.targets = (1 << Layers.Mobs) | (1 << Layers.Destructible);
             pc.obstaclesLayer = (1 << Layers.Walls) | (1 << Layers.Obstacles);
             pc.targetCursor = cursor;
+            Combat.Arm(pc, anim, cls);
         });
     }
 }

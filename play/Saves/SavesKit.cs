@@ -19,7 +19,7 @@ public static class SavesKit
                     CircleCollider2D col = p.AddComponent<CircleCollider2D>();
                     col.isTrigger = true;
                     col.radius = 0.6f;
-                    p.AddComponent<UO_Move_to_Location>().targetSceneID = "_treasury3";
+                    p.AddComponent<UO_Move_to_Location>().targetSceneID = "_treasury1";
                     p.AddComponent<UsableObject>();
                     p.AddComponent<SavingObject>().path = "Gate";
                 });

@@ -74,10 +74,10 @@ public static class UsableKit
         return ds;
     }
 
-    /// <summary>The side room _treasury1 holds one of each usable object and the hermit; other scenes none.</summary>
+    /// <summary>The treasuries (side rooms) hold one of each usable object and the hermit; other scenes none.</summary>
     public static void Room(string scene)
     {
-        if (scene != "_treasury1")
+        if (!scene.StartsWith("_treasury"))
             return;
         Transform room = Make.Go("Usables").transform;
         Door(new Vector2(-6, 3), room);
@@ -90,9 +90,10 @@ public static class UsableKit
         Portal("PortalA", new Vector2(-6, -3), room);
         TorchStand("TorchLit", new Vector2(-4, -3), true, room);
         TorchStand("TorchUnlit", new Vector2(-2, -3), false, room);
-        Table<UO_TableMap>("MapTable", new Vector2(0, -3), room);
+        Usable<UO_TableMap>("MapTable", new Vector2(0, -3), room);
         HelpTable(new Vector2(2, -3), room);
-        Npc(new Vector2(4, -3), room);
+        if (System.IO.File.Exists(Application.streamingAssetsPath + "/DialoguesData/hermit.xml"))
+            Npc(new Vector2(4, -3), room);
         Portal("PortalB", new Vector2(6, -3), room);
     }
 
@@ -192,11 +193,6 @@ public static class UsableKit
             t.active = lit;
             t.manualLoaded = true;
         });
-    }
-
-    public static T Table<T>(string name, Vector2 position, Transform parent = null) where T : IUO
-    {
-        return Usable<T>(name, position, parent);
     }
 
     public static UO_TableTutorial HelpTable(Vector2 position, Transform parent = null)

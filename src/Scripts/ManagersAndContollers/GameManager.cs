@@ -141,12 +141,6 @@ public class GameManager : MonoBehaviour
             ShowMessage(LanguageManager.Instance.GetTextValue("locations_" + location) + (BossArena || location >= Locations._shop ? "" : "\n" + curDungLvl), ShowFloorNameSound);
     }
 
-    void OnDestroy()
-    {
-        if (Instance == this)
-            Instance = null;
-    }
-
     static bool LocationFromScene(string scene, out Locations loc)
     {
         loc = Locations.tutorial;
@@ -353,6 +347,7 @@ public class GameManager : MonoBehaviour
     {
         yield return new WaitForSecondsRealtime(3f);
         SavePrefs();
+        if (Player_Mine()) Destroy(Player_Mine().gameObject); // the dead body stays behind: the dungeon makes a new one
         Fading.LoadScene(SceneManager.GetActiveScene().name, false, true, false);
     }
     #endregion

@@ -34,6 +34,7 @@ namespace UnityEngine
         public AnimationClip[] animationClips = new AnimationClip[0];
         internal readonly Dictionary<string, List<StateMachineBehaviour>> behaviours = new Dictionary<string, List<StateMachineBehaviour>>();
         internal readonly Dictionary<string, List<string>> events = new Dictionary<string, List<string>>();
+        internal readonly Dictionary<string, object> eventArgs = new Dictionary<string, object>();
         internal readonly Dictionary<string, float> lengths = new Dictionary<string, float>();
         internal readonly Dictionary<string, string> triggerStates = new Dictionary<string, string>();
         internal readonly Dictionary<string, string> boolStates = new Dictionary<string, string>();
@@ -93,11 +94,12 @@ namespace UnityEngine
             behaviours[stateName].Add(b);
         }
 
-        // Host hook: an animation event, a method sent with SendMessage to the object when the state starts.
-        public void AddStateEvent(string stateName, string method)
+        // Host hook: an animation event, a method sent with SendMessage (with the event's argument, if any) to the object when the state starts.
+        public void AddStateEvent(string stateName, string method, object argument = null)
         {
             if (!events.ContainsKey(stateName)) events[stateName] = new List<string>();
             events[stateName].Add(method);
+            if (argument != null) Hooks.eventArgs[stateName + "/" + method] = argument;
         }
 
         // Host hook: the state's length in seconds (default 0.5); float.PositiveInfinity makes it loop.
@@ -270,7 +272,12 @@ namespace UnityEngine
             foreach (StateMachineBehaviour b in Behaviours(stateName)) b.OnStateEnter(this, info, 0);
             List<string> methods;
             if (events.TryGetValue(stateName, out methods))
-                foreach (string m in methods.ToArray()) gameObject.SendMessage(m, SendMessageOptions.DontRequireReceiver);
+                foreach (string m in methods.ToArray())
+                {
+                    object arg;
+                    Hooks.eventArgs.TryGetValue(stateName + "/" + m, out arg);
+                    gameObject.SendMessage(m, arg, SendMessageOptions.DontRequireReceiver);
+                }
         }
     }
 }
