@@ -29,6 +29,8 @@ public class FloorTests
     public void StairsOfHandMadeScenesLeadOn(string scene, string next)
     {
         Start(scene);
+        BossAI boss = Object.FindObjectOfType<BossAI>(); // a boss floor's stairs show when its boss dies
+        if (boss) { boss.GetComponent<Mob>().SetDamage(1e6f); World.Frames(30); }
         Use(Object.FindObjectOfType<UO_Stairs>());
         if (scene == "_tutorial_light")
             Assert.True(Commands.Click("ClassChoice_0"));
@@ -119,7 +121,8 @@ public class FloorTests
         for (int i = 0; i < 10 && !wall; i++)
         {
             Start("floor_catacombs");
-            wall = Object.FindObjectsOfType<DestroyableWall>().FirstOrDefault();
+            Generation g = Generation.Instance; // walls near the border are tougher (DestroyableWall.Awake)
+            wall = Object.FindObjectsOfType<DestroyableWall>().FirstOrDefault(w => w.transform.position.x > 8 && w.transform.position.x < g.sizeX - 8 && w.transform.position.y > 9 && w.transform.position.y < g.sizeY - 9);
         }
         Generation gen = Generation.Instance;
         Vector3Int cell = Vector3Int.RoundToInt(wall.transform.position);
@@ -133,6 +136,27 @@ public class FloorTests
         Assert.Equal(Floor.TileTypes.floor, gen.floor.GetTile(cell.x, cell.y));
         Assert.Null(gen.tilemap_Walls.GetTile(cell));
         Assert.Equal(gen.floorMinimap, gen.tilemap_Minimap.GetTile(cell));
+    }
+
+    [Fact]
+    public void BreakingAWallBeamBreaksTheWallBehindIt()
+    {
+        DestroyWall_Beam beam = null;
+        for (int i = 0; i < 10 && !beam; i++)
+        {
+            Start("floor_catacombs", d => PlayerPrefs.SetInt("curDeep", 3));
+            beam = Object.FindObjectOfType<DestroyWall_Beam>();
+        }
+        Generation gen = Generation.Instance;
+        Vector3Int cell = Vector3Int.RoundToInt(beam.transform.position - beam.transform.right);
+        Assert.Equal(Floor.TileTypes.wall, gen.floor.GetTile(cell.x, cell.y));
+        beam.GetComponentInChildren<Container>().SetDamage(5f, true);
+        World.Frames(2);
+        Assert.False(beam);
+        Assert.Equal(Floor.TileTypes.floor, gen.floor.GetTile(cell.x, cell.y));
+        Assert.Null(gen.tilemap_Walls.GetTile(cell));
+        Assert.Equal(gen.floorMinimap, gen.tilemap_Minimap.GetTile(cell));
+        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]
@@ -159,6 +183,18 @@ public class FloorTests
     {
         Start("_ambush", d => FileBasedPrefs.SetInt("maxRaids", raids));
         Assert.Equal(stays, World.Find("VeteransGate") != null);
+    }
+
+    [Fact]
+    public void MinimapFogTakesThePlayersPosition()
+    {
+        Start("floor_catacombs", d => { FileBasedPrefs.SetInt("bld_map", 1); FileBasedPrefs.SetInt("RTB_state", 1); });
+        GameObject fog = GameManager.Instance.rightBar.FOW_go;
+        Vector3 stairs = Object.FindObjectOfType<UO_Stairs>().transform.position;
+        GameManager.Instance.Player_Mine(true).transform.position = stairs;
+        World.Frames(1);
+        Assert.True(fog.activeInHierarchy);
+        Assert.Equal(new Vector4(stairs.x, 0f, stairs.y, 0f), fog.GetComponent<Renderer>().sharedMaterial.GetVector("_Player0_Pos"));
     }
 
     [Fact]

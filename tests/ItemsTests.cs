@@ -159,8 +159,7 @@ public class ItemsTests
     public void HomeChestPutTakeAndBuySlot()
     {
         Character pl = Start(d => FileBasedPrefs.SetInt("money", 5000));
-        ItemsKit.Chest(GameManager.Instance, GameManager.Instance.transform);
-        ItemsKit.ChestObject(pl.transform.position);
+        pl.transform.position = World.Find("HomeChest").transform.position;
         pl.AddItem(ItemAssets.Sword, null, false);
         World.Frames(5);
         Click("UseButton");

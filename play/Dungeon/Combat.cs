@@ -11,6 +11,7 @@ public static class Combat
     /// <summary>The class parts of a player prefab: the archer's hiding (DarkOn state, event ChangeAlpha), the necromancer's summoning (WizHeal state, event WizEvent(2)) and skeletons.</summary>
     public static void Arm(PlayerController pc, Animator anim, CharacterClasses cls)
     {
+        ClassKit.Arm(pc, anim, cls);
         if (cls == CharacterClasses.ARCHER)
         {
             anim.MapTrigger("DarkOn", "DarkOn");

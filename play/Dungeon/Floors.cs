@@ -15,7 +15,7 @@ public static partial class Scenes
         Add("floor_waterDung", () => Floors.Generated(c.MapTypes.WATERDUNG));
         Add("floor_ruins", () => Floors.Generated(c.MapTypes.RUINs));
         Add("floor_dirtDung", () => Floors.Generated(c.MapTypes.DIRT_DUNG));
-        foreach (string name in new[] { "floor_catacombsBoss", "floor_prisonBoss", "floor_waterDungBoss", "_shop", "_ambush", "_ambush2", "_treasury1", "_treasury3", "_tutorial_light" })
+        foreach (string name in new[] { "floor_catacombsBoss", "floor_prisonBoss", "floor_waterDungBoss", "_shop", "_ambush", "_ambush2", "_treasury1", "_treasury3", "_tutorial_light", "_miniBoss_BUTCHER", "_miniBoss_JACK", "_miniBoss_JACK_Hunter" })
         {
             string scene = name;
             Add(scene, () => Floors.Arena(scene));
@@ -95,7 +95,7 @@ public static class Floors
         }
     }
 
-    static GameObject MobPrefab(string id, float hp, float damage, global::Mob.MobClassess cls)
+    public static GameObject MobPrefab(string id, float hp, float damage, global::Mob.MobClassess cls)
     {
         return Make.Prefab("Mob_" + id, p =>
         {
@@ -190,6 +190,7 @@ public static class Floors
         gen.bgMinimap = bgMini;
         gen.characters = Kit.Characters;
         gen.stairs = Stairs;
+        Bosses.Heroes(type, gen);
         LevelLists level = new LevelLists();
         level.mobsList.AddRange(Mobs);
         gen.monstersLevelLists = new[] { level };
@@ -229,6 +230,7 @@ public static class Floors
         if (scene == "_tutorial_light") InterfaceKit.TutorialLevel(manager);
         StatsKit.Arena(scene, manager);
         Props.Room(scene, floor, walls);
+        Bosses.Arena(scene, gm);
         return gm;
     }
 

@@ -11,6 +11,7 @@ public static class Kit
 {
     static GameObject[] characters;
     static GameObject popup, effectIcon, cursor, blood;
+    static Material fog;
 
     /// <summary>The player prefabs in class order (warrior, archer, wizard, hunter, berserker, necromancer).</summary>
     public static GameObject[] Characters
@@ -25,6 +26,12 @@ public static class Kit
             }
             return characters;
         }
+    }
+
+    /// <summary>The fog of war material: each player's FogOfWarPlayer writes its position into it; the minimap's fog (UI_RightTopBar.FOW_go) shows it.</summary>
+    public static Material Fog
+    {
+        get { return fog = fog ?? new Material(Shader.Find("FogOfWar")); }
     }
 
     /// <summary>The popup text prefab (Resources "Prefabs/UIs/_PopupDamage").</summary>
@@ -265,6 +272,9 @@ public static class Kit
             Make.Go<TrailRenderer>("Trail", p.transform);
             GameObject shield = Make.Go("WizShield", p.transform, false);
             ch._light = Make.Go<SFLight>("Light", p.transform);
+            MeshRenderer fow = Make.Go<MeshRenderer>("FogOfWarReveal", p.transform);
+            fow.sharedMaterial = Fog;
+            p.AddComponent<FogOfWarPlayer>().FogOfWarRenderer = fow;
             p.AddComponent<CharacterPhotonController>();
             Serialized(ch);
             PlayerController pc = Serialized(p.AddComponent<PlayerController>());

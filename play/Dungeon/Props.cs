@@ -9,7 +9,7 @@ public static class Props
     static GameObject door, particles, arrow;
     static PalaceRoom[] palaceRooms;
     static ManualRoomChances[] manualRooms;
-    static GameObject destrWall;
+    static GameObject destrWall, beam;
     static Dictionary<string, TileBase> tiles = new Dictionary<string, TileBase>();
 
     /// <summary>A generated floor's extras: palace rooms and door, hand-made rooms, breakable walls, the arrow to the stairs.</summary>
@@ -24,6 +24,8 @@ public static class Props
         gen.AllManualRooms = ManualRooms;
         gen.DestrWalls = DestrWall;
         gen.useDestrWalls = true;
+        gen.storeDestrData = true;
+        gen.trapsOnWalls = new[] { Beam };
         gm.DirArrowPrefab = Arrow;
         Minimap();
     }
@@ -205,6 +207,31 @@ public static class Props
                 Resources.Register(destrWall.name, destrWall);
             }
             return destrWall;
+        }
+    }
+
+    /// <summary>A beam on a wall (DestroyWall_Beam): its prop (a Container taking its parent down) breaks the wall behind it.</summary>
+    static GameObject Beam
+    {
+        get
+        {
+            if (beam == null)
+                beam = Make.Prefab("WallBeam", p =>
+                {
+                    DestroyWall_Beam b = p.AddComponent<DestroyWall_Beam>();
+                    b.particlesOnDestroy = Particles;
+                    b.spawnOnDestroy = new GameObject[0];
+                    b.targetsLayer = (1 << Layers.Player) | (1 << Layers.Mobs) | (1 << Layers.Destructible);
+                    GameObject prop = Make.Go("BeamProp", p.transform);
+                    prop.layer = Layers.Destructible;
+                    prop.AddComponent<SpriteRenderer>();
+                    prop.AddComponent<BoxCollider2D>();
+                    Container box = Kit.Serialized(prop.AddComponent<Container>());
+                    box.hp = 3f;
+                    box.DestroyParent = true;
+                    box.canBeDestroyedByTrap = false;
+                });
+            return beam;
         }
     }
 

@@ -270,6 +270,7 @@ public static class InterfaceKit
         }
         rtb.MapFullscreen = Make.Go<PRUI_Controller>("MapFullscreen", go.transform, false).gameObject;
         rtb.FOW_go = Make.Go("FogOfWar", go.transform);
+        rtb.FOW_go.AddComponent<MeshRenderer>().sharedMaterial = Kit.Fog;
         go.SetActive(true);
     }
 

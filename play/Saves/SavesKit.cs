@@ -1,4 +1,5 @@
 // Saving parts (jobs K): floor saving and the gate to the treasury, the treasury's kept chest, a progress-gated object, the save editor scene.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -68,7 +69,7 @@ public static class SavesKit
         Saved(gen.stairs);
         foreach (GameObject p in gen.destrObjects1)
             Saved(p);
-        foreach (GameObject p in gen.monstersLevelLists[0].mobsList)
+        foreach (GameObject p in gen.monstersLevelLists[0].mobsList.Concat(gen.MonsterHeroes ?? new GameObject[0]))
             Saved(p);
     }
 
@@ -76,6 +77,8 @@ public static class SavesKit
     {
         if (!prefab.GetComponent<SavingObject>())
             prefab.AddComponent<SavingObject>().path = prefab.name;
+        if (Resources.Load(prefab.name) == null)
+            Resources.Register(prefab.name, prefab);
     }
 
     /// <summary>The treasury's parts: a chest its TempSavingManager keeps opened across side trips (the stairs tell it on leaving), a veterans' chest shown from 5 raids.</summary>

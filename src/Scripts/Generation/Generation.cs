@@ -226,6 +226,8 @@ public class  Generation : MonoBehaviour {
         }
 
         Instance = this;
+		objectsOnWallCache = new Dictionary<Vector2Int, List<GameObject>>();
+		destroyableWallsCache = new Dictionary<Vector2Int, GameObject>();
 		GenerManager = GetComponent<GenerationManager>();
         if(!GameManager.Instance) {
 			GameManager.Instance = GetComponentInParent<GameManager>();

@@ -146,6 +146,7 @@ public class GameManager : MonoBehaviour
         loc = Locations.tutorial;
         if (string.IsNullOrEmpty(scene)) return false;
         if (scene.Contains("tutorial")) return true;
+        if (scene.StartsWith("_miniBoss")) { loc = Locations.miniBossArena; return true; }
         string name = scene.StartsWith("floor_") ? scene.Substring(6) : scene.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
         return Enum.TryParse(name, out loc) && Enum.IsDefined(typeof(Locations), loc);
     }

@@ -153,6 +153,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { props[name] = value; }
         public float GetFloat(string name) { object v; return props.TryGetValue(name, out v) && v is float f ? f : 0f; }
         public void SetVector(string name, Vector4 value) { props[name] = value; }
+        public Vector4 GetVector(string name) { object v; return props.TryGetValue(name, out v) && v is Vector4 c ? c : Vector4.zero; }
         public void SetColor(string name, Color value) { props[name] = value; }
         public Color GetColor(string name) { object v; return props.TryGetValue(name, out v) && v is Color c ? c : Color.white; }
         public void SetTexture(string name, Texture value) { props[name] = value; }

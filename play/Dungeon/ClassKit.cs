@@ -1,0 +1,113 @@
+// The class parts of the player prefabs: arrows and spells (ArrowController), the animation events of the classes' attack states, and their effects.
+using UnityEngine;
+
+public static class ClassKit
+{
+    static GameObject arrow, slowArrow, knife, fireball, lightball, necroArrow, particles, runeSpawner, runeBlood, runeRes;
+    static Buff rage, mad, vamp;
+    static Debuff sign, slowly, seal;
+
+    /// <summary>Wires a player prefab's attack states (as its animation clips call them) and hands on the projectiles and effects its class uses.</summary>
+    public static void Arm(PlayerController pc, Animator anim, CharacterClasses cls)
+    {
+        State(anim, "ArchStr", "ArchEvent", 2f);
+        State(anim, "attackForward", "HunterAttack", null);
+        State(anim, "WizAtckSpd", "WizEvent", 0);
+        State(anim, "WizStr", "WizEvent", 1);
+        if (cls != CharacterClasses.NECROM)
+            State(anim, "WizHeal", "WizEvent", 2);
+        State(anim, "knives360", "ThrowKnives", null);
+        State(anim, "BackRoll", "BackRollEvent", 1.5f);
+        anim.AddStateEvent("hunterSpec", "HunterSign");
+        anim.MapBool("bersRotateLoop", "bersRotateLoop");
+        anim.MapBool("WizSpecial", "WizSpecial");
+
+        pc.arrowGo = arrow = arrow ?? Projectile("Arrow", 0.1f, false);
+        pc.arrowGoSlowly = slowArrow = slowArrow ?? Projectile("ArrowSlowly", 0.1f, false);
+        pc.arrowGoKnive = knife = knife ?? Projectile("Knife", 0.1f, false);
+        pc.fireball = fireball = fireball ?? Projectile("Fireball", 0.2f, true);
+        pc.lightball = lightball = lightball ?? Projectile("Lightball", 0.2f, false);
+        pc.lightsword = lightball;
+        necroArrow = necroArrow ?? Projectile("NecroArrow", 0.1f, false);
+        pc.necroArrows = new[] { necroArrow, necroArrow, necroArrow };
+        pc.necroSoul = necroArrow;
+        particles = particles ?? Make.Prefab("Particles", p => p.AddComponent<SpriteRenderer>());
+        pc.rollParticles = pc.healParticles = pc.fireExpl = pc.hunterSignParticles = particles;
+        pc.GetComponent<Character>().FireCoroutineSound = new[] { Make.Clip("DarkFire") };
+
+        sign = sign ?? Effect<Debuff>("HunterSignDebuff", d => { d.debuffType = DebuffTypes.HunterSign; d.value = 0.2f; });
+        slowly = slowly ?? Effect<Debuff>("SlowlyDebuff", d => { d.debuffType = DebuffTypes.Slowly; d.value = 0.5f; });
+        rage = rage ?? Effect<Buff>("BersRage", b => { b.buffType = BuffTypes.damageMod; b.value = 0.2f; });
+        mad = mad ?? Effect<Buff>("BersCombatMad", b => { b.buffType = BuffTypes.ArmorDefence_Mod; b.value = 0.2f; });
+        vamp = vamp ?? Effect<Buff>("BersVampHP", b => { b.buffType = BuffTypes.HP_reg; b.value = 1f; });
+        pc.hunterSignDebuff = sign;
+        pc.SlowlyDebuff = slowly;
+        pc.BersRage = rage;
+        pc.BersCombatMad = mad;
+        pc.BersVampHP = vamp;
+        pc.mp_seal = seal = seal ?? Effect<Debuff>("MpSeal", d => d.debuffType = DebuffTypes.MP_Seal);
+        pc.necroRune_Spawner = runeSpawner = runeSpawner ?? Make.Prefab("NecroRune_Spawner", p => p.AddComponent<SpriteRenderer>());
+        pc.necroRune_Blood = runeBlood = runeBlood ?? Rune("NecroRune_Blood", DebuffTypes.NecroLife);
+        pc.necroRune_Ressurection = runeRes = runeRes ?? Rune("NecroRune_Ressurection", DebuffTypes.NecroRessurection);
+    }
+
+    static void State(Animator anim, string state, string method, object argument)
+    {
+        anim.MapTrigger(state, state);
+        anim.AddStateEvent(state, method, argument);
+    }
+
+    static GameObject Projectile(string name, float radius, bool explode)
+    {
+        return Make.Prefab(name, p =>
+        {
+            p.AddComponent<SpriteRenderer>();
+            p.AddComponent<Rigidbody2D>().gravityScale = 0f;
+            CircleCollider2D col = p.AddComponent<CircleCollider2D>();
+            col.isTrigger = true;
+            col.radius = radius;
+            ArrowController a = Kit.Serialized(p.AddComponent<ArrowController>());
+            a.obstacles = (1 << Layers.Walls) | (1 << Layers.Obstacles);
+            a.explOnDestr = explode;
+            a.debuffChance = 20f;
+        });
+    }
+
+    static GameObject Rune(string name, DebuffTypes type)
+    {
+        Debuff effect = Effect<Debuff>(name, d => { d.debuffType = type; d.value = 1f; });
+        return Make.Prefab(name, p =>
+        {
+            p.AddComponent<SpriteRenderer>();
+            CircleCollider2D col = p.AddComponent<CircleCollider2D>();
+            col.isTrigger = true;
+            col.radius = 1.5f;
+            DeBuffZone zone = p.AddComponent<DeBuffZone>();
+            zone.effect = effect;
+            zone.removeOnExit = true;
+            zone.parentFaction = c.Factions.player;
+        });
+    }
+
+    static T Effect<T>(string name, System.Action<T> fill) where T : ScriptableObject
+    {
+        T e = ScriptableObject.CreateInstance<T>();
+        e.name = name;
+        fill(e);
+        if (e is Buff b)
+        {
+            b.time = b.timeReal = 6f;
+            b.icon = Make.Sprite(name);
+            b.Custom_TitleEN = b.Custom_TitleRU = name;
+            b.Custom_DescrEN = b.Custom_DescrRU = "";
+        }
+        if (e is Debuff d)
+        {
+            d.time = d.timeReal = 6f;
+            d.icon = Make.Sprite(name);
+            d.Custom_TitleEN = d.Custom_TitleRU = name;
+            d.Custom_DescrEN = d.Custom_DescrRU = "";
+        }
+        return e;
+    }
+}

@@ -1,0 +1,100 @@
+// The classes' speed, strength and special attacks and their skill variants, through mouse keys on the ambush floor (job G3).
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ClassAttackTests
+{
+    // the class's player on the ambush floor (PC input), a rat of level 4 locked one step to its right
+    static Mob Ambush(int cls, string skillKey = null, int skill = 0)
+    {
+        World.Start("_ambush", d =>
+        {
+            PlayerPrefs.SetInt("input", 3);
+            FileBasedPrefs.SetInt("curChar", cls);
+            if (skillKey != null)
+                FileBasedPrefs.SetInt("curSkill" + cls + skillKey, skill);
+        });
+        World.Frames(10);
+        Character p = GameManager.Instance.Player_Mine(true);
+        Mob rat = Object.Instantiate(Floors.Mobs[0], p.transform.position + new Vector3(0.8f, 0), Quaternion.identity).GetComponent<Mob>();
+        rat.lvl = 4;
+        rat.Init();
+        GameManager.Instance.AddMob(rat.GetComponent<AIController>());
+        World.Frames(2);
+        Hold(KeyCode.F, 1);
+        return rat;
+    }
+
+    static void Hold(KeyCode key, int frames)
+    {
+        Input.PressKey(key);
+        World.Frames(frames);
+        Input.ReleaseKey(key);
+        World.Frames(1);
+    }
+
+    [Theory]
+    [InlineData(1, KeyCode.Mouse0)]
+    [InlineData(1, KeyCode.Mouse1)]
+    [InlineData(2, KeyCode.Mouse0)]
+    [InlineData(2, KeyCode.Mouse2)]
+    [InlineData(3, KeyCode.Mouse0)]
+    [InlineData(3, KeyCode.Mouse1)]
+    [InlineData(3, KeyCode.Mouse2)]
+    [InlineData(4, KeyCode.Mouse0)]
+    [InlineData(4, KeyCode.Mouse1)]
+    [InlineData(5, KeyCode.Mouse0)]
+    [InlineData(2, KeyCode.Mouse2, "_spc", 2)]
+    public void ClassAttackHurtsMobAndCostsStamina(int cls, KeyCode key, string skillKey = null, int skill = 0)
+    {
+        Mob rat = Ambush(cls, skillKey, skill);
+        Character p = GameManager.Instance.Player_Mine(true);
+        Assert.Equal(rat, p.ctrl.playerTarget);
+        float st = p.ST_cur;
+        Hold(key, 4);
+        Assert.True(p.ST_cur < st, "stamina spent");
+        World.Frames(20);
+        Assert.True(rat.HP_cur < rat.HP_max, "mob hurt");
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Theory]
+    [InlineData(3, KeyCode.Mouse2, "HunterSign", "_spc", 2)]
+    [InlineData(4, KeyCode.Mouse2, "damageMod")]
+    [InlineData(5, KeyCode.Mouse1, "MP_Seal")]
+    [InlineData(5, KeyCode.Mouse1, "NecroLife", "_str", 1)]
+    public void AttackPutsItsEffect(int cls, KeyCode key, string effect, string skillKey = null, int skill = 0)
+    {
+        Mob rat = Ambush(cls, skillKey, skill);
+        Character p = GameManager.Instance.Player_Mine(true);
+        p.ST_cur = p.ST_max;
+        Hold(key, 2);
+        World.Frames(5);
+        Assert.Contains(rat.buffsList.Concat(p.buffsList), e => (e as Debuff)?.debuffType.ToString() == effect || (e as Buff)?.buffType.ToString() == effect);
+    }
+
+    [Theory]
+    [InlineData(1, "_spd", 0, KeyCode.Mouse0, 1)]
+    [InlineData(1, "_spd", 2, KeyCode.Mouse0, 3)]
+    [InlineData(3, "_str", 1, KeyCode.Mouse1, 2)]
+    public void SkillVariantShootsItsArrows(int cls, string skillKey, int skill, KeyCode key, int arrows)
+    {
+        Ambush(cls, skillKey, skill);
+        Hold(key, 2);
+        World.Frames(20);
+        Assert.Equal(arrows, Object.FindObjectsOfType<ArrowController>().Length);
+    }
+
+    [Fact]
+    public void WizardStrengthTogglesMagicShield()
+    {
+        Ambush(2);
+        PlayerController pc = GameManager.Instance.Player_Mine(true).ctrl;
+        Hold(KeyCode.Mouse1, 2);
+        Assert.True(pc.wizShield.activeSelf);
+        World.Frames(60);
+        Hold(KeyCode.Mouse1, 2);
+        Assert.False(pc.wizShield.activeSelf);
+    }
+}
