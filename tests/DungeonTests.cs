@@ -14,6 +14,8 @@ public class DungeonTests
         Assert.True(gen.tilemap_Floor.GetUsedTilesCount() > 0 && gen.tilemap_Walls.GetUsedTilesCount() > 0 && gen.tilemap_Minimap.GetUsedTilesCount() > 0);
         Assert.Single(Object.FindObjectsOfType<UO_Stairs>());
         Assert.Equal(gen.floorTile, gen.tilemap_Floor.GetTile(Vector3Int.FloorToInt(p.transform.position)));
+        var room0 = (Generation.Room)((System.Collections.IList)typeof(Generation).GetField("rooms", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gen))[0];
+        Assert.Equal(new Vector2((int)room0.centerX, (int)room0.centerY), (Vector2)p.transform.position);
         Assert.NotEmpty(GameManager.Instance.mobsGo);
         Assert.All(GameManager.Instance.mobsGo, m => Assert.InRange(m.GetComponent<Mob>().lvl, 4, 25));
         Assert.Empty(Host.Exceptions);

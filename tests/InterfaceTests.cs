@@ -146,4 +146,47 @@ public class InterfaceTests
         World.Frames(2);
         Assert.Equal(text, Text("LanguageText"));
     }
+
+    [Theory]
+    [InlineData("Water_0_2", "water_topLeft")]
+    [InlineData("Water_1_1", "water")]
+    [InlineData("Water_1_0", "water_down")]
+    [InlineData("Water_2_0", "water_downRight")]
+    public void PoolTiles_PickSpritesByNeighbours(string tile, string sprite)
+    {
+        World.Start("_shop");
+        World.Frames(70);
+        Assert.Equal(sprite, World.Find(tile).GetComponent<SpriteRenderer>().sprite.name);
+    }
+
+    [Fact]
+    public void Shadow_FollowsPlayer_DiesWithIt()
+    {
+        World.Start("_shop");
+        World.Frames(2);
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        player.transform.position = new Vector3(1, 1, 0);
+        World.Frames(1);
+        Assert.Equal(new Vector3(1, 0.7f, 0), World.Find("PlayerShadow").transform.position);
+        Object.Destroy(player);
+        World.Frames(2);
+        Assert.Null(World.Find("PlayerShadow"));
+    }
+
+    [Theory]
+    [InlineData(1f, true)]
+    [InlineData(3f, false)]
+    public void GoldDrop_NearPlayer_MovesToIt(float distance, bool moves)
+    {
+        World.Start("_shop");
+        World.Frames(2);
+        Vector3 p = GameObject.FindGameObjectWithTag("Player").transform.position;
+        GameObject gold = Object.Instantiate(Resources.Load<GameObject>("_DropGold"), p + new Vector3(distance, 0), Quaternion.identity);
+        gold.GetComponent<ItemDrop>().manualInstance = true;
+        World.Frames(30);
+        Vector3 stopped = gold.transform.position;
+        World.Frames(10);
+        Assert.Equal(moves, (gold.transform.position - p).magnitude < (stopped - p).magnitude - 0.05f);
+        Assert.Empty(Host.Exceptions);
+    }
 }

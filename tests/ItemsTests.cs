@@ -144,11 +144,22 @@ public class ItemsTests
         int money = FileBasedPrefs.GetInt("money", 0);
         Click("InvSlot_0");
         Click("InvDestroyButton");
-        if (World.Find("InvDestroyConfirm"))
-            Click("InvDestroyConfirm");
+        Assert.Equal(money, FileBasedPrefs.GetInt("money", 0));
+        string warn = World.Find("InvDestroyWarning").GetComponentInChildren<UnityEngine.UI.Text>().text;
+        Assert.True(warn.StartsWith("Destroy the item for 5 ") && warn.EndsWith(" 30 coins"), warn);
+        Click("InvDestroyConfirm");
         int got = FileBasedPrefs.GetInt("money", 0) - money;
         Assert.Single(pl.inventory);
         Assert.InRange(got, 500 / 5 / 10, 500 / 5 * 3 / 10);
+
+        Click("InvSlot_0");
+        Click("InvEquipButton");
+        while (pl.inventory.Count < (int)pl.invSize + pl.inv_mod)
+            pl.AddItem(ItemAssets.Bones, null, false);
+        Click("InvEquip_Weapon");
+        Click("InvEquipButton");
+        Assert.Null(pl.Weapon);
+        Assert.Equal("sword_01", GameObject.Find("sword_01_drop").GetComponent<ItemDrop>().item.Name);
 
         Click("InvTab_Stats");
         Assert.NotNull(World.Find("InvScreen_Stats"));
@@ -160,17 +171,20 @@ public class ItemsTests
     {
         Character pl = Start(d => FileBasedPrefs.SetInt("money", 5000));
         pl.transform.position = World.Find("HomeChest").transform.position;
-        pl.AddItem(ItemAssets.Sword, null, false);
+        pl.AddItem(ItemAssets.Helmet, null, false);
+        ((SO_ItemEquip)pl.inventory[0]).ChangeQuality(Qualities.UNCOMMON2);
         World.Frames(5);
         Click("UseButton");
         Click("ChestSlotButton_0");
         Click("InvSlot_0");
         Click("InvSellButton");
-        Assert.StartsWith("Items/sword_01:e:0", FileBasedPrefs.GetString("chest0"));
+        Assert.Equal("Items/helmet_01:e:1:ItemEffects/ef_stone:", FileBasedPrefs.GetString("chest0"));
         Assert.Empty(pl.inventory);
 
         Click("ChestSlotButton_0");
-        Assert.Equal("sword_01", pl.inventory[0].Name);
+        SO_ItemHead cap = (SO_ItemHead)pl.inventory[0];
+        Assert.Equal(Qualities.UNCOMMON2, cap.Quality);
+        Assert.Equal(ItemAssets.Helmet.allEffects, cap.effects);
         Assert.Equal("", FileBasedPrefs.GetString("chest0"));
 
         Click("ChestSlotButton_5");

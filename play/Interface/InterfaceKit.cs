@@ -1,4 +1,4 @@
-// Interface pieces of the scenes: bestiary, tutorial panels and level, one-time tips, right top bar, blood, movable UI, text by language.
+// Interface pieces of the scenes: bestiary, tutorial panels and level, one-time tips, right top bar, blood, movable UI, text by language, hub props.
 using System.Collections.Generic;
 using System.Reflection;
 using Com.TheFallenGames.OSA.Core;
@@ -67,6 +67,7 @@ public static class InterfaceKit
             p.AddComponent<RandomSprite>().sprites = new[] { Make.Sprite("blood0"), Make.Sprite("blood1") };
             p.AddComponent<BloodPhotonController>();
             p.AddComponent<PoisonTrigger>();
+            p.AddComponent<RandomRotationOnStart>();
         });
     }
 
@@ -252,6 +253,32 @@ public static class InterfaceKit
         move.moveUI = true;
         SimpleTextLanguage lang = Make.Text("LanguageText", ui, "Здоровье").gameObject.AddComponent<SimpleTextLanguage>();
         lang.txt_EN = "Health";
+    }
+
+    /// <summary>The hub's props: a pool whose tiles pick their sprites by neighbours and the player's shadow.</summary>
+    public static void Hub(Transform gm)
+    {
+        gm.gameObject.AddComponent<SpriteOverrideManager>().vectors = new List<Vector2>();
+        Transform pool = Make.Go("Pool", gm.parent).transform;
+        for (int x = 0; x < 3; x++)
+            for (int y = 0; y < 3; y++)
+            {
+                SpriteOverride so = Make.Go<SpriteRenderer>("Water_" + x + "_" + y, pool).gameObject.AddComponent<SpriteOverride>();
+                so.transform.position = new Vector2(2 + x, 2 + y);
+                so.defaults = new[] { Make.Sprite("water") };
+                so.TopLeftSprites = new[] { Make.Sprite("water_topLeft") };
+                so.TopSprites = new[] { Make.Sprite("water_top") };
+                so.TopRightSprites = new[] { Make.Sprite("water_topRight") };
+                so.LeftSprites = new[] { Make.Sprite("water_left") };
+                so.RightSprites = new[] { Make.Sprite("water_right") };
+                so.DownLeftSprites = new[] { Make.Sprite("water_downLeft") };
+                so.DownSprites = new[] { Make.Sprite("water_down") };
+                so.DownRightSprites = new[] { Make.Sprite("water_downRight") };
+                so.SingleSprites = new[] { Make.Sprite("water_single") };
+            }
+        FollowForObject shadow = Make.Go<SpriteRenderer>("PlayerShadow", gm.parent).gameObject.AddComponent<FollowForObject>();
+        shadow.target = GameObject.FindGameObjectWithTag("Player").transform;
+        shadow.offset = new Vector3(0, -0.3f);
     }
 
     static void RightTopBar(Transform ui)

@@ -138,6 +138,7 @@ public static class ItemAssets
         trigger.isTrigger = true;
         trigger.radius = 0.3f;
         trigger.gameObject.AddComponent<ItemDrop_Trigger>();
+        if (effect == ItemDrop.DropEffect.ADD_GOLD) Make.Go<MoveToPlayer>("Magnet", go.transform);
         drop.coinsSprites = new[] { Make.Sprite("coins_1"), Make.Sprite("coins_2"), Make.Sprite("coins_3"), Make.Sprite("coins_4") };
         drop.RecipeBackground = Make.Prefab("_RecipeBackground", r => r.AddComponent<SpriteRenderer>().sprite = Make.Sprite("recipe"));
         drop.SFX_OnGet = new AudioClip[0];
