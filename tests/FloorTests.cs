@@ -204,8 +204,12 @@ public class FloorTests
         for (int i = 0; i < 20; i++)
             Assert.True(Commands.Click("MinimapZoomOut"));
         Assert.Equal(17f, MinimapController.Instance.GetComponentInChildren<Camera>().orthographicSize);
-        foreach (GameObject mob in GameManager.Instance.mobsGo.ToArray())
-            mob.GetComponent<Creature>().SetDamage(10000f, 10, true, null, true, true);
+        for (int k = 0; k < 10 && GameManager.Instance.mobsGo.Count > 0; k++) // a hero may take several hits
+        {
+            foreach (GameObject mob in GameManager.Instance.mobsGo.ToArray())
+                mob.GetComponent<Creature>().SetDamage(10000f, 10, true, null, true, true);
+            World.Frames(10);
+        }
         World.Frames(60);
         GameObject arrow = Object.FindObjectOfType<UIArrowToTarget>().transform.Find("Arrow").gameObject;
         Assert.True(arrow.activeSelf);
