@@ -168,17 +168,22 @@ namespace PlayFab
             if (Unlink(request.DeviceId, a => a.IosDeviceId, (a, v) => a.IosDeviceId = v, errorCallback, customData)) resultCallback(new UnlinkIOSDeviceIDResult());
         }
 
-        public static void GetAccountInfo(GetAccountInfoRequest request, Action<GetAccountInfoResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+        // the account a request names (the signed-in one when it names none); null after the error callback
+        static Account Target(string playFabId, Action<PlayFabError> errorCallback, object customData)
         {
             List<Account> accounts = Load();
-            if (Current(accounts, errorCallback, customData) == null) return;
-            string id = string.IsNullOrEmpty(request.PlayFabId) ? s_LoggedInId : request.PlayFabId;
+            if (Current(accounts, errorCallback, customData) == null) return null;
+            string id = string.IsNullOrEmpty(playFabId) ? s_LoggedInId : playFabId;
             Account account = Find(accounts, a => a.PlayFabId == id);
             if (account == null)
-            {
                 Fail(errorCallback, PlayFabErrorCode.AccountNotFound, "User not found", customData);
-                return;
-            }
+            return account;
+        }
+
+        public static void GetAccountInfo(GetAccountInfoRequest request, Action<GetAccountInfoResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
+        {
+            Account account = Target(request.PlayFabId, errorCallback, customData);
+            if (account == null) return;
             resultCallback(new GetAccountInfoResult { AccountInfo = AccountInfo(account) });
         }
 
@@ -229,15 +234,8 @@ namespace PlayFab
 
         public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            List<Account> accounts = Load();
-            if (Current(accounts, errorCallback, customData) == null) return;
-            string id = string.IsNullOrEmpty(request.PlayFabId) ? s_LoggedInId : request.PlayFabId;
-            Account account = Find(accounts, a => a.PlayFabId == id);
-            if (account == null)
-            {
-                Fail(errorCallback, PlayFabErrorCode.AccountNotFound, "User not found", customData);
-                return;
-            }
+            Account account = Target(request.PlayFabId, errorCallback, customData);
+            if (account == null) return;
             resultCallback(new GetUserDataResult { Data = UserData(account, request.Keys), DataVersion = (uint)account.Data.Count });
         }
 
