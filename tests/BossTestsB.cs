@@ -93,7 +93,7 @@ public class BossTestsB
     }
 
     [Fact]
-    public void ZombieGuardianOfThePrisonBuffsTheMobsNearItAndGivesXp()
+    public void ZombieGuardianOfThePrisonBuffsTheMobsNearItGetsItsSpearBackAndGivesXp()
     {
         Character p = Floor("floor_prison");
         p.Immortal = true;
@@ -107,6 +107,12 @@ public class BossTestsB
         for (int i = 0; i < 40 && rat.buffsList.Count == 0; i++)
             World.Frames(30);
         Assert.Equal(BuffTypes.damageMod, ((Buff)rat.buffsList.Single()).buffType);
+
+        zg.anim.SetTrigger("AttackThrowSpear"); // thrown on its chain, then pulled back into its hand
+        Assert.False(zg.realSpearTransform.gameObject.activeSelf);
+        for (int i = 0; i < 20 && !zg.realSpearTransform.gameObject.activeSelf; i++)
+            World.Frames(30);
+        Assert.True(zg.realSpearTransform.gameObject.activeSelf);
 
         float xp = p.xp_cur;
         Kill(zg._creature, p);

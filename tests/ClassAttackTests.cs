@@ -46,6 +46,12 @@ public class ClassAttackTests
     [InlineData(4, KeyCode.Mouse1)]
     [InlineData(5, KeyCode.Mouse0)]
     [InlineData(2, KeyCode.Mouse2, "_spc", 2)]
+    [InlineData(0, KeyCode.Mouse1, "_str", 1)]
+    [InlineData(0, KeyCode.Mouse1, "_str", 2)]
+    [InlineData(4, KeyCode.Mouse1, "_str", 1)]
+    [InlineData(4, KeyCode.Mouse1, "_str", 2)]
+    [InlineData(1, KeyCode.Mouse2, "_spc", 2)]
+    [InlineData(3, KeyCode.Mouse2, "_spc", 1)]
     public void ClassAttackHurtsMobAndCostsStamina(int cls, KeyCode key, string skillKey = null, int skill = 0)
     {
         Mob rat = Ambush(cls, skillKey, skill);
@@ -96,5 +102,30 @@ public class ClassAttackTests
         World.Frames(60);
         Hold(KeyCode.Mouse1, 2);
         Assert.False(pc.wizShield.activeSelf);
+    }
+
+    [Fact]
+    public void ArcherRollJumpsBackForItsStamina()
+    {
+        Ambush(1, "_spc", 1);
+        Character p = GameManager.Instance.Player_Mine(true);
+        float x = p.transform.position.x, st = p.ST_cur;
+        Hold(KeyCode.Mouse2, 2);
+        Assert.True(p.transform.position.x < x - 1f, "rolled back, away from the mob on its right");
+        Assert.Equal(st - p.attackSTPrice, p.ST_cur, 0.5f);
+    }
+
+    [Fact]
+    public void WarriorBlockTakesMostOfAHitOnStamina()
+    {
+        Mob rat = Ambush(0);
+        Character p = GameManager.Instance.Player_Mine(true);
+        Input.PressKey(KeyCode.Mouse2);
+        World.Frames(2);
+        float hp = p.HP_cur, st = p.ST_cur;
+        p.SetDamage(10f, 0f, false, rat.ctrl);
+        Assert.True(st - p.ST_cur > 0f, "stamina spent on the block");
+        Assert.InRange(hp - p.HP_cur, 0.01f, (st - p.ST_cur) * 0.3f);
+        Input.ReleaseKey(KeyCode.Mouse2);
     }
 }

@@ -122,7 +122,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void N2_JoinWithPassword_WrongOneRefused()
+    public void N2_JoinWithPassword_WrongOneRefused_KickedByTheHost()
     {
         OpenWorld(Account);
         UdpSession room = Room("Secret room", "1.28", 1, "letmein");
@@ -142,6 +142,12 @@ public class OnlineTests
         LobbyPlayer me = NetworkConnectManager.Instance.MyEntity.GetComponent<LobbyPlayer>();
         Assert.Equal(1, me.state.Index);
         Assert.Equal("Tester", me.state.Nickname);
+
+        Click("LobbyWarningConfirm"); // the welcome
+        BoltNetwork.Receive(LobbyEvent_KickPlayer.Create(me.entity, Bolt.EntityTargets.OnlyOwner), BoltNetwork.Server);
+        World.Frames(5);
+        Assert.Equal("Хост отключил вас", Text("LobbyWarningText"));
+        Assert.Null(BoltMatchmaking.CurrentSession);
     }
 
     [Fact]
@@ -157,6 +163,119 @@ public class OnlineTests
         Click("NickConfirmButton");
         Assert.Equal("Wanderer", FileBasedPrefs.GetString("playerName", ""));
         Assert.Equal("Wanderer", World.Find("NicknameButton").GetComponentInChildren<Text>().text);
+    }
+
+    /// <summary>Signed in, a room "Dragons" hosted here.</summary>
+    static void HostRoom()
+    {
+        OpenWorld(Account);
+        OpenLobby();
+        Click("CreateRoomButton");
+        Type("RoomTitleField", "Dragons");
+        Click("ConfirmCreateRoomButton");
+        World.Frames(120);
+    }
+
+    [Fact]
+    public void N2_N3_Host_RemoteClientReadyStarts_Kick_FloorStreamed_HitsSharesAndStairsThroughEvents()
+    {
+        HostRoom();
+        BoltConnection friend = BoltNetwork.AddRemoteClient();
+        LobbyPlayer other = BoltNetwork.InstantiateRemote(NetworkConnectManager.Instance.PlayerInfoPrefab, friend).GetComponent<LobbyPlayer>();
+        other.state.Index = 1;
+        other.state.Nickname = "Friend";
+        World.Frames(2);
+        Button start = World.Find("RoomStartButton").GetComponent<Button>();
+        Assert.False(start.interactable);
+        other.state.Ready = true;
+        World.Frames(2);
+        Assert.True(start.interactable);
+
+        Assert.True(other.PC.btn_kick.gameObject.activeSelf);
+        other.PC.KickPlayer();
+        Click("LobbyAskConfirm");
+        Assert.False(((LobbyEvent_KickPlayer)BoltNetwork.SentToRemote.Last()).ServerDisconnect);
+
+        Click("RoomStartButton");
+        Click("LobbyAskConfirm");
+        World.Frames(300);
+        Assert.StartsWith("floor_", World.Scene);
+        bool[,] map = GenerationManager.Instance.GEN.floor.GetBoolMap;
+        Assert.Equal(map, friend.Streamed.Single().Deserialize<bool[,]>());
+
+        Character me = GameManager.Instance.Player_Mine(true);
+        Mob rat = Object.FindObjectsOfType<Mob>().First(m => m.alive);
+        Assert.True(rat.GetComponent<BoltEntity>().IsOwner);
+        float hp = rat.HP_cur;
+        rat.SetDamage(2f, 0f, false, me.ctrl);
+        Assert.IsType<Event_OnGetDamage>(BoltNetwork.SentToRemote.Last());
+        Event_OnGetDamage hit = Event_OnGetDamage.Create(rat.GetComponent<BoltEntity>(), Bolt.EntityTargets.Everyone);
+        hit.Damage = 3f;
+        BoltNetwork.Receive(hit, friend);
+        World.Frames(2);
+        Assert.True(rat.HP_cur < hp - 2f, "hit here and by the friend");
+
+        rat.SetDamage(rat.HP_cur + 100f, 0f, false, me.ctrl);
+        World.Frames(5);
+        Assert.Contains(BoltNetwork.SentToRemote, e => e is GlobalEvent_GetXP xp && xp.Value == rat.XP_price / 2);
+
+        Container barrel = Object.FindObjectsOfType<Container>().First(b => b.GetComponent<BoltEntity>() && b.GetComponent<BoltEntity>().IsAttached);
+        Event_ContainerDamage blow = Event_ContainerDamage.Create(barrel.GetComponent<BoltEntity>());
+        blow.Damage = barrel.hp;
+        BoltNetwork.Receive(blow, friend);
+        World.Frames(5);
+        Assert.True(barrel == null, "the friend broke the barrel here too");
+
+        int gold = FileBasedPrefs.GetInt("money", 0), sent = BoltNetwork.SentToRemote.Count;
+        GlobalEvent_GetMoney share = GlobalEvent_GetMoney.Create(Bolt.GlobalTargets.Others);
+        share.ValueGold = 25;
+        BoltNetwork.Receive(share, friend);
+        GlobalEvent_GetXP xpShare = GlobalEvent_GetXP.Create(Bolt.GlobalTargets.Others);
+        xpShare.Value = 4;
+        float xpNow = me.xp_cur;
+        BoltNetwork.Receive(xpShare, friend);
+        World.Frames(2);
+        Assert.Equal(gold + 25, FileBasedPrefs.GetInt("money", 0));
+        Assert.True(me.xp_cur > xpNow, "the friend's XP share");
+        Assert.Equal(sent, BoltNetwork.SentToRemote.Count); // a share is not shared again
+
+        Assert.Empty(Host.Exceptions);
+
+        int deep = GameManager.Instance.curDungLvl;
+        BoltNetwork.Receive(Event_OnUseUO.Create(Object.FindObjectOfType<UO_Stairs>().GetComponent<BoltEntity>()), friend);
+        for (int i = 0; i < 20 && friend.Streamed.Count < 2; i++)
+            World.Frames(60);
+        Assert.Equal(deep + 1, DungeonNetworkManager.Instance.state.FloorDeep);
+        if (World.Scene.StartsWith("floor_")) // not a shop, an ambush or a treasury, which the stairs may lead to at random
+            Assert.Equal(2, friend.Streamed.Count);
+    }
+
+    [Fact]
+    public void N3_JoinedClient_BuildsTheFloorTheHostStreams()
+    {
+        OpenWorld(Account);
+        Room("Knights", "1.28");
+        OpenLobby();
+        Click("JoinButton");
+        BoltEntity dungeon = BoltNetwork.InstantiateRemote(NetworkConnectManager.Instance.DungeonNetworkManagerPrefab, BoltNetwork.Server);
+        dungeon.GetComponent<DungeonNetworkManager>().state.FloorDeep = 2;
+        LobbyPlayer me = NetworkConnectManager.Instance.MyEntity.GetComponent<LobbyPlayer>();
+        Click("RoomStartButton");
+        Assert.True(me.state.Ready);
+
+        bool[,] map = new bool[40, 30];
+        for (int x = 5; x < 30; x++)
+            for (int y = 5; y < 12; y++)
+                map[x, y] = true;
+        BoltNetwork.LoadSceneFromServer("floor_catacombs");
+        World.Frames(60);
+        Assert.IsType<GlobalEvent_ForceDungRequest>(BoltNetwork.SentToRemote.Last());
+        BoltNetwork.ReceiveStream(BoltNetwork.Server, GlobalEventListener_Dungeon.dungeon, map.SerializeToByteArray());
+        World.Frames(60);
+        Generation gen = GenerationManager.Instance.GEN;
+        Assert.Equal(2, GameManager.Instance.curDungLvl);
+        Assert.True(gen.tilemap_Floor.HasTile(new Vector3Int(10, 8, 0)));
+        Assert.False(gen.tilemap_Floor.HasTile(new Vector3Int(35, 20, 0)));
     }
 
     [Fact]

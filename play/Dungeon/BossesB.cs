@@ -79,6 +79,10 @@ public static partial class Bosses
                 MB_ZG_ThrowSpear thr = ScriptableObject.CreateInstance<MB_ZG_ThrowSpear>();
                 thr.Evnt = MB_ZG_ThrowSpear.events.throwSpear;
                 anim.AddStateBehaviour("AttackThrowSpear", thr);
+                anim.MapInteger("throwState", 2, "GetSpear");
+                MB_ZG_ThrowSpear get = ScriptableObject.CreateInstance<MB_ZG_ThrowSpear>();
+                get.Evnt = MB_ZG_ThrowSpear.events.getSpear;
+                anim.AddStateBehaviour("GetSpear", get);
             });
         }
     }

@@ -18,6 +18,7 @@ public static class ClassKit
             State(anim, "WizHeal", "WizEvent", 2);
         State(anim, "knives360", "ThrowKnives", null);
         State(anim, "BackRoll", "BackRollEvent", 1.5f);
+        anim.AddStateEvent("ArchExpl", "ExplosionEvent", 0);
         anim.AddStateEvent("hunterSpec", "HunterSign");
         anim.MapBool("bersRotateLoop", "bersRotateLoop");
         anim.MapBool("WizSpecial", "WizSpecial");
@@ -32,7 +33,7 @@ public static class ClassKit
         pc.necroArrows = new[] { necroArrow, necroArrow, necroArrow };
         pc.necroSoul = necroArrow;
         particles = particles ?? Make.Prefab("Particles", p => p.AddComponent<SpriteRenderer>());
-        pc.rollParticles = pc.healParticles = pc.fireExpl = pc.hunterSignParticles = particles;
+        pc.rollParticles = pc.healParticles = pc.fireExpl = pc.hunterSignParticles = pc.ExplClouds = particles;
         pc.GetComponent<Character>().FireCoroutineSound = new[] { Make.Clip("DarkFire") };
 
         sign = sign ?? Effect<Debuff>("HunterSignDebuff", d => { d.debuffType = DebuffTypes.HunterSign; d.value = 0.2f; });

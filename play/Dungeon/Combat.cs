@@ -8,11 +8,11 @@ public static class Combat
     static Debuff poison;
     static GameObject spikes, cloud, water, spring, door;
 
-    /// <summary>The class parts of a player prefab: the archer's hiding (DarkOn state, event ChangeAlpha), the necromancer's summoning (WizHeal state, event WizEvent(2)) and skeletons.</summary>
+    /// <summary>The class parts of a player prefab: the archer's hiding and the berserker's leap (DarkOn state, event ChangeAlpha), the necromancer's summoning (WizHeal state, event WizEvent(2)) and skeletons.</summary>
     public static void Arm(PlayerController pc, Animator anim, CharacterClasses cls)
     {
         ClassKit.Arm(pc, anim, cls);
-        if (cls == CharacterClasses.ARCHER)
+        if (cls == CharacterClasses.ARCHER || cls == CharacterClasses.BERSERKER)
         {
             anim.MapTrigger("DarkOn", "DarkOn");
             anim.AddStateEvent("DarkOn", "ChangeAlpha");

@@ -57,6 +57,7 @@ public static class Floors
                     col.radius = 0.5f;
                     p.AddComponent<UO_Stairs>();
                     p.AddComponent<UsableObject>();
+                    p.AddComponent<BoltEntity>().gameObject.AddComponent<UsableObjectPhotonController>();
                 });
             return stairs;
         }
@@ -79,6 +80,7 @@ public static class Floors
                     GameObject gold = Resources.Load<GameObject>("_DropGold");
                     if (gold)
                         box.coinsDrop.Add(gold);
+                    p.AddComponent<BoltEntity>().gameObject.AddComponent<ContainerNetworkController>();
                 });
             return barrel;
         }
@@ -132,6 +134,7 @@ public static class Floors
             ai.obstaclesLayer = (1 << Layers.Walls) | (1 << Layers.Obstacles);
             ai.speed_move = 4f;
             ai.behaviorsList = new List<AIController.BEHAVIORS> { AIController.BEHAVIORS.COMBAT_MELEE };
+            p.AddComponent<BoltEntity>().gameObject.AddComponent<CreaturePhotonController>();
         });
     }
 

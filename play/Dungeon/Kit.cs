@@ -101,7 +101,7 @@ public static class Kit
             {
                 p.AddComponent<SpriteRenderer>();
                 p.AddComponent<RandomSprite>();
-                p.AddComponent<BloodPhotonController>();
+                p.AddComponent<BoltEntity>().gameObject.AddComponent<BloodPhotonController>();
             });
         Make.Go("Blood", go.transform, false).AddComponent<BloodManager>().bloodPrefab = blood;
         go.transform.Find("Blood").gameObject.SetActive(true);
@@ -275,11 +275,12 @@ public static class Kit
             MeshRenderer fow = Make.Go<MeshRenderer>("FogOfWarReveal", p.transform);
             fow.sharedMaterial = Fog;
             p.AddComponent<FogOfWarPlayer>().FogOfWarRenderer = fow;
-            p.AddComponent<CharacterPhotonController>();
+            p.AddComponent<BoltEntity>().gameObject.AddComponent<CharacterPhotonController>();
             Serialized(ch);
             PlayerController pc = Serialized(p.AddComponent<PlayerController>());
             pc.wizShield = shield;
             pc.darkFlame = Make.Go("DarkFlame", p.transform, false);
+            pc.BersMoveToTargetTrail = Make.Go("BersTrail", p.transform, false);
             pc.targets = (1 << Layers.Mobs) | (1 << Layers.Destructible);
             pc.obstaclesLayer = (1 << Layers.Walls) | (1 << Layers.Obstacles);
             pc.targetCursor = cursor;

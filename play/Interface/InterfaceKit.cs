@@ -65,7 +65,7 @@ public static class InterfaceKit
         {
             p.AddComponent<SpriteRenderer>();
             p.AddComponent<RandomSprite>().sprites = new[] { Make.Sprite("blood0"), Make.Sprite("blood1") };
-            p.AddComponent<BloodPhotonController>();
+            p.AddComponent<BoltEntity>().gameObject.AddComponent<BloodPhotonController>();
             p.AddComponent<PoisonTrigger>();
             p.AddComponent<RandomRotationOnStart>();
         });

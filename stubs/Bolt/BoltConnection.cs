@@ -1,4 +1,5 @@
-// Stand-in for BoltConnection (Photon Bolt): the link to another peer; in the loopback only a client's link to its server exists.
+// Stand-in for BoltConnection (Photon Bolt): the link to another peer: a client's link to its server, or (host hook
+// BoltNetwork.AddRemoteClient) a server's link to a client on another machine.
 using Bolt;
 using UdpKit;
 
@@ -24,11 +25,11 @@ public class BoltConnection
     public void StreamBytes(UdpChannelName channel, byte[] data)
     {
         if (!IsConnected) return;
-        BytesStreamed += data == null ? 0 : data.Length;
+        Streamed.Add(data);
     }
 
-    /// <summary>Bytes handed to StreamBytes so far.</summary>
-    public long BytesStreamed { get; private set; }
+    /// <summary>Host hook: the data handed to StreamBytes so far, oldest first.</summary>
+    public readonly System.Collections.Generic.List<byte[]> Streamed = new System.Collections.Generic.List<byte[]>();
 
     public void Disconnect()
     {

@@ -1,4 +1,5 @@
-// Stand-in for BoltEntity (Photon Bolt): a networked object; attached ones are owned by this machine and hand out their state.
+// Stand-in for BoltEntity (Photon Bolt): a networked object; attached ones are owned by this machine (or, through the host hook
+// BoltNetwork.InstantiateRemote, by a peer on another machine) and hand out their state.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,6 +18,7 @@ public class BoltEntity : MonoBehaviour
     int m_ControlId;
     int m_InstantiatedId;
     internal NetworkId m_NetworkId;
+    internal BoltConnection m_Source;
     EntityBehaviour[] m_AttachedBehaviours = new EntityBehaviour[0];
 
     internal bool m_Attached { get { return m_AttachedId != 0 && m_AttachedId == GetInstanceID(); } }
@@ -29,8 +31,8 @@ public class BoltEntity : MonoBehaviour
 
     public bool IsAttached { get { return m_Attached && BoltNetwork.IsRunning; } }
 
-    /// <summary>Every attached entity is made on this machine, so this machine owns it.</summary>
-    public bool IsOwner { get { return IsAttached; } }
+    /// <summary>An attached entity made on this machine is owned here; one from a remote peer is owned there.</summary>
+    public bool IsOwner { get { return IsAttached && m_Source == null; } }
 
     public bool HasControl
     {
@@ -45,7 +47,7 @@ public class BoltEntity : MonoBehaviour
     public NetworkId NetworkId { get { return m_NetworkId; } }
 
     /// <summary>The connection this entity came from; null for entities made here.</summary>
-    public BoltConnection Source { get { return null; } }
+    public BoltConnection Source { get { return m_Source; } }
 
     /// <summary>The remote connection given control; null while this machine keeps it.</summary>
     public BoltConnection Controller { get; private set; }
@@ -121,6 +123,7 @@ public class BoltEntity : MonoBehaviour
         // the behaviours seen at attach: when the object is being destroyed some may already be gone
         foreach (EntityBehaviour b in m_AttachedBehaviours) b.Detached();
         m_AttachedId = 0;
+        m_Source = null;
         HasControl = false;
         Controller = null;
     }
@@ -131,7 +134,7 @@ public class BoltEntity : MonoBehaviour
         foreach (EntityBehaviour b in GetComponents<EntityBehaviour>())
         {
             if (!b || !b.enabled) continue;
-            b.SimulateOwner();
+            if (IsOwner) b.SimulateOwner();
             if (HasControl) b.SimulateController();
         }
     }

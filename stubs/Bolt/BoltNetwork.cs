@@ -122,6 +122,17 @@ public static class BoltNetwork
             Debug.LogError("BoltNetwork.LoadScene: only the server loads scenes");
             return;
         }
+        Load(scene);
+    }
+
+    /// <summary>Host hook: the server on another machine loads a scene, and this client loads it too.</summary>
+    public static void LoadSceneFromServer(string scene)
+    {
+        if (IsClient) Load(scene);
+    }
+
+    static void Load(string scene)
+    {
         foreach (GlobalEventListenerBase l in Listeners()) l.SceneLoadLocalBegin(scene);
         UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = null;
         loaded = (loadedScene, mode) =>
@@ -247,6 +258,62 @@ public static class BoltNetwork
         evnt.FromSelf = true;
         evnt.RaisedBy = null;
         s_Events.Add(evnt);
+        if ((s_Server != null || s_Connections.Count > 0) && ReachesOthers(evnt)) SentToRemote.Add(evnt);
+    }
+
+    // ---- host hooks: the peers on other machines (a test or a tool plays them) ----
+
+    /// <summary>Host hook: the events this machine sent that reach peers on other machines, oldest first.</summary>
+    public static readonly List<Bolt.Event> SentToRemote = new List<Bolt.Event>();
+
+    /// <summary>Host hook: a client on another machine joins this server's session (Connected to every listener).</summary>
+    public static BoltConnection AddRemoteClient(IProtocolToken token = null)
+    {
+        BoltConnection connection = new BoltConnection(new UdpEndPoint(0x7F000001, (ushort)(54322 + s_Connections.Count)), token);
+        s_Connections.Add(connection);
+        if (BoltMatchmaking.CurrentSession != null) BoltMatchmaking.CurrentSession.ConnectionsCurrent++;
+        foreach (GlobalEventListenerBase l in Listeners()) l.Connected(connection);
+        return connection;
+    }
+
+    /// <summary>Host hook: an entity a peer on another machine made arrives here, owned there (Source is its connection).</summary>
+    public static BoltEntity InstantiateRemote(GameObject prefab, BoltConnection source)
+    {
+        GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+        BoltEntity entity = go.GetComponent<BoltEntity>() ?? go.AddComponent<BoltEntity>();
+        entity.m_Instantiated = true;
+        entity.m_Source = source;
+        AttachEntity(entity);
+        return entity;
+    }
+
+    /// <summary>Host hook: an event a peer on another machine sent, delivered here on Bolt's next frame.</summary>
+    public static void Receive(Bolt.Event evnt, BoltConnection from)
+    {
+        if (!IsRunning) return;
+        evnt.FromSelf = false;
+        evnt.RaisedBy = from;
+        s_Events.Add(evnt);
+    }
+
+    /// <summary>Host hook: bytes a peer on another machine streamed to this one, handed to the listeners on Bolt's next frame.</summary>
+    public static void ReceiveStream(BoltConnection from, UdpChannelName channel, byte[] data)
+    {
+        Post(() =>
+        {
+            foreach (GlobalEventListenerBase l in Listeners()) l.StreamDataReceived(from, new UdpStreamData { Channel = channel, Data = data });
+        });
+    }
+
+    static bool ReachesOthers(Bolt.Event evnt)
+    {
+        if (evnt.IsGlobalEvent)
+            return evnt.m_GlobalTargets == GlobalTargets.Everyone || evnt.m_GlobalTargets == GlobalTargets.Others
+                || (evnt.m_GlobalTargets == GlobalTargets.OnlyServer && IsClient) || (evnt.m_GlobalTargets == GlobalTargets.AllClients && IsServer);
+        BoltEntity entity = evnt.m_Entity;
+        return evnt.m_EntityTargets == EntityTargets.Everyone || evnt.m_EntityTargets == EntityTargets.EveryoneExceptOwner
+            || (evnt.m_EntityTargets == EntityTargets.OnlyOwner && entity && !entity.IsOwner)
+            || (evnt.m_EntityTargets == EntityTargets.OnlyController && entity && entity.Controller != null);
     }
 
     internal static void Poll(BoltPoll poll)
@@ -338,6 +405,7 @@ public static class BoltNetwork
         if (evnt.IsGlobalEvent)
         {
             bool here = evnt.m_GlobalTargets == GlobalTargets.Everyone
+                || (evnt.m_GlobalTargets == GlobalTargets.Others && !evnt.FromSelf)
                 || (evnt.m_GlobalTargets == GlobalTargets.OnlyServer && IsServer)
                 || (evnt.m_GlobalTargets == GlobalTargets.AllClients && IsClient);
             if (!here) return; // the other peers are not on this machine
@@ -346,7 +414,7 @@ public static class BoltNetwork
         }
         BoltEntity entity = evnt.m_Entity;
         if (!entity || !entity.m_Attached) return;
-        bool deliver = evnt.m_EntityTargets == EntityTargets.Everyone || evnt.m_EntityTargets == EntityTargets.OnlySelf
+        bool deliver = evnt.m_EntityTargets == EntityTargets.Everyone || (evnt.m_EntityTargets == EntityTargets.OnlySelf && evnt.FromSelf)
             || (evnt.m_EntityTargets == EntityTargets.OnlyOwner && entity.IsOwner)
             || (evnt.m_EntityTargets == EntityTargets.OnlyController && entity.HasControl)
             || (evnt.m_EntityTargets == EntityTargets.EveryoneExceptOwner && !entity.IsOwner);
@@ -399,6 +467,7 @@ public static class BoltNetwork
         s_Connections.Clear();
         s_Steps.Clear();
         s_Events.Clear();
+        SentToRemote.Clear();
         BoltMatchmaking.Clear();
     }
 }

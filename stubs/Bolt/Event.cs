@@ -18,7 +18,7 @@ namespace Bolt
             m_EntityTargets = targets;
         }
 
-        /// <summary>True when this machine raised the event (always so in the loopback).</summary>
+        /// <summary>True when this machine raised the event (false for one from BoltNetwork.Receive).</summary>
         public bool FromSelf { get; internal set; }
 
         /// <summary>The connection it came through; null when raised here.</summary>

@@ -38,6 +38,7 @@ namespace UnityEngine
         internal readonly Dictionary<string, float> lengths = new Dictionary<string, float>();
         internal readonly Dictionary<string, string> triggerStates = new Dictionary<string, string>();
         internal readonly Dictionary<string, string> boolStates = new Dictionary<string, string>();
+        internal readonly Dictionary<string, string> intStates = new Dictionary<string, string>();
     }
 
     public class StateMachineBehaviour : ScriptableObject
@@ -120,6 +121,12 @@ namespace UnityEngine
             boolStates[param] = stateName;
         }
 
+        // Host hook: this integer set to this value plays the state.
+        public void MapInteger(string param, int value, string stateName)
+        {
+            Hooks.intStates[param + "=" + value] = stateName;
+        }
+
         public static int StringToHash(string name)
         {
             unchecked
@@ -142,7 +149,13 @@ namespace UnityEngine
 
         public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
         public float GetFloat(int id) { return GetFloat(NameOf(id)); }
-        public void SetInteger(string name, int value) { ints[name] = value; }
+        public void SetInteger(string name, int value)
+        {
+            bool changed = GetInteger(name) != value;
+            ints[name] = value;
+            string target;
+            if (changed && Hooks.intStates.TryGetValue(name + "=" + value, out target)) Enter(target);
+        }
         public void SetInteger(int id, int value) { SetInteger(NameOf(id), value); }
         public int GetInteger(string name) { int v; return ints.TryGetValue(name, out v) ? v : 0; }
         public int GetInteger(int id) { return GetInteger(NameOf(id)); }

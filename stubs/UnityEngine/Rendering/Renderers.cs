@@ -96,7 +96,7 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        private Vector3[] positions = new Vector3[0];
+        private Vector3[] positions = new Vector3[2]; // a new LineRenderer holds two points, as in Unity
         public bool loop;
         public bool useWorldSpace = true;
         public float startWidth = 1f;
