@@ -74,6 +74,22 @@ public class CombatTests
     }
 
     [Fact]
+    public void LockedTargetDropsBeyondAboutFourUnits()
+    {
+        Character p = Floor("_ambush");
+        Mob rat = Rat(p);
+        World.Frames(2);
+        Hold(KeyCode.F, 1);
+        Assert.True(p.ctrl.lockTarget);
+        rat.transform.position = p.transform.position + new Vector3(4f, 0);
+        World.Frames(2);
+        Assert.True(p.ctrl.lockTarget);
+        rat.transform.position = p.transform.position + new Vector3(4.5f, 0);
+        World.Frames(2);
+        Assert.False(p.ctrl.lockTarget);
+    }
+
+    [Fact]
     public void StrengthAttackWithoutStaminaShowsNoMp()
     {
         Character p = Floor("_ambush");
