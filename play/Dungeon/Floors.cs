@@ -174,8 +174,7 @@ public static class Floors
         GameObject genGo = Make.Go("Generation", gm.transform);
         GenerationManager manager = genGo.AddComponent<GenerationManager>();
         manager.mapType = type;
-        manager.width = 30;
-        manager.height = 30;
+        manager.width = manager.height = type == c.MapTypes.PALACE ? 40 : 30; // a palace keeps 8 cells clear at each edge: a first room in a corner of 30 has no side for a neighbour
         manager.roomsCount = 8;
         Generation gen = Kit.Serialized(type == c.MapTypes.PALACE ? genGo.AddComponent<GeneratePalace>() : (Generation)genGo.AddComponent<GenerateCatacombs>());
         gen.tilemap_Floor = floor;
