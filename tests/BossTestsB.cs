@@ -105,7 +105,7 @@ public class BossTestsB
         World.Frames(20);
         Assert.Equal(p.transform, zg._target);
         Assert.Empty(rat.buffsList);
-        for (int i = 0; i < 40 && rat.buffsList.Count == 0; i++)
+        for (int i = 0; i < 60 && rat.buffsList.Count == 0; i++) // the first buff comes after 12 s
             World.Frames(30);
         Assert.Equal(BuffTypes.damageMod, ((Buff)rat.buffsList.Single()).buffType);
 

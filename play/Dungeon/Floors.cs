@@ -163,6 +163,7 @@ public static class Floors
         Tiles();
         GameManager gm = Kit.Gameplay();
         Transform grid = Make.Go<Grid>("Grid").transform;
+        grid.position = new Vector3(-0.5f, -0.5f); // cell (x, y) centred on (x, y), where Generation puts the player, mobs, shadows and breakable walls
         Tilemap floor = Map("Floor", grid);
         Tilemap top = Map("FloorTop", grid);
         Tilemap walls = Map("Walls", grid);
@@ -209,6 +210,7 @@ public static class Floors
         Tiles();
         GameManager gm = Kit.Gameplay();
         Transform grid = Make.Go<Grid>("Grid").transform;
+        grid.position = new Vector3(-0.5f, -0.5f); // cell (x, y) centred on (x, y), as on the generated floors
         Tilemap floor = Map("Floor", grid);
         Tilemap walls = Map("Walls", grid);
         walls.gameObject.layer = Layers.Walls;
