@@ -63,15 +63,7 @@ public static partial class Bosses
                 b.realAxeTransform = Make.Go("Axe", p.transform).transform;
                 b.throwAxePrefab = Thrown("ThrownAxe");
                 b.chain = Make.Go<LineRenderer>("Chain", p.transform);
-                Buff rage = ScriptableObject.CreateInstance<Buff>();
-                rage.name = "GuardianRage";
-                rage.buffType = BuffTypes.damageMod;
-                rage.value = 0.3f;
-                rage.time = rage.timeReal = 6f;
-                rage.icon = Make.Sprite(rage.name);
-                rage.Custom_TitleEN = rage.Custom_TitleRU = rage.name;
-                rage.Custom_DescrEN = rage.Custom_DescrRU = "";
-                b.MagicBuffsList.Add(rage);
+                b.MagicBuffsList.Add(ClassKit.Effect<Buff>("GuardianRage", rage => { rage.buffType = BuffTypes.damageMod; rage.value = 0.3f; }));
                 Attacks(anim, "AttackEvent", "AttackRange", "AttackRange2", "AttackLunge");
                 Attacks(anim, "ThrowAxe", "AttackThrowAxe");
                 Attacks(anim, "BuffFriends", "FriendsBuff");

@@ -90,21 +90,22 @@ public static class ClassKit
         });
     }
 
-    static T Effect<T>(string name, System.Action<T> fill) where T : ScriptableObject
+    /// <summary>A buff or debuff asset named, titled and iconed by its name, lasting time seconds.</summary>
+    public static T Effect<T>(string name, System.Action<T> fill, float time = 6f) where T : ScriptableObject
     {
         T e = ScriptableObject.CreateInstance<T>();
         e.name = name;
         fill(e);
         if (e is Buff b)
         {
-            b.time = b.timeReal = 6f;
+            b.time = b.timeReal = time;
             b.icon = Make.Sprite(name);
             b.Custom_TitleEN = b.Custom_TitleRU = name;
             b.Custom_DescrEN = b.Custom_DescrRU = "";
         }
         if (e is Debuff d)
         {
-            d.time = d.timeReal = 6f;
+            d.time = d.timeReal = time;
             d.icon = Make.Sprite(name);
             d.Custom_TitleEN = d.Custom_TitleRU = name;
             d.Custom_DescrEN = d.Custom_DescrRU = "";

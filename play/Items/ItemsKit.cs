@@ -40,20 +40,14 @@ public static class ItemsKit
     }
 
     /// <summary>The chest in the room: a usable object (UO_Chest) the player walks up to and uses.</summary>
-    public static GameObject ChestObject(Vector2 position, Transform parent = null)
+    public static UO_Chest ChestObject(Vector2 position, Transform parent = null)
     {
-        GameObject go = Make.Go("HomeChest", parent, false);
-        go.transform.position = position;
-        go.AddComponent<SpriteRenderer>().sprite = Make.Sprite("chest");
-        go.AddComponent<UsableObject>();
-        CircleCollider2D trigger = go.AddComponent<CircleCollider2D>();
-        trigger.isTrigger = true;
-        trigger.radius = 0.6f;
-        UO_Chest uo = go.AddComponent<UO_Chest>();
-        uo.Title_EN = "Chest";
-        uo.Title_RU = "Сундук";
-        go.SetActive(true);
-        return go;
+        return UsableKit.Usable<UO_Chest>("HomeChest", position, parent, uo =>
+        {
+            uo.GetComponent<CircleCollider2D>().radius = 0.6f;
+            uo.Title_EN = "Chest";
+            uo.Title_RU = "Сундук";
+        });
     }
 
     /// <summary>The side room _shop: the home chest with its screen, and the trader, an NPC whose use spot (UO_Shop) opens the sell screen.</summary>

@@ -23,8 +23,8 @@ public static class UsableKit
         if (registered)
             return;
         registered = true;
-        altarBuff = NewBuff("AltarBuff", 0.25f, 30f);
-        summonBuff = NewBuff("SummonBuff", 0f, 30f);
+        altarBuff = ClassKit.Effect<Buff>("AltarBuff", b => { b.buffType = BuffTypes.damageMod; b.value = 0.25f; }, 30f);
+        summonBuff = ClassKit.Effect<Buff>("SummonBuff", b => b.buffType = BuffTypes.damageMod, 30f);
         torch = ScriptableObject.CreateInstance<SO_ItemTrash>();
         torch.name = torch.Name = "torch";
         torch.TitleEN = torch.TitleRU = "Torch";
@@ -266,16 +266,4 @@ public static class UsableKit
         p.AddComponent<UsableObject>();
     }
 
-    static Buff NewBuff(string name, float value, float time)
-    {
-        Buff b = ScriptableObject.CreateInstance<Buff>();
-        b.name = name;
-        b.buffType = BuffTypes.damageMod;
-        b.value = value;
-        b.time = b.timeReal = time;
-        b.icon = Make.Sprite(name);
-        b.Custom_TitleEN = b.Custom_TitleRU = name;
-        b.Custom_DescrEN = b.Custom_DescrRU = "";
-        return b;
-    }
 }

@@ -279,12 +279,7 @@ public static class BoltNetwork
     /// <summary>Host hook: an entity a peer on another machine made arrives here, owned there (Source is its connection).</summary>
     public static BoltEntity InstantiateRemote(GameObject prefab, BoltConnection source)
     {
-        GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab);
-        BoltEntity entity = go.GetComponent<BoltEntity>() ?? go.AddComponent<BoltEntity>();
-        entity.m_Instantiated = true;
-        entity.m_Source = source;
-        AttachEntity(entity);
-        return entity;
+        return AttachNew((GameObject)UnityEngine.Object.Instantiate(prefab), source);
     }
 
     /// <summary>Host hook: an event a peer on another machine sent, delivered here on Bolt's next frame.</summary>
@@ -350,7 +345,7 @@ public static class BoltNetwork
         foreach (GlobalEventListenerBase l in Listeners()) l.EntityDetached(entity);
     }
 
-    static BoltEntity AttachNew(GameObject go)
+    static BoltEntity AttachNew(GameObject go, BoltConnection source = null)
     {
         if (!go)
         {
@@ -364,6 +359,7 @@ public static class BoltNetwork
         }
         BoltEntity entity = go.GetComponent<BoltEntity>() ?? go.AddComponent<BoltEntity>();
         entity.m_Instantiated = true;
+        entity.m_Source = source;
         AttachEntity(entity);
         return entity;
     }
