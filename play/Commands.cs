@@ -58,17 +58,22 @@ public static class Commands
         return true;
     }
 
-    public static void Key(string key, int frames)
+    public static void Key(string keys, int frames)
     {
-        KeyCode code;
-        if (!Enum.TryParse(key, true, out code))
+        var codes = new System.Collections.Generic.List<KeyCode>();
+        foreach (string key in keys.Split('+'))
         {
-            Console.WriteLine("no key named " + key);
-            return;
+            KeyCode code;
+            if (!Enum.TryParse(key, true, out code))
+            {
+                Console.WriteLine("no key named " + key);
+                return;
+            }
+            codes.Add(code);
         }
-        Input.PressKey(code);
+        codes.ForEach(Input.PressKey);
         Host.RunFrames(Math.Max(1, frames));
-        Input.ReleaseKey(code);
+        codes.ForEach(Input.ReleaseKey);
         Host.RunFrames(1);
     }
 
