@@ -80,6 +80,10 @@ public static partial class Scenes
         Make.Button("ButtonNext", canvas.transform, bm.ButNext, "NEXT");
         Make.Button("ButtonSettings", canvas.transform, () => bm.ShowSettings(true), "SETTINGS");
         Make.Button("ButtonExit", canvas.transform, bm.ButtonShowExitWarning, "EXIT");
+        Make.Button("ButtonLeaderboard", canvas.transform, bm.ShowLeadership, "LEADERBOARD");
+        Make.Button("ButtonAchievements", canvas.transform, bm.ShowAchievements, "ACHIEVEMENTS");
+        Make.Button("ButtonComunity", canvas.transform, bm.Comunity, "COMMUNITY");
+        Make.Button("ButtonSupport", canvas.transform, bm.SupportMessage, "SUPPORT");
         bm.bestiaryButton = Make.Go("ButtonBestiary", canvas.transform);
         InterfaceKit.Camp(canvas.transform, bm);
 
@@ -92,6 +96,8 @@ public static partial class Scenes
         Transform save = settings.transform.Find("SaveLoad");
         Make.Button("ButtonLocalSave", save, bm.LocalSave, "SAVE");
         Make.Button("ButtonLocalLoad", save, bm.LocalLoad, "LOAD");
+        Make.Button("ButtonCloudSave", save, bm.CloudSave, "CLOUD SAVE");
+        Make.Button("ButtonCloudLoad", save, bm.CloudLoad, "CLOUD LOAD");
         Make.Button("ButtonReset", save, () => bm.ButResetWarning(true), "RESET");
         Make.Button("ButtonSettingsClose", settings.transform, () => bm.ShowSettings(false), "CLOSE");
 
@@ -110,13 +116,29 @@ public static partial class Scenes
         Make.Text("SaveCompleteText", bm.SaveGameCompleteWarning.transform);
         Make.Button("ButtonSaveOk", bm.SaveGameCompleteWarning.transform, bm.CloseLoadWarning);
         bm.InviteWindow = Make.Go("InviteWindow", canvas.transform, false);
+        Make.Button("ButtonInviteContinue", bm.InviteWindow.transform, bm.InviteContinue, "JOIN");
+        Make.Button("ButtonInviteCancel", bm.InviteWindow.transform, bm.InviteCancel, "NO");
         bm.InviteRateWindow = Make.Go("InviteRateWindow", canvas.transform, false);
+        Make.Button("ButtonRateContinue", bm.InviteRateWindow.transform, bm.InviteRateContinue, "RATE");
+        Make.Button("ButtonRateCancel", bm.InviteRateWindow.transform, bm.InviteRateCancel, "NO");
         bm.LockScreen = Make.Go("LockScreen", canvas.transform);
-        bm.SetComunityScreen = CampKit.Panel("ComunityScreen", canvas.transform);
+        bm.SetComunityScreen = CampKit.Panel("ComunityScreen", canvas.transform, false);
+        string[] sites = { "Facebook", "VK", "Forum", "Reddit" };
+        for (int i = 0; i < sites.Length; i++)
+        {
+            int index = i;
+            Make.Button("ButtonComunity" + sites[i], bm.SetComunityScreen.transform, () => bm.ComunityConfirm(index), sites[i].ToUpper());
+        }
+        Make.Button("ButtonComunityClose", bm.SetComunityScreen.transform, () =>
+        {
+            bm.SetComunityScreen.GetComponent<PRUI_Controller>().Hide();
+            bm.ComunityClose();
+        }, "X");
         bm.InviteUltimate = CampKit.Panel("InviteUltimate", canvas.transform);
         bm.UltimateButton = Make.Go("ButtonUltimate", canvas.transform);
         bm.UltimateButton.AddComponent<Animation>();
         bm.DailyXP_go = Make.Go("DailyXP", canvas.transform, false);
+        Make.Button("ButtonDailyXPClose", bm.DailyXP_go.transform, bm.DailyClose, "OK");
         bm.days = new Text[0];
         bm.bonuses = new Text[0];
         bm.scroll_ult = Make.Go<Scrollbar>("ScrollUlt", canvas.transform);

@@ -6,11 +6,11 @@ public static class CampKit
 {
     static GameObject gem;
 
-    /// <summary>A window the scripts show and hide (PRUI_Controller with its Animator).</summary>
+    /// <summary>A window the scripts show and hide (PRUI_Controller with its Animator, whose Hide state turns it off).</summary>
     public static GameObject Panel(string name, Transform parent, bool active = true)
     {
-        GameObject go = Make.Go(name, parent, active);
-        go.AddComponent<PRUI_Controller>();
+        GameObject go = ShopKit.Window(name, parent);
+        go.SetActive(active);
         return go;
     }
 

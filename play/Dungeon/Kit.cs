@@ -70,7 +70,8 @@ public static class Kit
         if (!MusicController.Instance)
             UnityEngine.Object.Instantiate(MenuKit.Camera).name = "CAMERA";
         MenuKit.Fading(root);
-        MenuKit.Settings(ui);
+        SettingsManager settings = MenuKit.Settings(ui);
+        Make.Button("SettingsClose", settings.transform, () => settings.ShowSettings(false), "CLOSE");
         Make.Go<EventSystem>("EventSystem", root);
         UsableKit.Ui(gm, ui);
 
@@ -111,6 +112,7 @@ public static class Kit
         WorldKit.Journal(gm, ui.Find("HUD"), gm.Inventory.transform.Find("InvScreen_Quests"));
         gm.PauseScreen = Make.Go("PauseScreen", ui, false);
         Make.Button("ResumeButton", gm.PauseScreen.transform, () => gm.ShowPauseMenu(false), "Resume");
+        Make.Button("SettingsButton", gm.PauseScreen.transform, () => settings.ShowSettings(true), "Settings");
         gm.DeathScreen = Make.Go("DeathScreen", ui, false);
         Make.Text("DeathText", gm.DeathScreen.transform, "YOU DIED");
 

@@ -295,7 +295,7 @@ public static class InterfaceKit
             rtb.buttons[i] = Make.Button("RTB_" + names[i], go.transform, () => rtb.ChangeTab(index));
             rtb.bars[i] = Make.Go("RTB_bar_" + names[i], go.transform);
         }
-        rtb.MapFullscreen = Make.Go<PRUI_Controller>("MapFullscreen", go.transform, false).gameObject;
+        rtb.MapFullscreen = CampKit.Panel("MapFullscreen", go.transform, false);
         rtb.FOW_go = Make.Go("FogOfWar", go.transform);
         rtb.FOW_go.AddComponent<MeshRenderer>().sharedMaterial = Kit.Fog;
         go.SetActive(true);

@@ -120,7 +120,7 @@ public static class ShopKit
     }
 
     // a PRUI window whose hide trigger switches it off
-    static GameObject Window(string name, Transform parent)
+    public static GameObject Window(string name, Transform parent)
     {
         GameObject go = Make.Go(name, parent);
         Animator anim = go.AddComponent<Animator>();

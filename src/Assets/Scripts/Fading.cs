@@ -127,7 +127,7 @@ public class Fading : MonoBehaviour
 
 		fadeImage.color = Color.clear;
 
-		GameManager.Instance.SavePrefs();
+		if (GameManager.Instance) GameManager.Instance.SavePrefs();
 
 		while (fadeImage.color != Color.black)
 		{

@@ -857,7 +857,7 @@ public class BaseManager : MonoBehaviour
 
                 int tempLvl = 0;
                 foreach (var b in buildingsDB) tempLvl += b.lvl;
-                Debug.Log("Current lvl: " + tempLvl + ", old lvl: " + SD.guildLvl);
+                Debug.Log("Current lvl: " + tempLvl + ", old lvl: " + SD?.guildLvl);
                 if (SD == null || tempLvl >= SD.guildLvl)
                 {
                     if (!UnityEngine.Android.Permission.HasUserAuthorizedPermission(UnityEngine.Android.Permission.ExternalStorageWrite))

@@ -58,14 +58,11 @@ public class GameManager : MonoBehaviour
     public InventoryManager Inventory;
     public GameObject PauseScreen;
     public GameObject DeathScreen;
-    public GameObject StickSettingsScreen;
     public ChestContainer Chest;
     public HiringController Hiring;
     public Help HelpBox;
     public GameObject MessagePanel;
     public Text MessageText;
-    public GameObject PenMessagePanel;
-    public Text PenMessageText;
     public GameObject BlackScreen;
     public GameObject InvNewIcon;
     public bool showInvNew;
@@ -99,7 +96,7 @@ public class GameManager : MonoBehaviour
     [HideInInspector] public Door doorObj;
     UsableObject curUO;
     ItemDrop curDrop;
-    Coroutine messageCoroutine, penCoroutine;
+    Coroutine messageCoroutine;
 
     public bool isConnected { get { return BoltNetwork.IsConnected; } }
 
@@ -135,6 +132,9 @@ public class GameManager : MonoBehaviour
     {
         ChangeInputType((int)inputType);
         LoadStickSettings();
+        // the settings under this canvas woke with the scene (the floor's scripts read SettingsManager.Instance); shut until the pause screen opens it
+        if (SettingsManager.Instance && SettingsManager.Instance.transform.IsChildOf(transform))
+            SettingsManager.Instance.ShowSettings(false);
         RefreshUseButton();
         Locations parsed;
         if (LocationFromScene(SceneManager.GetActiveScene().name, out parsed) && location != Locations.tutorial)
@@ -545,7 +545,6 @@ public class GameManager : MonoBehaviour
         if (Inventory) Inventory.gameObject.SetActive(state == ScreenStates.INVENTORY);
         if (PauseScreen) PauseScreen.SetActive(state == ScreenStates.PAUSE);
         if (DeathScreen) DeathScreen.SetActive(state == ScreenStates.DEATHSCREEN);
-        if (StickSettingsScreen) StickSettingsScreen.SetActive(state == ScreenStates.INPUT_SETTINGS);
         if (state != ScreenStates.INVENTORY && Inventory)
         {
             Inventory.sell = false;
@@ -618,10 +617,7 @@ public class GameManager : MonoBehaviour
     public void ShowPenMessage(PenMessages type, string id)
     {
         string text = LanguageManager.Instance.GetTextValue("bld_" + type) + ": " + LanguageManager.Instance.GetTextValue("mobName_" + id);
-        if (!PenMessagePanel) { ShowMessage(text); return; }
-        if (PenMessageText) PenMessageText.text = text;
-        if (penCoroutine != null) StopCoroutine(penCoroutine);
-        penCoroutine = StartCoroutine(HideLater(PenMessagePanel, 3f));
+        ShowMessage(text);
     }
 
     IEnumerator HideLater(GameObject panel, float time)

@@ -15,20 +15,6 @@ public class CustomDropdown : MonoBehaviour
             itemsList.SetActive(!itemsList.activeSelf);
     }
 
-    // called by an item of the list
-    public void ChooseItem(int index)
-    {
-        if (itemsList)
-            itemsList.SetActive(false);
-
-        if (PC && PC.lobbyPlayer && PC.lobbyPlayer.entity.IsAttached && PC.lobbyPlayer.entity.IsOwner)
-        {
-            index = LobbyManager.CheckSelectedColor(PC.lobbyPlayer.entity, index);
-            PC.lobbyPlayer.state.ColorIndex = index;
-        }
-        SelectItem(index, true);
-    }
-
     public void SelectItem(int index, bool useNormalize)
     {
         int count = LobbyManager.Instance ? LobbyManager.Instance.colors.Count : 0;

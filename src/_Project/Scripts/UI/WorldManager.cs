@@ -49,16 +49,6 @@ public class WorldManager : MonoBehaviour
         }
     }
 
-    public void NextLocation()
-    {
-        SelectLocation((locationIndex + 1) % locationsList.Count);
-    }
-
-    public void PrevLocation()
-    {
-        SelectLocation((locationIndex + locationsList.Count - 1) % locationsList.Count);
-    }
-
     public void StartLocation()
     {
         LocationsClass location = locationsList[locationIndex];
