@@ -570,6 +570,7 @@ public class GameManager : MonoBehaviour
         {
             if (screenState == ScreenStates.INVENTORY && SFXController.Instance && Inventory.InvCloseSound) SFXController.Instance.PlaySFX(Inventory.InvCloseSound);
             ChangeState(ScreenStates.NONE);
+            if (PIM) PIM.UpdateSlots();
         }
     }
 
