@@ -140,6 +140,7 @@ public class SettingsTests
         Click("InputType_pc");
         Click("KeyBindingButton");
         Transform row = World.Find("KeyRows").transform.GetChild(0);
+        Assert.Equal("Confirm", row.Find("Title").GetComponent<Text>().text);
         Press(row, "Key2");
         Commands.Key("Q", 1);
         World.Frames(2);
