@@ -149,6 +149,7 @@ public static class OnlineKit
         login.login_fieldPassword.contentType = InputField.ContentType.Password;
         login.ErrorMessage = Make.Text("LoginError", signIn);
         Make.Button("LoginButton", signIn, login.ButtonLoginWithEmail, "LOG IN");
+        login.goGoogle = Make.Button("LoginGoogle", signIn, login.LoginWithGoogle, "GOOGLE").gameObject;
         Make.Button("CloseSignIn", signIn, () => login.SignInGO.GetComponent<PRUI_Controller>().Hide(), "X");
         login.WarningGo = Panel("PlayFabWarning", root.transform);
         Transform warning = login.WarningGo.transform;

@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class StatsKit
@@ -66,6 +67,12 @@ public static class StatsKit
                 row.hp_bar = Make.Image("HpBar", p.transform);
                 row.mp_bar = Make.Image("MpBar", p.transform);
                 row.lvl = Make.Text("Level", p.transform);
+                // holding the row turns the camera to the companion (the row the event reaches, not this prefab)
+                EventTrigger.Entry down = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
+                down.callback.AddListener(d => ((PointerEventData)d).pointerPress.GetComponent<PetUI_stats>().OnPressed());
+                EventTrigger.Entry up = new EventTrigger.Entry { eventID = EventTriggerType.PointerUp };
+                up.callback.AddListener(d => ((PointerEventData)d).pointerPress.GetComponent<PetUI_stats>().OnEndPressed());
+                p.AddComponent<EventTrigger>().triggers.AddRange(new[] { down, up });
             });
         companions.PetUI_prefab = petRow;
         companions.gameObject.SetActive(true);
