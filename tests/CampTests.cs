@@ -143,6 +143,25 @@ public class CampTests
         Assert.Equal("mainMenu", World.Scene);
     }
 
+    [Fact]
+    public void CloudSaveThenLoad()
+    {
+        Start("Base", "money", 123, "bld_base", 1);
+        Click("ButtonSettings", "ButtonCloudSave");
+        World.Frames(30);
+        Assert.Equal("Saving successfully completed!", Text("PlayFabWarningText"));
+        FileBasedPrefs.SetInt("money", 0);
+        Click("PlayFabWarningClose");
+        World.Frames(60);
+        Click("ButtonCloudLoad");
+        World.Frames(30);
+        Assert.EndsWith("Continue loading?", Text("PlayFabWarningText"));
+        Click("PlayFabWarningConfirm");
+        World.Frames(2);
+        Assert.Equal(123, FileBasedPrefs.GetInt("money", 0));
+        Assert.Equal("Base", World.Scene);
+    }
+
     [Theory]
     [InlineData(0, "TraderClosed", "Trader")]
     [InlineData(2, "Trader", "TraderClosed")]

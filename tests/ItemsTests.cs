@@ -164,6 +164,10 @@ public class ItemsTests
         Click("InvTab_Stats");
         Assert.NotNull(World.Find("InvScreen_Stats"));
         Assert.Null(World.Find("InvScreen_Inventory"));
+
+        Commands.Key("Tab", 1);
+        World.Frames(1);
+        Assert.Equal("", World.Find("UsableSlot0").transform.Find("Count").GetComponent<UnityEngine.UI.Text>().text);
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Jobs B1-B8: the settings screen (SettingsManager, SoundManager, KeyBinding_UI, KeyContainer, ActiveIfGamepad) opened from mainMenu.
+// Jobs B1-B8: the settings screen (SettingsManager, SoundManager, KeyBinding_UI, KeyContainer, ActiveIfGamepad) opened from mainMenu, and from a floor's pause screen.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -156,5 +156,27 @@ public class SettingsTests
         World.Frames(10);
         Click("WarningYes");
         Assert.Equal("Action1", row.Find("Key2").GetComponentInChildren<Text>().text);
+    }
+
+    [Fact]
+    public void InGameSettingsFromPauseAndMapClosed()
+    {
+        World.Start("floor_catacombs", d => FileBasedPrefs.SetInt("bld_map", 1));
+        World.Frames(60);
+        Assert.Null(World.Find("Settings"));
+        Commands.Key("Escape", 1);
+        Click("SettingsButton");
+        Assert.NotNull(World.Find("Settings"));
+        Click("SettingsClose");
+        Assert.Null(World.Find("Settings"));
+
+        Click("ResumeButton");
+        Click("RTB_minimap");
+        Click("MinimapFull");
+        World.Frames(60);
+        Assert.NotNull(World.Find("MapFullscreen"));
+        Click("MapClose");
+        World.Frames(60);
+        Assert.Null(World.Find("MapFullscreen"));
     }
 }
