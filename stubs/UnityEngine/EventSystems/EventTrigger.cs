@@ -31,7 +31,7 @@ namespace UnityEngine.EventSystems
             foreach (Entry e in triggers.ToArray())
             {
                 if (e.eventID != type) continue;
-                e.callback.Invoke(data);
+                UIClick.Run(() => e.callback.Invoke(data));
                 any = true;
             }
             return any;

@@ -16,12 +16,12 @@ namespace UnityEngine.EventSystems
             foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>())
             {
                 if (h is Behaviour b && !b.isActiveAndEnabled) continue;
-                h.OnPointerDown(data); handled = true;
+                Run(() => h.OnPointerDown(data)); handled = true;
             }
             foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>())
             {
                 if (h is Behaviour b && !b.isActiveAndEnabled) continue;
-                h.OnPointerUp(data); handled = true;
+                Run(() => h.OnPointerUp(data)); handled = true;
             }
             Selectable sel = go.GetComponent<Selectable>();
             if (sel != null && sel.IsInteractable() && sel.isActiveAndEnabled)
@@ -32,7 +32,7 @@ namespace UnityEngine.EventSystems
             {
                 if (h is Behaviour b && !b.isActiveAndEnabled) continue;
                 if (h is Selectable s && !s.IsInteractable()) continue;
-                h.OnPointerClick(data); handled = true;
+                Run(() => h.OnPointerClick(data)); handled = true;
             }
             foreach (EventTrigger t in go.GetComponents<EventTrigger>())
             {
@@ -42,6 +42,19 @@ namespace UnityEngine.EventSystems
                 if (t.Run(EventTriggerType.PointerClick, data)) handled = true;
             }
             return handled;
+        }
+
+        // One handler call as the EventSystem makes it: a throw is logged and the game goes on.
+        public static void Run(System.Action call)
+        {
+            try
+            {
+                call();
+            }
+            catch (System.Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
     }
 }

@@ -227,8 +227,8 @@ namespace UnityEngine.UI
         {
             if (readOnly || !interactable) return;
             ActivateInputField();
-            text = input;
-            DeactivateInputField();
+            UIClick.Run(() => text = input);
+            UIClick.Run(DeactivateInputField);
         }
     }
 
