@@ -1,4 +1,4 @@
-// The typed commands of the start: frames, click, key, type, show, quit.
+// The typed commands of the start: frames, click, key, type, set, mouse, drag, show, quit.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -27,6 +27,16 @@ public static class Commands
                 break;
             case "type":
                 Type(parts[1], parts.Length > 2 ? parts[2] : "");
+                break;
+            case "set":
+                Set(parts[1], parts.Length > 2 ? parts[2] : "");
+                break;
+            case "mouse":
+                Input.SetMousePosition(Point(parts, 1));
+                Host.RunFrames(1);
+                break;
+            case "drag":
+                Drag(parts[1], Point(line.Split(' ', StringSplitOptions.RemoveEmptyEntries), 2));
                 break;
             case "show":
                 Show();
@@ -87,6 +97,54 @@ public static class Commands
             return false;
         }
         field.Type(text);
+        Host.RunFrames(1);
+        return true;
+    }
+
+    // A slider moved to a value, or a dropdown's option chosen (0 first), as the user's change fires it.
+    public static bool Set(string name, string value)
+    {
+        GameObject go = FindActive(name);
+        Slider slider = go == null ? null : go.GetComponent<Slider>();
+        Dropdown dropdown = go == null ? null : go.GetComponent<Dropdown>();
+        if (slider == null && dropdown == null)
+        {
+            Console.WriteLine("no active slider or dropdown named " + name);
+            return false;
+        }
+        if (slider != null)
+            UIClick.Run(() => slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
+        else
+            UIClick.Run(() => dropdown.value = int.Parse(value));
+        Host.RunFrames(1);
+        return true;
+    }
+
+    // Screen pixels X Y from parts[first], as Input.mousePosition gives them.
+    static Vector3 Point(string[] parts, int first)
+    {
+        System.Globalization.CultureInfo c = System.Globalization.CultureInfo.InvariantCulture;
+        return new Vector3(float.Parse(parts[first], c), float.Parse(parts[first + 1], c));
+    }
+
+    // A pointer drag of the UI element NAME from where it stands to the screen point, through its drag handlers.
+    public static bool Drag(string name, Vector3 to)
+    {
+        GameObject go = FindActive(name);
+        if (go == null)
+        {
+            Console.WriteLine("no active object named " + name);
+            return false;
+        }
+        PointerEventData data = new PointerEventData(EventSystem.current);
+        data.pressPosition = go.transform.position;
+        data.position = to;
+        data.delta = data.position - data.pressPosition;
+        data.pointerDrag = go;
+        Input.SetMousePosition(to);
+        go.GetComponents<IBeginDragHandler>().ToList().ForEach(h => UIClick.Run(() => h.OnBeginDrag(data)));
+        go.GetComponents<IDragHandler>().ToList().ForEach(h => UIClick.Run(() => h.OnDrag(data)));
+        go.GetComponents<IEndDragHandler>().ToList().ForEach(h => UIClick.Run(() => h.OnEndDrag(data)));
         Host.RunFrames(1);
         return true;
     }
