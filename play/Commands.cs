@@ -12,6 +12,7 @@ public static class Commands
         if (line.Length == 0)
             return true;
         string[] parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        Host.RunPendingStarts();
         switch (parts[0])
         {
             case "quit":

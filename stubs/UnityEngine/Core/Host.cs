@@ -26,7 +26,7 @@ namespace UnityEngine
         internal static void Register(Component c) { s_Components.Add(c); }
 
         /// <summary>Destroys every scene object (OnDisable/OnDestroy run, as when the player quits), then resets time, input,
-        /// random seed (0), the PlayerPrefs cache, paths and scenes. Prefab assets and the Resources/scene registries stay.</summary>
+        /// random seed (from the clock, as each run of a player differs), the PlayerPrefs cache, paths and scenes. Prefab assets and the Resources/scene registries stay.</summary>
         public static void Reset(string persistentDataPath)
         {
             s_Deferring = 0;
@@ -47,7 +47,7 @@ namespace UnityEngine
             QuitRequested = false;
             Time.Reset();
             Input.Reset();
-            Random.InitState(0);
+            Random.InitState(Environment.TickCount);
             Application.Reset(persistentDataPath);
             PlayerPrefs.Reset();
             Screen.Reset();
@@ -105,6 +105,20 @@ namespace UnityEngine
             catch (Exception e)
             {
                 Debug.LogException(e);
+            }
+        }
+
+        /// <summary>Runs Start on the objects that have not started, as Unity does before any input reaches them.</summary>
+        public static void RunPendingStarts()
+        {
+            InFrame = true;
+            try
+            {
+                StartPass();
+            }
+            finally
+            {
+                InFrame = false;
             }
         }
 
@@ -265,7 +279,8 @@ namespace UnityEngine
             s_PendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.s_Time + delay));
         }
 
-        static void ProcessDestroys()
+        // End of frame, and after a scene load: what its Awake destroyed gets no Start and its coroutines stop, as in Unity.
+        internal static void ProcessDestroys()
         {
             for (int guard = 0; guard < 16; guard++)
             {

@@ -198,6 +198,7 @@ namespace UnityEngine.SceneManagement
             s_Active = keep;
             if (mode == LoadSceneMode.Single && activeSceneChanged != null) activeSceneChanged(old, scene);
             if (sceneLoaded != null) sceneLoaded(scene, mode);
+            Host.ProcessDestroys();
         }
 
         internal static void Reset()
