@@ -8,6 +8,7 @@ public class BossTestsA
     static T Arena<T>(string scene) where T : BossAI
     {
         World.Start(scene, d => PlayerPrefs.SetInt("input", 3));
+        Random.InitState(0); // the bosses' moves are rolled: a fixed roll (e.g. no rock phase of the Paladin's before he turns)
         World.Frames(10);
         return Object.FindObjectOfType<T>();
     }

@@ -181,6 +181,7 @@ public class InterfaceTests
         World.Start("_shop");
         World.Frames(2);
         Vector3 p = GameObject.FindGameObjectWithTag("Player").transform.position;
+        Random.InitState(0);
         GameObject gold = Object.Instantiate(Resources.Load<GameObject>("_DropGold"), p + new Vector3(distance, 0), Quaternion.identity);
         gold.GetComponent<ItemDrop>().manualInstance = true;
         World.Frames(30);

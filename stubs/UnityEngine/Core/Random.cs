@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Random (Unity engine): a seeded xorshift128 generator, deterministic after Host.Reset.
+// Stand-in for UnityEngine.Random (Unity engine): a seeded xorshift128 generator, seeded from the clock by Host.Reset, or by InitState.
 using System;
 
 namespace UnityEngine
