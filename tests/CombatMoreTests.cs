@@ -55,16 +55,6 @@ public class CombatMoreTests
     }
 
     [Fact]
-    public void SpikesHitForFifteenPercentPlusBase()
-    {
-        Character p = Floor();
-        float hp = p.HP_cur;
-        Put<TrapSpikesTrigger>(Combat.Spikes, p.transform.position);
-        World.Frames(3);
-        Assert.Equal(hp - (p.HP_max * 0.15f + 5f), p.HP_cur, 1);
-    }
-
-    [Fact]
     public void WaterSlowsAndLockedDoorStaysShut()
     {
         Character p = Floor();

@@ -30,7 +30,7 @@ public class DungeonTests
         World.Frames(10);
         GameManager.Instance.Player_Mine(true).transform.position = Object.FindObjectOfType<UO_Stairs>().transform.position;
         World.Frames(3);
-        GameManager.Instance.UseObject();
+        Commands.Key("E", 1); // the use key (PlayerActions.Confirm)
         World.Frames(5);
         Assert.Equal(nextDeep, PlayerPrefs.GetInt("curDeep"));
         Assert.Equal(next, FileBasedPrefs.GetString("loc"));

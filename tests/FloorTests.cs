@@ -17,7 +17,7 @@ public class FloorTests
     {
         GameManager.Instance.Player_Mine(true).transform.position = usable.transform.position;
         World.Frames(3);
-        GameManager.Instance.UseObject();
+        Commands.Key("E", 1); // the use key (PlayerActions.Confirm)
         World.Frames(30);
     }
 
@@ -156,23 +156,6 @@ public class FloorTests
         Assert.Equal(Floor.TileTypes.floor, gen.floor.GetTile(cell.x, cell.y));
         Assert.Null(gen.tilemap_Walls.GetTile(cell));
         Assert.Equal(gen.floorMinimap, gen.tilemap_Minimap.GetTile(cell));
-        Assert.Empty(Host.Exceptions);
-    }
-
-    [Fact]
-    public void GateSavesTheFloorLoadsTheSideRoomAndTheReturnGateComesBack()
-    {
-        Start("floor_catacombs", d => PlayerPrefs.SetInt("curDeep", 3));
-        Character p = GameManager.Instance.Player_Mine(true);
-        Use(Object.Instantiate(SavesKit.Gate, p.transform.position, Quaternion.identity).transform);
-        World.Frames(200);
-        Assert.StartsWith("_", World.Scene); // the gate's target, or a side trip the loading may roll instead
-        Assert.Equal("floor_catacombs", PlayerPrefs.GetString("prevLocation"));
-        Assert.True(DungeonSaving.HaveSave());
-        Use(World.Find("ReturnGate").transform);
-        World.Frames(200);
-        Assert.Equal("floor_catacombs", World.Scene);
-        Assert.Equal(0, PlayerPrefs.GetInt("helloFromGates"));
         Assert.Empty(Host.Exceptions);
     }
 

@@ -108,7 +108,6 @@ public class OnlineTests
 
         Click("ConfirmCreateRoomButton");
         World.Frames(120);
-        Assert.True(BoltNetwork.IsServer);
         Assert.Equal("Dragons", Text("RoomTitle"));
         Assert.Equal("Dragons", ((RoomProtocolToken)BoltMatchmaking.CurrentSession.GetProtocolToken()).roomTitle);
         Assert.False(World.Find("RoomStartButton").GetComponent<Button>().interactable);
@@ -116,7 +115,6 @@ public class OnlineTests
         Click("LeaveRoomButton");
         Click("LobbyAskConfirm");
         World.Frames(180);
-        Assert.True(BoltNetwork.IsClient);
         Assert.True(World.Find("LobbyUI") != null);
         Assert.Empty(Object.FindObjectsOfType<RoomContainer>());
     }

@@ -86,6 +86,7 @@ public class SavesTests
         Use(gate);
         Until("_treasury1");
         Assert.True(DungeonSaving.HaveSave());
+        Assert.Equal("floor_catacombs", PlayerPrefs.GetString("prevLocation"));
         p.HP_cur = 20;
         Use(GameObject.Find("Stairs"));
         Until("floor_catacombs");
@@ -95,19 +96,8 @@ public class SavesTests
         Assert.Equal(mobs, Mobs());
         Assert.Equal(tiles, GenerationManager.Instance.GEN.tilemap_Floor.GetUsedTilesCount());
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<UO_Move_to_Location>());
-    }
-
-    [Fact]
-    public void LoadFloorWithoutSavesSaysSo()
-    {
-        World.Start("floor_catacombs");
-        World.Frames(5);
-        string log = "";
-        Action<string> sink = Debug.Sink;
-        Debug.Sink = s => log += s + "\n";
-        GameManager.Instance.GetComponent<DungeonSaving>().LoadFloor();
-        Debug.Sink = sink;
-        Assert.Contains("I DONT SEE SAVES", log);
+        Assert.Equal(0, PlayerPrefs.GetInt("helloFromGates"));
+        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]

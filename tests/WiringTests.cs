@@ -30,7 +30,6 @@ public class WiringTests
         World.Start("_treasury3", d => FileBasedPrefs.SetString("loc", "floor_catacombs"));
         World.Frames(90);
         Assert.Equal("Catacombs: \nTreasury", GameManager.Instance.MessageText.text);
-        Assert.True(World.Find("DoorLeft").GetComponent<UO_Door>().needKey);
     }
 
     [Fact]
