@@ -1,7 +1,10 @@
 // Interface pieces of the scenes: bestiary, tutorial panels and level, one-time tips, right top bar, blood, movable UI, text by language, hub props.
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using System.Xml.Serialization;
 using Com.TheFallenGames.OSA.Core;
+using Pathfinding;
 using UnityEngine;
 using UnityEngine.UI;
 using Your.Namespace.Here.UniqueStringHereToAvoidNamespaceConflicts.Lists;
@@ -335,10 +338,13 @@ public static class InterfaceKit
         lm.knobObjects = new[] { Make.Go("Knob0", ui), Make.Go("Knob1", ui), Make.Go("Knob2", ui) };
         lm.Mentor = Mentor(t);
         lm.Dummy = Body<Creature>("Dummy", t, new Vector2(26f, 18f));
+        lm.Dummy.gameObject.layer = Layers.Mobs;
+        Vector2[] doorAt = { new Vector2(33f, 25f), new Vector2(40f, 38.65f), new Vector2(50f, 35f), new Vector2(66f, 25f), new Vector2(71f, 24f) };
         UO_Door[] doors = new UO_Door[5];
         for (int i = 0; i < 5; i++)
         {
             doors[i] = Make.Go<UO_Door>("Door" + (i + 1), t);
+            doors[i].transform.position = doorAt[i];
             doors[i].Opened = Make.Go("Opened", doors[i].transform, false);
             doors[i].Closed = Make.Go("Closed", doors[i].transform);
         }
@@ -348,11 +354,44 @@ public static class InterfaceKit
         lm.EnableBoss = Make.Go("EnableBoss", t);
         lm.DisableBoss = Make.Go("DisableBoss", t);
         lm.Spawners = Make.Go("Spawners", t, false);
-        lm.Rats = new List<GameObject>();
-        lm.Rats2 = new List<GameObject>();
-        lm.BossSquad = new List<GameObject>();
-        lm.AxeDrop = Make.Go("AxeDrop", t, false);
+        lm.Rats = new List<GameObject> { LevelMob("Rat", 0, new Vector2(35f, 31f), t), LevelMob("Rat", 0, new Vector2(37f, 32f), t) };
+        lm.Rats2 = new List<GameObject> { LevelMob("Rat", 0, new Vector2(45f, 37f), t), LevelMob("Rat", 0, new Vector2(46f, 39f), t) };
+        lm.Boss = LevelMob("RatLeader", 1, new Vector2(68f, 27f), lm.EnableBoss.transform).GetComponent<Mob>();
+        lm.Boss.gameObject.AddComponent<AIPath>();
+        lm.BossSquad = new List<GameObject> { lm.Boss.gameObject };
+        lm.AxeItem = ItemAssets.Axe;
+        lm.AxeDrop = Object.Instantiate(ItemAssets.DropItem, new Vector3(30f, 19f), Quaternion.identity, t);
+        lm.AxeDrop.name = "AxeDrop";
+        lm.AxeDrop.GetComponent<ItemDrop>().effect = ItemDrop.DropEffect.ITEM_EQUIP;
+        lm.AxeDrop.GetComponent<ItemDrop>().item = lm.AxeItem;
+        lm.AxeDrop.SetActive(false);
         Make.Go<SpriteRenderer>("Arrow", Make.Go<UIArrowToTarget>("ArrowToTarget", t).transform);
+        Trigger("MeetMentor", lm.Mentor.transform.position, t, lm.MentorMoveToMe);
+        Trigger("RatRoom", new Vector2(34f, 27f), t, lm.TeleportMentor_1);
+        Trigger("Corridor", new Vector2(55f, 30f), t, lm.YouCanRUN);
+        Trigger("BeforeBattle", new Vector2(65f, 23f), t, lm.TalkWithMentorBeforeBattle);
+        GameObject.Find("Stairs").transform.position = new Vector2(72.5f, 24.5f);
+    }
+
+    // a mob of the level (a floor mob prefab) at its place; the rats tick with the GameManager, the boss's squad joins it when the fight starts
+    static GameObject LevelMob(string name, int prefab, Vector2 position, Transform parent)
+    {
+        GameObject mob = Object.Instantiate(Floors.Mobs[prefab], position, Quaternion.identity, parent);
+        mob.name = name;
+        if (prefab == 0)
+            Object.FindObjectOfType<GameManager>().AddMob(mob.GetComponent<AIController>(), false);
+        return mob;
+    }
+
+    // a trigger zone of the level (TriggerEvent): the player walking in calls the level's method once
+    static void Trigger(string name, Vector2 position, Transform parent, UnityEngine.Events.UnityAction call)
+    {
+        TriggerEvent zone = Make.Go<TriggerEvent>(name, parent);
+        zone.transform.position = position;
+        CircleCollider2D area = zone.gameObject.AddComponent<CircleCollider2D>();
+        area.isTrigger = true;
+        area.radius = 1.5f;
+        zone.onEnter.AddListener(call);
     }
 
     static NPC Mentor(Transform parent)
@@ -360,10 +399,16 @@ public static class InterfaceKit
         NPC npc = Body<NPC>("Mentor", parent, new Vector2(30f, 20f));
         npc.creatureID = "mentor";
         npc.faction = c.Factions.Human;
-        npc.Nodes = new DialogueNode[0];
+        npc.Dialogue = "mentor.xml";
+        using (FileStream file = File.OpenRead(Application.streamingAssetsPath + "/DialoguesData/" + npc.Dialogue))
+            npc.Nodes = (DialogueNode[])new XmlSerializer(typeof(DialogueNode[])).Deserialize(file);
         npc.RangeObj = Make.Go("Range", npc.transform);
         npc.RangeObj.AddComponent<CircleCollider2D>().isTrigger = true;
         npc.WeaponRightHandSprite = Make.Go("Weapon", npc.transform);
+        CircleCollider2D talk = npc.gameObject.AddComponent<CircleCollider2D>();
+        talk.isTrigger = true;
+        talk.radius = 1f;
+        npc.gameObject.AddComponent<UsableObject>();
         npc.gameObject.AddComponent<UO_Dialogue>();
         return npc;
     }
@@ -377,13 +422,9 @@ public static class InterfaceKit
         go.AddComponent<Rigidbody2D>().gravityScale = 0f;
         go.AddComponent<CircleCollider2D>().radius = 0.2f;
         go.AddComponent<Animator>();
-        T creature = go.AddComponent<T>();
+        T creature = Kit.Serialized(go.AddComponent<T>());
         creature.SetBaseStats(30f, 10f);
-        AIController ai = go.AddComponent<AIController>();
-        ai.behaviorsList = new List<AIController.BEHAVIORS>();
-        ai.additional_behaviorsList = new List<AIController.ADDITIONAL_BEHAVIORS>();
-        ai.MagicBuffsList = new List<Buff>();
-        ai.MagicDebuffsList = new List<Debuff>();
+        Kit.Serialized(go.AddComponent<AIController>());
         return creature;
     }
 

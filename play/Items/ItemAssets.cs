@@ -9,6 +9,7 @@ public static class ItemAssets
     public static GameObject GoldDrop;
     public static SO_ItemWeapon Sword;
     public static SO_ItemWeapon Longsword;
+    public static SO_ItemWeapon Axe;
     public static SO_ItemShield Shield;
     public static SO_ItemHead Helmet;
     public static SO_ItemBody Body;
@@ -35,6 +36,7 @@ public static class ItemAssets
 
         Sword = Weapon("sword_01", "Short sword", 250, 3f, 5f, fire);
         Longsword = Weapon("sword_02", "Long sword", 500, 6f, 8f, fire);
+        Axe = Weapon("axe_01", "Axe", 150, 4f, 6f, fire);
         Shield = Item<SO_ItemShield>("shield_01", "Wooden shield", 200, ItemsClasses.Shield);
         Shield.EquipSlot = EquipmentSlots.Shield;
         Shield.Armor = 2;
