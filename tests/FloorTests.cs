@@ -31,6 +31,7 @@ public class FloorTests
         Start(scene);
         BossAI boss = Object.FindObjectOfType<BossAI>(); // a boss floor's stairs show when its boss dies
         if (boss) { boss.GetComponent<Mob>().SetDamage(1e6f); World.Frames(30); }
+        if (scene == "_tutorial_light") GameManager.Instance.BossArena = true; // its stairs come after its boss fight (KillBossStart): no random detour
         Use(Object.FindObjectOfType<UO_Stairs>());
         if (scene == "_tutorial_light")
             Assert.True(Commands.Click("ClassChoice_0"));

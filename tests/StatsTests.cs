@@ -142,6 +142,7 @@ public class StatsTests
         pl.lvl = 3;
         pl.xp_cur = 7f;
         int items = pl.inventory.Count;
+        GameManager.Instance.BossArena = true; // the stairs come after the level's boss fight (KillBossStart): no random detour
         pl.transform.position = World.Find("Stairs").transform.position;
         World.Frames(5);
         Key(KeyCode.E);

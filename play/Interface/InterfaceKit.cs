@@ -354,7 +354,7 @@ public static class InterfaceKit
         lm.EnableBoss = Make.Go("EnableBoss", t);
         lm.DisableBoss = Make.Go("DisableBoss", t);
         lm.Spawners = Make.Go("Spawners", t, false);
-        lm.Rats = new List<GameObject> { LevelMob("Rat", 0, new Vector2(35f, 31f), t), LevelMob("Rat", 0, new Vector2(37f, 32f), t) };
+        lm.Rats = new List<GameObject> { LevelMob("Rat", 0, new Vector2(35f, 31f), t), LevelMob("Rat", 0, new Vector2(36f, 31.5f), t) };
         lm.Rats2 = new List<GameObject> { LevelMob("Rat", 0, new Vector2(45f, 37f), t), LevelMob("Rat", 0, new Vector2(46f, 39f), t) };
         lm.Boss = LevelMob("RatLeader", 1, new Vector2(68f, 27f), lm.EnableBoss.transform).GetComponent<Mob>();
         lm.Boss.gameObject.AddComponent<AIPath>();
@@ -407,7 +407,7 @@ public static class InterfaceKit
         npc.WeaponRightHandSprite = Make.Go("Weapon", npc.transform);
         CircleCollider2D talk = npc.gameObject.AddComponent<CircleCollider2D>();
         talk.isTrigger = true;
-        talk.radius = 1f;
+        talk.radius = 1.5f;
         npc.gameObject.AddComponent<UsableObject>();
         npc.gameObject.AddComponent<UO_Dialogue>();
         return npc;
