@@ -106,18 +106,21 @@ public class InterfaceTests
         Assert.Equal("Use WASD to move", Text("TutorialMessage"));
         Play("key D+W 120; key D 60; key D+W 20");
         Assert.StartsWith("That's better.", Text("NPC_Text"));
-        Play("key Alpha1; key A+S 40; key A 30; key F; key Mouse0 30; key D+W 60; key D 40; key W 20; key E; key Alpha1");
-        Assert.Equal("Take the Axe", Text("QuestText"));
-        Play("key S 10; frames 60; key Tab; frames 10; click InvEquipButton; key Alpha1");
-        Assert.Equal("Kill the rats", Text("QuestText"));
-        Play("key D+W 90; key W 180; key D 30; key F; key Mouse0 30; key Mouse0 30; key Mouse0 30; key F; key Mouse0 30; key Mouse0 30; key Mouse0 30");
-        Assert.Equal("Talk to the Mentor", Text("QuestText"));
-        Play("key D+W 65; key W 160; key D 15; key E; key Alpha1; key D 150; key F; key Mouse0 30; key Mouse0 30; key Mouse0 30; key F; key Mouse0 30; key Mouse0 30; key Mouse0 30");
-        Assert.Equal("Report to the Mentor... again", Text("QuestText"));
-        Play("key D+S 250; key D 130; key D+S+LeftShift 200; key D+LeftShift 40; key Alpha1; frames 90; key Alpha1");
-        Assert.Equal("Survive", Text("QuestText"));
-        Play("key D+W 60; key F; key Mouse0 30; key Mouse0 30; key Mouse0 30; key F; key Mouse0 30; key Mouse0 30; key Mouse0 30; frames 60; key E; key Alpha1");
-        Assert.Equal("Go to the Catacombs", Text("QuestText"));
+        const string Hit = "key F; key Mouse0 30; key Mouse0 30; key Mouse0 30; ";
+        string[] steps =
+        {
+            "key Alpha1; key A+S 40; key A 30; key F; key Mouse0 30; key D+W 60; key D 40; key W 20; key E; key Alpha1", "Take the Axe",
+            "key S 10; frames 60; key Tab; frames 10; click InvEquipButton; key Alpha1", "Kill the rats",
+            "key D+W 90; key W 180; key D 30; " + Hit + Hit, "Talk to the Mentor",
+            "key D+W 65; key W 160; key D 15; key E; key Alpha1; key D 150; " + Hit + Hit, "Report to the Mentor... again",
+            "key D+S 250; key D 130; key D+S+LeftShift 200; key D+LeftShift 40; key Alpha1; frames 90; key Alpha1", "Survive",
+            "key D+W 60; " + Hit + Hit + "frames 60; key E; key Alpha1", "Go to the Catacombs",
+        };
+        for (int i = 0; i < steps.Length; i += 2)
+        {
+            Play(steps[i]);
+            Assert.Equal(steps[i + 1], Text("QuestText"));
+        }
         Play("key D 140; key E");
         Assert.NotNull(World.Find("ClassCard2"));
         Play("click ClassChoice_2; frames 600");
