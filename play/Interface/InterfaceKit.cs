@@ -354,9 +354,10 @@ public static class InterfaceKit
         lm.EnableBoss = Make.Go("EnableBoss", t);
         lm.DisableBoss = Make.Go("DisableBoss", t);
         lm.Spawners = Make.Go("Spawners", t, false);
-        lm.Rats = new List<GameObject> { LevelMob("Rat", 0, new Vector2(35f, 31f), t), LevelMob("Rat", 0, new Vector2(36f, 31.5f), t) };
-        lm.Rats2 = new List<GameObject> { LevelMob("Rat", 0, new Vector2(45f, 37f), t), LevelMob("Rat", 0, new Vector2(46f, 39f), t) };
-        lm.Boss = LevelMob("RatLeader", 1, new Vector2(68f, 27f), lm.EnableBoss.transform).GetComponent<Mob>();
+        lm.Rats = new List<GameObject> { Rat(new Vector2(35f, 31f), t), Rat(new Vector2(36f, 31.5f), t) };
+        lm.Rats2 = new List<GameObject> { Rat(new Vector2(45f, 37f), t), Rat(new Vector2(46f, 39f), t) };
+        lm.Boss = Object.Instantiate(Floors.Mobs[0], new Vector3(68f, 27f), Quaternion.identity, lm.EnableBoss.transform).GetComponent<Mob>();
+        lm.Boss.name = "RatKing";
         lm.Boss.gameObject.AddComponent<AIPath>();
         lm.BossSquad = new List<GameObject> { lm.Boss.gameObject };
         lm.AxeItem = ItemAssets.Axe;
@@ -373,14 +374,13 @@ public static class InterfaceKit
         GameObject.Find("Stairs").transform.position = new Vector2(72.5f, 24.5f);
     }
 
-    // a mob of the level (a floor mob prefab) at its place; the rats tick with the GameManager, the boss's squad joins it when the fight starts
-    static GameObject LevelMob(string name, int prefab, Vector2 position, Transform parent)
+    // a rat of the level's rooms, ticking with the GameManager (the boss's squad joins it only when the fight starts)
+    static GameObject Rat(Vector2 position, Transform parent)
     {
-        GameObject mob = Object.Instantiate(Floors.Mobs[prefab], position, Quaternion.identity, parent);
-        mob.name = name;
-        if (prefab == 0)
-            Object.FindObjectOfType<GameManager>().AddMob(mob.GetComponent<AIController>(), false);
-        return mob;
+        GameObject rat = Object.Instantiate(Floors.Mobs[0], position, Quaternion.identity, parent);
+        rat.name = "Rat";
+        Object.FindObjectOfType<GameManager>().AddMob(rat.GetComponent<AIController>(), false);
+        return rat;
     }
 
     // a trigger zone of the level (TriggerEvent): the player walking in calls the level's method once
