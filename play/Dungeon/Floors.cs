@@ -129,6 +129,8 @@ public static class Floors
             mob.mobPrice = 10;
             Kit.Serialized(mob);
             mob.Coins = Resources.Load<GameObject>("_DropGold");
+            mob.dropItems.AddRange(new SO_Item[] { ItemAssets.Sword, ItemAssets.Helmet, ItemAssets.Potion });
+            mob.dropTrash.AddRange(new SO_Item[] { ItemAssets.Bones, ItemAssets.Idol });
             AIController ai = Kit.Serialized(p.AddComponent<AIController>());
             ai.targets = 1 << Layers.Player;
             ai.obstaclesLayer = (1 << Layers.Walls) | (1 << Layers.Obstacles);
@@ -225,7 +227,8 @@ public static class Floors
         manager.generateOnStart = false;
         manager.useCustomCP = true;
         manager.customCharacterPosition = new Vector2(-5, 0);
-        PlacePlayer(manager.customCharacterPosition);
+        manager.gameObject.AddComponent<Generation>().characters = Kit.Characters;
+        gm.gameObject.AddComponent<DungeonSaving>();
         Object.Instantiate(Stairs, new Vector3(6, 0), Quaternion.identity).name = "Stairs";
         if (scene.StartsWith("_treasury")) SavesKit.Treasury(GameObject.Find("Stairs"));
         if (scene.StartsWith("_treasury")) Treasury();
@@ -233,7 +236,7 @@ public static class Floors
         if (scene == "_shop") InterfaceKit.Hub(gm.transform);
         UsableKit.Room(scene);
         if (scene == "_tutorial_light") InterfaceKit.TutorialLevel(manager);
-        StatsKit.Arena(scene, manager);
+        StatsKit.Arena(scene);
         Props.Room(scene, floor, walls);
         Bosses.Arena(scene, gm);
         return gm;
@@ -247,16 +250,6 @@ public static class Floors
         lm.doorLeft.name = "DoorLeft";
         lm.doorRight = UsableKit.Door(new Vector2(7, 5), lm.transform, true);
         lm.doorRight.name = "DoorRight";
-    }
-
-    // the player of a hand-made scene: the one kept from the last scene, or the chosen class's prefab
-    static void PlacePlayer(Vector2 position)
-    {
-        PlayerController kept = Object.FindObjectOfType<PlayerController>();
-        if (kept)
-            kept.transform.position = position;
-        else
-            Kit.Player(position);
     }
 
     static Tilemap Map(string name, Transform grid)

@@ -123,14 +123,6 @@ public static class Kit
         return gm;
     }
 
-    /// <summary>The player of a scene that holds one from the start (no generation): the chosen class's prefab at a point.</summary>
-    public static GameObject Player(Vector2 position)
-    {
-        GameObject player = UnityEngine.Object.Instantiate(Characters[Mathf.Clamp(FileBasedPrefs.GetInt("curChar", 0), 0, 5)], position, Quaternion.identity);
-        player.name = "Player";
-        return player;
-    }
-
     static PlayerInputManager Hud(GameObject go, Transform ui)
     {
         Transform hud = Make.Go("HUD", ui).transform;
@@ -275,6 +267,9 @@ public static class Kit
             MeshRenderer fow = Make.Go<MeshRenderer>("FogOfWarReveal", p.transform);
             fow.sharedMaterial = Fog;
             p.AddComponent<FogOfWarPlayer>().FogOfWarRenderer = fow;
+            FollowForObject shadow = Make.Go<SpriteRenderer>("PlayerShadow", p.transform).gameObject.AddComponent<FollowForObject>();
+            shadow.target = p.transform;
+            shadow.offset = new Vector3(0, -0.3f);
             p.AddComponent<BoltEntity>().gameObject.AddComponent<CharacterPhotonController>();
             Serialized(ch);
             PlayerController pc = Serialized(p.AddComponent<PlayerController>());

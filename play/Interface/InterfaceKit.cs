@@ -255,7 +255,7 @@ public static class InterfaceKit
         lang.txt_EN = "Health";
     }
 
-    /// <summary>The hub's props: a pool whose tiles pick their sprites by neighbours and the player's shadow.</summary>
+    /// <summary>The hub's props: a pool whose tiles pick their sprites by neighbours.</summary>
     public static void Hub(Transform gm)
     {
         gm.gameObject.AddComponent<SpriteOverrideManager>().vectors = new List<Vector2>();
@@ -276,9 +276,6 @@ public static class InterfaceKit
                 so.DownRightSprites = new[] { Make.Sprite("water_downRight") };
                 so.SingleSprites = new[] { Make.Sprite("water_single") };
             }
-        FollowForObject shadow = Make.Go<SpriteRenderer>("PlayerShadow", gm.parent).gameObject.AddComponent<FollowForObject>();
-        shadow.target = GameObject.FindGameObjectWithTag("Player").transform;
-        shadow.offset = new Vector3(0, -0.3f);
     }
 
     static void RightTopBar(Transform ui)
@@ -306,7 +303,6 @@ public static class InterfaceKit
     {
         Register();
         manager.customCharacterPosition = new Vector2(22.5f, 15f);
-        GameObject.FindGameObjectWithTag("Player").transform.position = manager.customCharacterPosition;
         Transform ui = Object.FindObjectOfType<Canvas>().transform;
         TutorialNew panel = Make.Go<Animation>("TutorialPanel", ui).gameObject.AddComponent<TutorialNew>();
         panel.tutorialText = Make.Text("TutorialText", panel.transform);

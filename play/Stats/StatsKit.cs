@@ -81,13 +81,12 @@ public static class StatsKit
     }
 
     /// <summary>What a hand-made scene adds: the tutorial's class choice (with the player prefabs it spawns from), the shop's mercenary.</summary>
-    public static void Arena(string scene, GenerationManager manager)
+    public static void Arena(string scene)
     {
         if (scene == "_shop")
             Object.Instantiate(Mercenary, new Vector3(0, 3), Quaternion.identity).name = "Mercenary";
         if (scene != "_tutorial_light")
             return;
-        Kit.Serialized(manager.gameObject.AddComponent<GenerateCatacombs>()).characters = Kit.Characters;
         Transform ui = Object.FindObjectOfType<Canvas>().transform;
         PassiveSkillsUI choice = Make.Go<Animator>("ClassChoice", ui).gameObject.AddComponent<PassiveSkillsUI>();
         choice.group = Make.Go<HorizontalLayoutGroup>("ClassCards", choice.transform);

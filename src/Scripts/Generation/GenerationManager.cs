@@ -50,21 +50,28 @@ public class GenerationManager : MonoBehaviour
     {
         if (!generateOnStart || WasGenerated)
         {
+            if (useCustomCP && GEN)
+            {
+                GEN.CreateCharacter(customCharacterPosition, false);
+            }
             return;
         }
         DungeonSaving saving = GameManager.Instance ? GameManager.Instance.GetComponent<DungeonSaving>() : null;
-        if (saving && FileBasedPrefs.GetInt("NeedLoading", 0) == 1 && DungeonSaving.HaveSave())
+        if (saving && FileBasedPrefs.GetInt("NeedLoading", 0) == 1)
         {
             FileBasedPrefs.SetInt("NeedLoading", 0);
             GEN.Init();
             saving.LoadFloor();
-            if (!FindObjectOfType<PlayerController>())
+            if (DungeonSaving.HaveSave())
             {
-                GEN.CreateCharacter(Vector2.zero, false);
+                if (!FindObjectOfType<PlayerController>())
+                {
+                    GEN.CreateCharacter(Vector2.zero, false);
+                }
+                saving.LoadObjects();
+                WasGenerated = true;
+                return;
             }
-            saving.LoadObjects();
-            WasGenerated = true;
-            return;
         }
         GenerateFunction();
     }
