@@ -125,7 +125,7 @@ public static class Props
         }
     }
 
-    /// <summary>Two palace rooms with a door in the middle of each side: a square hall and a long gallery.</summary>
+    /// <summary>Two palace rooms with a door in the middle of each side, each holding a skeleton, a rat and a barrel: a square hall and a long gallery.</summary>
     static PalaceRoom[] PalaceRooms
     {
         get
@@ -147,11 +147,14 @@ public static class Props
             room.DoorNorth = room.DoorSouth = x / 2;
             room.DoorEst = room.DoorWest = y / 2;
             room.StartPosition = room.StairsPosition = new Vector2(x / 2, y / 2);
+            Object.Instantiate(Floors.Mobs[1], new Vector3(x / 2 - 1, y / 2 - 1), Quaternion.identity, p.transform).name = "Mob_skeleton";
+            Object.Instantiate(Floors.Mobs[0], new Vector3(1 - x / 2, 1 - y / 2), Quaternion.identity, p.transform).name = "Mob_rat";
+            Object.Instantiate(Floors.Barrel, new Vector3(1 - x / 2, y / 2 - 1), Quaternion.identity, p.transform).name = "Barrel";
         });
         return room;
     }
 
-    /// <summary>The hand-made room of the catacombs: a shrine by floor (1/5/10), an urn left by chance, one of two statues, a chest by depth, a random mob.</summary>
+    /// <summary>The hand-made room of the catacombs, a door in the middle of each side: a shrine by floor (1/5/10), an urn left by chance, one of two statues, a chest by depth, a random mob, the old key (a unique drop).</summary>
     static ManualRoomChances[] ManualRooms
     {
         get
@@ -163,8 +166,10 @@ public static class Props
             {
                 room = p.AddComponent<PalaceRoom>();
                 room.sizeX = room.sizeY = 7;
+                room.DoorNorth = room.DoorEst = room.DoorSouth = room.DoorWest = 3; // without a door on a side no corridor joins it, and the floor generates again
                 room.canBeStairsRoom = true;
                 room.StairsPosition = new Vector2(3, 3);
+                room.StartPosition = new Vector2(3, 1);
                 ObjectFloorRequired shrine = Make.Go<ObjectFloorRequired>("Shrine", p.transform);
                 foreach (int floor in new[] { 10, 1, 5 })
                     shrine.objects.Add(new ObjFloorReqHolder { obj = Make.Go("Shrine_" + floor, shrine.transform), minFloor = floor });
@@ -181,6 +186,7 @@ public static class Props
                 RandomMob mob = Kit.Serialized(Make.Go<RandomMob>("RandomMob", p.transform));
                 mob.transform.localPosition = new Vector3(2, -2);
                 mob.catacombsMobs.AddRange(Floors.Mobs);
+                Object.Instantiate(Resources.Load<GameObject>("_DropOldKey"), new Vector3(2, 2), Quaternion.identity, p.transform).name = "_DropOldKey";
             });
             manualRooms = new[] { new ManualRoomChances { room = room, value = 1f } };
             return manualRooms;

@@ -36,7 +36,7 @@ public static class SavesKit
             if (chest == null)
                 chest = Make.Prefab("Chest", p =>
                 {
-                    p.layer = Layers.Obstacles;
+                    p.layer = Layers.Destructible;
                     p.AddComponent<SpriteRenderer>();
                     p.AddComponent<BoxCollider2D>();
                     Container box = Kit.Serialized(p.AddComponent<Container>());
@@ -73,7 +73,8 @@ public static class SavesKit
             Saved(p);
     }
 
-    static void Saved(GameObject prefab)
+    /// <summary>A prefab the floor save records and loads back by its name.</summary>
+    public static void Saved(GameObject prefab)
     {
         if (!prefab.GetComponent<SavingObject>())
             prefab.AddComponent<SavingObject>().path = prefab.name;

@@ -45,7 +45,7 @@ public static class UsableKit
         altars.Add(Make.Prefab("Altar_Buff", p => Altar(p)));
         altars.Add(Make.Prefab("Altar_Summon", p => SummonAltar(p)));
         foreach (GameObject altar in altars)
-            Resources.Register(altar.name, altar);
+            SavesKit.Saved(altar);
     }
 
     /// <summary>The torch item a lit torch drops and an unlit one takes.</summary>
