@@ -72,6 +72,7 @@ public class FloorTests
         PalaceRoom start = RoomAt(rooms, GameManager.Instance.Player_Mine(true).transform.position);
         PalaceRoom end = RoomAt(rooms, Object.FindObjectOfType<UO_Stairs>().transform.position);
         Assert.True(start && end && start != end);
+        Assert.Equal(2 * rooms.Length, GameManager.Instance.mobsCount);
         Assert.Empty(Host.Exceptions);
     }
 
@@ -84,16 +85,13 @@ public class FloorTests
     public void HandMadeRoomsOnFloor6KeepTheFloor5ShrineAndPlaceTheirRandomProps()
     {
         ObjectFloorRequired[] shrines = new ObjectFloorRequired[0];
-        for (int i = 0; i < 10 && shrines.Length == 0; i++)
+        for (int i = 0; i < 60 && shrines.Length == 0; i++) // at the generation's own chances about one floor in five holds one
         {
-            World.Start("floor_catacombs", d => { PlayerPrefs.SetInt("input", 3); PlayerPrefs.SetInt("curDeep", 6); });
-            Generation gen = Object.FindObjectOfType<Generation>();
-            gen.changeOfAltGeneration = 1f; // the generation with hand-made rooms
-            gen.changeOfManualRoom = 0.4f;
-            World.Frames(10);
+            Start("floor_catacombs", d => PlayerPrefs.SetInt("curDeep", 6));
             shrines = Object.FindObjectsOfType<ObjectFloorRequired>();
         }
         Assert.NotEmpty(shrines);
+        Assert.NotNull(World.Find("_DropOldKey"));
         Assert.All(shrines, s => Assert.Equal(new[] { "Shrine_5" }, s.objects.Where(o => o.obj.activeSelf).Select(o => o.obj.name)));
         Assert.All(Object.FindObjectsOfType<RandomChild>(), r => Assert.Equal(1, r.transform.childCount));
         Assert.Empty(Object.FindObjectsOfType<RandomChest>());
@@ -183,6 +181,13 @@ public class FloorTests
     {
         Start("_ambush", d => FileBasedPrefs.SetInt("maxRaids", raids));
         Assert.Equal(stays, World.Find("VeteransGate") != null);
+        if (!stays)
+            return;
+        Use(World.Find("VeteransGate").transform);
+        World.Frames(200);
+        Assert.Equal("_treasury3", World.Scene);
+        Assert.True(DungeonSaving.HaveSave());
+        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]

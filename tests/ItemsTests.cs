@@ -77,6 +77,27 @@ public class ItemsTests
         Assert.Equal(250, ItemAssets.Sword.PriceNormal);
     }
 
+    [Fact]
+    public void MobsDropItemsOfTheirListsWithRolledQuality()
+    {
+        Character pl = Start();
+        SO_ItemEquip found = null;
+        for (int i = 0; i < 200 && found == null; i++)
+        {
+            Mob mob = Object.Instantiate(Floors.Mobs[0], pl.transform.position + Vector3.up * 3, Quaternion.identity).GetComponent<Mob>();
+            mob.lvl = 25; // loot worth 25: the sword and the cap can drop
+            World.Frames(1);
+            mob.SetDamage(1e6f);
+            World.Frames(3);
+            foreach (ItemDrop d in Object.FindObjectsOfType<ItemDrop>())
+                if (d.item is SO_ItemEquip && !d.recipe)
+                    found = (SO_ItemEquip)d.item;
+        }
+        Assert.NotNull(found);
+        Assert.NotSame(ItemAssets.Sword, found);
+        Assert.Contains(found.Quality, new[] { Qualities.COMMON1, Qualities.UNCOMMON2, Qualities.RARE3 });
+    }
+
     [Theory]
     [InlineData(1, true)]
     [InlineData(0, false)]

@@ -23,18 +23,23 @@ public class SavesTests
         Assert.Equal(scene, World.Scene);
     }
 
-    // a generated floor holds a gate on 30% of the floors below the first (generation seeds itself from the clock): start floors until one does
-    static GameObject FloorWithGate()
+    // a generated floor holds a gate on 30% of the floors below the first, and often an altar (generation seeds itself from the clock): start floors until one does
+    static GameObject FloorWithGate(bool altar = false)
     {
-        for (int i = 0; i < 40; i++)
+        for (int i = 0; i < 60; i++)
         {
-            World.Start("floor_catacombs", d => PlayerPrefs.SetInt("curDeep", 3));
+            World.Start("floor_catacombs", d => { PlayerPrefs.SetInt("input", 3); PlayerPrefs.SetInt("curDeep", 3); });
             World.Frames(30);
             UO_Move_to_Location gate = UnityEngine.Object.FindObjectOfType<UO_Move_to_Location>();
-            if (gate)
+            if (gate && (!altar || Altars() != ""))
                 return gate.gameObject;
         }
         throw new Exception("no gate generated");
+    }
+
+    static string Altars()
+    {
+        return string.Join(" ", UnityEngine.Object.FindObjectsOfType<SavingObject>().Where(s => s.GetComponent<UO_Altar>() || s.GetComponent<UO_AltarSpawnCreature>()).Select(s => s.path + (Vector2)s.transform.position).OrderBy(s => s));
     }
 
     // the player steps on the object and presses Use; the random detours of travel are seeded off
@@ -76,7 +81,8 @@ public class SavesTests
     [Fact]
     public void GateSavesFloorAndStairsBackRestoreIt()
     {
-        GameObject gate = FloorWithGate();
+        GameObject gate = FloorWithGate(true);
+        string altars = Altars();
         GameManager.Instance.Inventory.EquipItem(SO_ItemWeapon.Copy(ItemAssets.Sword, null));
         Character p = GameManager.Instance.Player_Mine();
         p.HP_cur = 13;
@@ -93,21 +99,23 @@ public class SavesTests
         Assert.Equal("Items/sword_01", p.Weapon.savingObjectPath);
         Assert.Contains(p.inventory, i => i && i.name == "potion_hp");
         Assert.Equal(mobs, Mobs());
+        Assert.Equal(altars, Altars());
         Assert.Equal(tiles, GenerationManager.Instance.GEN.tilemap_Floor.GetUsedTilesCount());
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<UO_Move_to_Location>());
     }
 
     [Fact]
-    public void LoadFloorWithoutSavesSaysSo()
+    public void ResumeWithoutSavesSaysSoAndGeneratesAFloor()
     {
-        World.Start("floor_catacombs");
-        World.Frames(5);
         string log = "";
         Action<string> sink = Debug.Sink;
         Debug.Sink = s => log += s + "\n";
-        GameManager.Instance.GetComponent<DungeonSaving>().LoadFloor();
+        World.Start("floor_catacombs", d => FileBasedPrefs.SetInt("NeedLoading", 1));
+        World.Frames(5);
         Debug.Sink = sink;
         Assert.Contains("I DONT SEE SAVES", log);
+        Assert.Equal(0, FileBasedPrefs.GetInt("NeedLoading", 0));
+        Assert.NotNull(GameObject.FindGameObjectWithTag("Stairs"));
     }
 
     [Fact]
@@ -115,8 +123,18 @@ public class SavesTests
     {
         Use(FloorWithGate());
         Until("_treasury1");
-        GameObject.Find("Chest").GetComponent<Container>().SetDamage(100f);
-        World.Frames(5);
+        GameObject chest = GameObject.Find("Chest");
+        GameManager.Instance.Player_Mine().transform.position = chest.transform.position + Vector3.down * 0.7f;
+        World.Frames(60); // the camera catches up
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(chest.transform.position));
+        for (int i = 0; i < 10 && chest; i++)
+        {
+            Input.PressKey(KeyCode.Mouse0);
+            World.Frames(20);
+            Input.ReleaseKey(KeyCode.Mouse0);
+            World.Frames(1);
+        }
+        Assert.True(chest == null, "broken by the player's attacks");
         Use(GameObject.Find("Stairs"));
         Until("floor_catacombs");
         Assert.Equal(-1, PlayerPrefs.GetInt("tso_treasuryChest"));

@@ -147,11 +147,20 @@ public static class Props
             room.DoorNorth = room.DoorSouth = x / 2;
             room.DoorEst = room.DoorWest = y / 2;
             room.StartPosition = room.StairsPosition = new Vector2(x / 2, y / 2);
-            Object.Instantiate(Floors.Mobs[1], new Vector3(x / 2 - 1, y / 2 - 1), Quaternion.identity, p.transform).name = "Mob_skeleton";
-            Object.Instantiate(Floors.Mobs[0], new Vector3(1 - x / 2, 1 - y / 2), Quaternion.identity, p.transform).name = "Mob_rat";
+            RoomMob(Floors.Mobs[1], new Vector3(x / 2 - 1, y / 2 - 1), p.transform);
+            RoomMob(Floors.Mobs[0], new Vector3(1 - x / 2, 1 - y / 2), p.transform);
             Object.Instantiate(Floors.Barrel, new Vector3(1 - x / 2, y / 2 - 1), Quaternion.identity, p.transform).name = "Barrel";
         });
         return room;
+    }
+
+    // a mob placed in a room: its level from the floor, counted by the GameManager when it wakes
+    static void RoomMob(GameObject prefab, Vector3 position, Transform room)
+    {
+        GameObject mob = Object.Instantiate(prefab, position, Quaternion.identity, room);
+        mob.name = prefab.name;
+        mob.GetComponent<Mob>().autoSetLvl = true;
+        mob.GetComponent<AIController>().autoAddToGM = true;
     }
 
     /// <summary>The hand-made room of the catacombs, a door in the middle of each side: a shrine by floor (1/5/10), an urn left by chance, one of two statues, a chest by depth, a random mob, the old key (a unique drop).</summary>
