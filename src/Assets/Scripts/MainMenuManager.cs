@@ -23,6 +23,7 @@ public class MainMenuManager : MonoBehaviour
         ShowLoadWarning(false);
         LoadDungWarn.SetActive(false);
         FileBasedPrefs.SetInt("Ultimate", ULTIMATE?1:0);
+        FileBasedPrefs.SetString("version", Application.version);
         if (MusicController.Instance == null)//При первом включении игры(загрузка ассетов)
         {
             PlayerPrefs.SetInt("needSync", 0);
