@@ -55,6 +55,7 @@ public static class WorldKit
         tabs.but_pressed = tabs.text_normal = Color.grey;
         tabs.but_next = Make.Go("Next", ui);
         Make.Button("StartButton", tabs.but_next.transform, wm.StartLocation, "Start");
+        Make.Button("LeaderboardButton", locations, wm.ShowLeaderboard, "Leaderboard");
         tabs.EndlessDescription = Make.Go("EndlessDescription", ui);
         tabs.deepProgressResult = Make.Image("DeepProgress", tabs.EndlessDescription.transform);
         tabs.but5 = Make.Button("Floor5", tabs.but_next.transform, null, "");

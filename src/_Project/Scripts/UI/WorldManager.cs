@@ -13,6 +13,9 @@ public class WorldManager : MonoBehaviour
     public Text locationTitle;
     public Text locationDescription;
 
+    // the numbers SteamLeaderboards.UpdateScore opens a location's leaderboard by
+    static readonly Dictionary<Locations, int> leaderboards = new Dictionary<Locations, int> { { Locations.crypt, 1 }, { Locations.catacombs, 2 }, { Locations.prison, 5 }, { Locations.tomb, 7 } };
+
     public bool AvailableOnlyUltimate
     {
         get { return locationsList.Count > 0 && locationsList[locationIndex].OnlyUltimate && FileBasedPrefs.GetInt("Ultimate", 0) == 0; }
@@ -69,6 +72,15 @@ public class WorldManager : MonoBehaviour
         PlayerPrefs.SetInt("curDeep", 1);
         PlayerPrefs.SetInt("Endless", 0);
         Fading.LoadScene("floor_" + location.location, false, true, false);
+    }
+
+    public void ShowLeaderboard()
+    {
+        int board;
+        if (leaderboards.TryGetValue(locationsList[locationIndex].location, out board))
+        {
+            SteamLeaderboards.UpdateScore(board);
+        }
     }
 
     void UpdateUI()
