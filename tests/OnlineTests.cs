@@ -177,7 +177,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void N2_N3_Host_RemoteClientReadyStarts_Kick_FloorStreamed_HitsSharesAndStairsThroughEvents()
+    public void N2_N3_Host_RemoteClientReadyStarts_Kick_FloorStreamed_HitsSharesDoorDropAndStairsThroughEvents()
     {
         HostRoom();
         BoltConnection friend = BoltNetwork.AddRemoteClient();
@@ -225,6 +225,21 @@ public class OnlineTests
         BoltNetwork.Receive(blow, friend);
         World.Frames(5);
         Assert.True(barrel == null, "the friend broke the barrel here too");
+
+        UO_Door door = UsableKit.Door(me.transform.position);
+        World.Frames(3);
+        Assert.True(door.GetComponent<BoltEntity>().IsOwner);
+        Click("UseButton");
+        Assert.Contains(BoltNetwork.SentToRemote, e => e is Event_OnUseUO);
+        Assert.True(door.Opened.activeSelf);
+
+        ItemDrop coins = CustomPhotonNetwork.Instantiate("_DropGold", me.transform.position + Vector3.up * 3f, Quaternion.identity).GetComponent<ItemDrop>();
+        coins.Value = 7;
+        Assert.True(coins.GetComponent<BoltEntity>().IsOwner);
+        me.transform.position = coins.transform.position;
+        World.Frames(5);
+        Assert.True(coins == null, "picked up, and gone through Bolt for the friend too");
+        Assert.Contains(BoltNetwork.SentToRemote, e => e is GlobalEvent_GetMoney m && m.ValueGold >= 7);
 
         int gold = FileBasedPrefs.GetInt("money", 0), sent = BoltNetwork.SentToRemote.Count;
         GlobalEvent_GetMoney share = GlobalEvent_GetMoney.Create(Bolt.GlobalTargets.Others);

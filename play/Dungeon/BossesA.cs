@@ -33,6 +33,8 @@ public static partial class Bosses
             ArrowController a = Kit.Serialized(p.AddComponent<ArrowController>());
             a.obstacles = (1 << Layers.Walls) | (1 << Layers.Obstacles);
             a.speedMod = 1f;
+            p.AddComponent<BoltEntity>().gameObject.AddComponent<ArrowPhotonController>();
+            Resources.Register(name, p);
         });
     }
 
@@ -71,6 +73,7 @@ public static partial class Bosses
         ai.speed_move = 2f;
         ai.behaviorsList = new List<AIController.BEHAVIORS> { AIController.BEHAVIORS.COMBAT_MELEE };
         ai.arrowGo = ai.arrowGoSlowly = ai.arrowGoKnive = shotA;
+        go.AddComponent<BoltEntity>().gameObject.AddComponent<CreaturePhotonController>();
         ai.hp1 = gm.PIM.bossHp1;
         ai.hp2 = gm.PIM.bossHp2;
         ai.nameText = gm.PIM.bossNameText;
@@ -166,6 +169,7 @@ public static partial class Bosses
         door.Closed = Make.Go("Closed", go.transform, false);
         door.Closed.layer = Layers.Obstacles;
         door.Closed.AddComponent<BoxCollider2D>();
+        go.AddComponent<BoltEntity>().gameObject.AddComponent<UsableObjectPhotonController>();
         return door;
     }
 

@@ -146,6 +146,7 @@ public static partial class Bosses
             b.crossbowOnBack = Make.Go("CrossbowOnBack", p.transform);
             b.crossbowInHand = Make.Go("CrossbowInHand", p.transform);
             b.arrowGoKnive = HeroArrow;
+            p.AddComponent<BossNetworkCtrl_Pumpkinhead>();
             anim.MapTrigger("changePhase_Killer", "changePhase_Killer");
             anim.AddStateEvent("changePhase_Killer", "EnableLeftKillerHand_Go");
             Attacks(anim, "AttackEvent", "atckStr", "atckStr2", "atckKick", "atckShake", "atckDist", "atckDist2", "atck360", "atckKus", "atckFire");
@@ -189,6 +190,7 @@ public static partial class Bosses
             boss.speed_move = 3f;
             boss.agrRange = 8f;
             boss.arrowGo = HeroArrow;
+            p.AddComponent<BoltEntity>().gameObject.AddComponent<CreaturePhotonController>();
             fill(p, anim, boss);
         });
     }
@@ -216,6 +218,8 @@ public static partial class Bosses
                 col.isTrigger = true;
                 col.radius = 0.1f;
                 Kit.Serialized(p.AddComponent<ArrowController>()).obstacles = (1 << Layers.Walls) | (1 << Layers.Obstacles);
+                p.AddComponent<BoltEntity>().gameObject.AddComponent<ArrowPhotonController>();
+                Resources.Register(p.name, p);
             });
         }
     }

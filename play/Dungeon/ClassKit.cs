@@ -71,6 +71,8 @@ public static class ClassKit
             a.obstacles = (1 << Layers.Walls) | (1 << Layers.Obstacles);
             a.explOnDestr = explode;
             a.debuffChance = 20f;
+            p.AddComponent<BoltEntity>().gameObject.AddComponent<ArrowPhotonController>();
+            Resources.Register(name, p);
         });
     }
 

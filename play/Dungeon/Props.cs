@@ -120,6 +120,7 @@ public static class Props
                     d.Closed = Make.Go("Closed", p.transform);
                     d.Closed.layer = Layers.Door;
                     d.Closed.AddComponent<BoxCollider2D>();
+                    p.AddComponent<BoltEntity>().gameObject.AddComponent<UsableObjectPhotonController>();
                 });
             return door;
         }

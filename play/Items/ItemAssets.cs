@@ -144,6 +144,7 @@ public static class ItemAssets
         drop.SFX_OnGet = new AudioClip[0];
         drop.SFX_OnDrop = new AudioClip[0];
         drop.SFX_OnDestroy = new AudioClip[0];
+        go.AddComponent<BoltEntity>().gameObject.AddComponent<DropPhotonController>();
     }
 
     static T Item<T>(string name, string title, int price, ItemsClasses itemClass) where T : SO_Item

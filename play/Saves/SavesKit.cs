@@ -45,6 +45,7 @@ public static class SavesKit
                     GameObject gold = Resources.Load<GameObject>("_DropGold");
                     if (gold)
                         box.coinsDrop.Add(gold);
+                    p.AddComponent<BoltEntity>().gameObject.AddComponent<ContainerNetworkController>();
                 });
             return chest;
         }

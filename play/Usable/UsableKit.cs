@@ -123,6 +123,7 @@ public static class UsableKit
             d.GetComponent<UsableObject>().disableButtonOnUse = false;
             d.Opened = Make.Go("Opened", d.transform, false);
             d.Closed = Make.Go("Closed", d.transform);
+            d.gameObject.AddComponent<BoltEntity>().gameObject.AddComponent<UsableObjectPhotonController>();
         });
     }
 
@@ -171,6 +172,7 @@ public static class UsableKit
             s.LeverAct = Make.Go("LeverOn", s.transform);
             s.LeverDeact = Make.Go("LeverOff", s.transform, false);
             s.objects = new[] { Make.Go("Light0", s.transform), Make.Go("Light1", s.transform), Make.Go("Light2", s.transform) };
+            s.gameObject.AddComponent<BoltEntity>().gameObject.AddComponent<UsableObjectPhotonController>();
         });
     }
 
@@ -192,6 +194,7 @@ public static class UsableKit
             t.torchItem = Torch;
             t.active = lit;
             t.manualLoaded = true;
+            t.gameObject.AddComponent<BoltEntity>().gameObject.AddComponent<UsableObjectPhotonController>().whoCanUse = UsableObjectPhotonController.WhoCanUse.OnlyUser;
         });
     }
 
@@ -264,6 +267,7 @@ public static class UsableKit
         trigger.isTrigger = true;
         trigger.radius = radius;
         p.AddComponent<UsableObject>();
+        p.AddComponent<BoltEntity>().gameObject.AddComponent<UsableObjectPhotonController>().whoCanUse = UsableObjectPhotonController.WhoCanUse.OnlyUser;
     }
 
 }

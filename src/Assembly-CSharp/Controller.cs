@@ -47,7 +47,7 @@ public partial class Controller : MonoBehaviour
 
 	private bool canRotate = true;
 
-	public static bool photonArrowSpawn = BoltNetwork.IsConnected;
+	public static bool photonArrowSpawn { get { return BoltNetwork.IsConnected; } }
 
 	[SerializeField]
 	private float warSpAtck1 = 1f;
