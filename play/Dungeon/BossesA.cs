@@ -85,11 +85,10 @@ public static partial class Bosses
         return ai;
     }
 
-    // the Ghost: its fight opens by itself, its orbs circle it (8 under 40% HP), its death counts "GhostBoss"
+    // the Ghost: its fight opens by itself, its orbs circle it (8 under 40% HP)
     static void Ghost(GameManager gm)
     {
         BossAI_Ghost ghost = BossA<BossAI_Ghost>("ghost", new Vector2(2, 0), 120f, gm, Mob.MobClassess.undead);
-        ghost.bossLvlKey = "GhostBoss";
         ghost.circleParent = Make.Go("GhostOrbs").transform;
         ghost.circleOrb = orbA;
         ghost.fireExpl = Make.Prefab("GhostExpl", p => p.AddComponent<SpriteRenderer>());
@@ -103,13 +102,12 @@ public static partial class Bosses
         anim.AddStateEvent("Expl", "ExplEffect");
     }
 
-    // the Slime: spawners wake under 60% HP, it turns aggressive under 70% and poisoned under 55%; death counts "SlimeBoss"
+    // the Slime: spawners wake under 60% HP, it turns aggressive under 70% and poisoned under 55%
     static void Slime(GameManager gm)
     {
         if (slimeAdd == null)
             slimeAdd = Floors.Mobs[0];
         BossAI_Slime slime = BossA<BossAI_Slime>("slime", new Vector2(2, 0), 150f, gm, Mob.MobClassess.animal);
-        slime.bossLvlKey = "SlimeBoss";
         slime.slimeMob = slimeAdd;
         Spawner spawner = Make.Go<Spawner>("SlimeSpawner");
         spawner.transform.position = new Vector3(4, 4);
@@ -121,11 +119,10 @@ public static partial class Bosses
         anim.AddStateEvent("Arch", "ArchEvent", 1f);
     }
 
-    // the Paladin: his fight opens when the player passes the entrance (TriggerEvent), his second phase under 45% HP; death counts "PaladinBoss"
+    // the Paladin: his fight opens when the player passes the entrance (TriggerEvent), his second phase under 45% HP
     static void Paladin(GameManager gm)
     {
         BossAI_Paladin pal = BossA<BossAI_Paladin>("paladin", new Vector2(3, 0), 200f, gm, Mob.MobClassess.humanoid);
-        pal.bossLvlKey = "PaladinBoss";
         pal.agrRange = 12f;
         Transform t = pal.transform;
         pal.HummerChild = Make.Go("Hummer", t);
@@ -141,13 +138,7 @@ public static partial class Bosses
         pal.SFX_StoneCrashes = new[] { Make.Clip("StoneCrash") };
         pal.doorEnter = DoorA("DoorEnter", new Vector2(-7, 0));
         pal.doorExit = DoorA("DoorExit", new Vector2(7, 0));
-        TriggerEvent entrance = Make.Go<TriggerEvent>("ArenaEntrance");
-        entrance.transform.position = new Vector3(-2, 0);
-        BoxCollider2D box = entrance.gameObject.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.size = new Vector2(0.5f, 12f);
-        entrance.onEnter.AddListener(pal.InitBoss);
-        pal.triggerEvent = entrance;
+        pal.triggerEvent = Entrance(pal.InitBoss);
         Animator anim = pal.GetComponent<Animator>();
         anim.MapTrigger("SecondPhase", "SecondPhase");
         anim.AddStateEvent("SecondPhase", "SecondPhaseEvent");
@@ -169,11 +160,10 @@ public static partial class Bosses
         return door;
     }
 
-    // the Butcher: wakes when the player comes near (StartFight, then InitFinish), throws 3/5/7 knives as his HP falls; death counts the arena
+    // the Butcher: wakes when the player passes the entrance (StartFight, then InitFinish), throws 3/5/7 knives as his HP falls
     static void Butcher(GameManager gm)
     {
         BossAI_M_Butcher b = BossA<BossAI_M_Butcher>("butcher", new Vector2(3, 0), 180f, gm, Mob.MobClassess.humanoid);
-        b.startFightDistance = 5f;
         b.gameObject.AddComponent<AIPath>();
         b.legsRoot = Make.Go("Legs", b.transform).transform;
         Collider2D Weapon(string name)
@@ -192,6 +182,7 @@ public static partial class Bosses
         anim.MapTrigger("StartFight", "StartFight");
         anim.SetStateLength("StartFight", 1f);
         anim.AddStateBehaviour("StartFight", ScriptableObject.CreateInstance<MB_StartFight>());
+        Entrance(() => anim.SetTrigger("StartFight"));
         anim.MapTrigger("throwKnives", "throwKnives");
         anim.AddStateEvent("throwKnives", "ArchEvent_3");
         foreach (string state in new[] { "blade180", "blade180_short", "axeAttack", "attackKick", "attack360", "attackLunge", "attackRun" })

@@ -125,6 +125,9 @@ public static partial class Bosses
         ai.hp2 = Make.Image("BossBarOld", panel);
         ai.hpText = Make.Text("BossHpText", panel);
         ai.nameText = gm.PIM.bossNameText;
+        Animator anim = boss.GetComponent<Animator>();
+        anim.AddStateEvent("StartFight", "StartFight");
+        Entrance(() => anim.SetTrigger("StartFight"));
         GameObject stairs = GameObject.Find("Stairs");
         stairs.SetActive(false);
         ai.activateOnDeath = new[] { stairs };

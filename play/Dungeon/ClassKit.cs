@@ -33,7 +33,7 @@ public static class ClassKit
         pc.necroArrows = new[] { necroArrow, necroArrow, necroArrow };
         pc.necroSoul = necroArrow;
         particles = particles ?? Make.Prefab("Particles", p => p.AddComponent<SpriteRenderer>());
-        pc.rollParticles = pc.healParticles = pc.fireExpl = pc.hunterSignParticles = pc.ExplClouds = particles;
+        pc.rollParticles = pc.healParticles = pc.fireExpl = pc.hunterSignParticles = pc.ExplClouds = pc.RollClouds = particles;
         pc.GetComponent<Character>().FireCoroutineSound = new[] { Make.Clip("DarkFire") };
 
         sign = sign ?? Effect<Debuff>("HunterSignDebuff", d => { d.debuffType = DebuffTypes.HunterSign; d.value = 0.2f; });

@@ -1,12 +1,32 @@
 // The combat props of the dungeon scenes: elixirs, traps, poison clouds, water, regen springs and doors.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Tilemaps;
 
 public static class Combat
 {
     static SO_ItemUsable elixir;
     static Debuff poison;
-    static GameObject spikes, cloud, water, spring, door;
+    static GameObject spikes, cloud, spring, door;
+    static TileBase water;
+
+    /// <summary>A generated floor's traps and terrain: spikes (from floor 2, or by chance), poison clouds (below floor 3), doors of the miniboss room; on the water floor, shallow water over the floor by noise, at half speed.</summary>
+    public static void Floor(c.MapTypes type, Generation gen)
+    {
+        gen.trapsObjects1 = new[] { Spikes };
+        gen.trapsObjects2 = new[] { Cloud };
+        gen.doors = new[] { Door };
+        if (type != c.MapTypes.WATERDUNG)
+            return;
+        if (water == null)
+        {
+            water = ScriptableObject.CreateInstance<Tile>();
+            water.name = "water";
+        }
+        gen.randomTile = new List<RandomGenTile> { new RandomGenTile { tile = water, chance = 0.4f, customSpeed = 0.5f, surfaceType = FloorSurfaceTypes.Water } };
+        gen.tilemap_FloorTop.gameObject.AddComponent<TilemapCollider2D>().isTrigger = true;
+        gen.tilemap_FloorTop.gameObject.AddComponent<TilemapTrigger_CustomMoveSpeed>().customStepSounds = new AudioClip[0];
+    }
 
     /// <summary>The class parts of a player prefab: the archer's hiding and the berserker's leap (DarkOn state, event ChangeAlpha), the necromancer's summoning (WizHeal state, event WizEvent(2)) and skeletons.</summary>
     public static void Arm(PlayerController pc, Animator anim, CharacterClasses cls)
@@ -83,12 +103,15 @@ public static class Combat
         get
         {
             if (spikes == null)
+            {
                 spikes = Make.Prefab("TrapSpikes", p =>
                 {
                     p.AddComponent<SpriteRenderer>();
                     p.AddComponent<BoxCollider2D>().isTrigger = true;
                     p.AddComponent<TrapSpikesTrigger>().damage = 5f;
                 });
+                Resources.Register(spikes.name, spikes);
+            }
             return spikes;
         }
     }
@@ -99,6 +122,7 @@ public static class Combat
         get
         {
             if (cloud == null)
+            {
                 cloud = Make.Prefab("PoisonCloud", p =>
                 {
                     p.AddComponent<SpriteRenderer>();
@@ -110,27 +134,9 @@ public static class Combat
                     trigger.AttackDebuff = Poison;
                     trigger.classes = new List<Mob.MobClassess> { Mob.MobClassess.animal, Mob.MobClassess.humanoid };
                 });
+                Resources.Register(cloud.name, cloud);
+            }
             return cloud;
-        }
-    }
-
-    /// <summary>Shallow water (TilemapTrigger_CustomMoveSpeed): half speed.</summary>
-    public static GameObject Water
-    {
-        get
-        {
-            if (water == null)
-                water = Make.Prefab("Water", p =>
-                {
-                    p.AddComponent<BoxCollider2D>().isTrigger = true;
-                    p.transform.localScale = new Vector3(3f, 3f, 1f);
-                    TilemapTrigger_CustomMoveSpeed t = p.AddComponent<TilemapTrigger_CustomMoveSpeed>();
-                    t.surfaceType = FloorSurfaceTypes.Water;
-                    t.useCustomSpeed = true;
-                    t.customSpeed = 0.5f;
-                    t.customStepSounds = new AudioClip[0];
-                });
-            return water;
         }
     }
 

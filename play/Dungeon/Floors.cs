@@ -129,6 +129,7 @@ public static class Floors
             mob.mobPrice = 10;
             Kit.Serialized(mob);
             mob.Coins = Resources.Load<GameObject>("_DropGold");
+            mob.bloodParticle = Make.Prefab("BloodParticle_" + id, b => b.AddComponent<SpriteRenderer>());
             AIController ai = Kit.Serialized(p.AddComponent<AIController>());
             ai.targets = 1 << Layers.Player;
             ai.obstaclesLayer = (1 << Layers.Walls) | (1 << Layers.Obstacles);
@@ -201,6 +202,7 @@ public static class Floors
         SavesKit.Floor(gm, gen);
         gen.Altars = UsableKit.Altars;
         Props.Floor(gm, gen);
+        Combat.Floor(type, gen);
         return gm;
     }
 

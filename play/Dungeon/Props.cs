@@ -151,7 +151,7 @@ public static class Props
         return room;
     }
 
-    /// <summary>The hand-made room of the catacombs: a shrine by floor (1/5/10), an urn left by chance, one of two statues, a chest by depth, a random mob.</summary>
+    /// <summary>The hand-made room of the catacombs: a shrine by floor (1/5/10), an urn left by chance, one of two statues, a chest by depth, a random mob, a healing spring.</summary>
     static ManualRoomChances[] ManualRooms
     {
         get
@@ -181,6 +181,7 @@ public static class Props
                 RandomMob mob = Kit.Serialized(Make.Go<RandomMob>("RandomMob", p.transform));
                 mob.transform.localPosition = new Vector3(2, -2);
                 mob.catacombsMobs.AddRange(Floors.Mobs);
+                Object.Instantiate(Combat.Spring, new Vector3(-2, -2), Quaternion.identity, p.transform).name = "HealthSpring";
             });
             manualRooms = new[] { new ManualRoomChances { room = room, value = 1f } };
             return manualRooms;

@@ -66,7 +66,8 @@ public static class InterfaceKit
             p.AddComponent<SpriteRenderer>();
             p.AddComponent<RandomSprite>().sprites = new[] { Make.Sprite("blood0"), Make.Sprite("blood1") };
             p.AddComponent<BoltEntity>().gameObject.AddComponent<BloodPhotonController>();
-            p.AddComponent<PoisonTrigger>();
+            PoisonTrigger poison = Kit.Serialized(p.AddComponent<PoisonTrigger>());
+            poison.AttackDebuff = Combat.Poison;
             p.AddComponent<RandomRotationOnStart>();
         });
     }

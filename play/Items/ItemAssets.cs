@@ -95,7 +95,7 @@ public static class ItemAssets
         Resources.Register("TerrorDebuff", Debuff("TerrorDebuff", DebuffTypes.Stun, 0f, 1f));
 
         GameObject db = Make.Prefab("ItemsDB", go => DB = go.AddComponent<ItemsDataBase>());
-        DB.usableItems = new[] { Potion, tome, oblivion };
+        DB.usableItems = new[] { Potion, tome, oblivion, Combat.Elixir };
         DB.passiveItems = new SO_ItemUsable[0];
         DB.artifactItems = new[] { Idol };
         DB.equipmentHead = new[] { Helmet };

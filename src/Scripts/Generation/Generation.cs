@@ -1343,6 +1343,7 @@ public class  Generation : MonoBehaviour {
 			CreateDoors(room);
 		}
 		else if(MonsterHeroes.Length > 0) {
+			occupieds[(int)room.centerX, (int)room.centerY] = true;
 			Instantiate(MonsterHeroes[MonsterHeroes.Length > 1 ? Random.Range(0, MonsterHeroes.Length) : 0], room.Center, Quaternion.Euler(0,0,Random.Range(0,360)));
 			CreateDoors(room);
 		}

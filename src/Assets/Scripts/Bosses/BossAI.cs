@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Base of the BossAI_* bosses: waits for the player, shows its HP on the boss bar, spawns adds through the arena's
+// Base of the BossAI_* bosses: shows its HP on the boss bar once its fight has started, spawns adds through the arena's
 // spawners, and on death (after the Mob's own reward) marks the boss floor done.
 public class BossAI : AIController
 {
@@ -12,8 +12,6 @@ public class BossAI : AIController
     public bool FightStarted;
     public bool isHero;
     public bool NotGetArrows;
-    public float startFightDistance = 6f;
-    public string bossLvlKey;
     public GameObject[] activateOnDeath;
     public new Mob _creature
     {
@@ -60,10 +58,6 @@ public class BossAI : AIController
             spawners = isHero ? new Spawner[0] : FindObjectsOfType<Spawner>();
         }
         ActivateSpawners(false);
-        if (hp1)
-        {
-            hp1.transform.parent.gameObject.SetActive(!isHero);
-        }
         if (nameText && mob)
         {
             nameText.text = SmartLocalization.LanguageManager.Instance.GetTextValue("mobName_" + mob.creatureID);
@@ -78,37 +72,6 @@ public class BossAI : AIController
         }
         damageLimitValue = Mathf.MoveTowards(damageLimitValue, 0f, Time.deltaTime * 4f);
         UpdateList();
-
-        if (!FightStarted && !isHero && startFightDistance > 0 && GameManager.Instance)
-        {
-            Character player = GameManager.Instance.Player_Nearest(myTransform.position);
-            if (player && player.alive && (player.transform.position - myTransform.position).sqrMagnitude < startFightDistance * startFightDistance)
-            {
-                BeginFight(player);
-            }
-        }
-    }
-
-    void BeginFight(Character player)
-    {
-        FightStarted = true;
-        staing = 1;
-        targetPC = player.ctrl;
-        if (targetPC)
-        {
-            targetPC.playerTarget = mob;
-        }
-        _target = player.transform;
-        anim.SetTrigger("StartFight");
-        if (MusicController.Instance)
-        {
-            MusicController.Instance.ChangeState(MusicController.MUSIC_STATE.BOSS);
-        }
-        if (hp1)
-        {
-            hp1.transform.parent.gameObject.SetActive(true);
-        }
-        UpdateStatsUI();
     }
 
     protected void CheckOtherTargets()
@@ -158,6 +121,10 @@ public class BossAI : AIController
         float part = Mathf.Clamp01(_creature.HP_cur / _creature.HP_max);
         if (hp1)
         {
+            if (FightStarted && !isHero)
+            {
+                hp1.transform.parent.gameObject.SetActive(true);
+            }
             hp1.fillAmount = part;
         }
         if (hp2)
@@ -283,11 +250,6 @@ public class BossAI : AIController
 
         if (!isHero)
         {
-            string key = string.IsNullOrEmpty(bossLvlKey) && GameManager.Instance ? GameManager.Instance.location.ToString() : bossLvlKey;
-            if (!string.IsNullOrEmpty(key))
-            {
-                FileBasedPrefs.SetInt(key, FileBasedPrefs.GetInt(key, 0) + 1);
-            }
             if (GameManager.Instance)
             {
                 GameManager.Instance.floorWasCleared = true;
