@@ -129,48 +129,21 @@ public class InterfaceTests
     [Fact]
     public void MovableButton_KeepsDraggedPlace()
     {
-        World.Start("_shop");
+        World.Start("_ambush", d => PlayerPrefs.SetInt("input", 3));
         World.Frames(2);
         World.Find("MovableButton").GetComponent<UI_move>().OnDrag(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = new Vector2(300, 200) });
-        UnityEngine.SceneManagement.SceneManager.LoadScene("_shop");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("_ambush");
         World.Frames(2);
         Assert.Equal(new Vector3(300, 200, 0), World.Find("MovableButton").transform.position);
     }
 
-    [Theory]
-    [InlineData(0, "Health")]
-    [InlineData(1, "Здоровье")]
-    public void TextByLanguage_FollowsPrefsLang(int lang, string text)
-    {
-        World.Start("_shop", d => Prefs("lang", lang));
-        World.Frames(2);
-        Assert.Equal(text, Text("LanguageText"));
-    }
-
-    [Theory]
-    [InlineData("Water_0_2", "water_topLeft")]
-    [InlineData("Water_1_1", "water")]
-    [InlineData("Water_1_0", "water_down")]
-    [InlineData("Water_2_0", "water_downRight")]
-    public void PoolTiles_PickSpritesByNeighbours(string tile, string sprite)
-    {
-        World.Start("_shop");
-        World.Frames(70);
-        Assert.Equal(sprite, World.Find(tile).GetComponent<SpriteRenderer>().sprite.name);
-    }
-
     [Fact]
-    public void Shadow_FollowsPlayer_DiesWithIt()
+    public void TextByLanguage_FollowsTheChosenLanguage()
     {
-        World.Start("_shop");
+        World.Start();
         World.Frames(2);
-        GameObject player = GameObject.FindGameObjectWithTag("Player");
-        player.transform.position = new Vector3(1, 1, 0);
-        World.Frames(1);
-        Assert.Equal(new Vector3(1, 0.7f, 0), World.Find("PlayerShadow").transform.position);
-        Object.Destroy(player);
-        World.Frames(2);
-        Assert.Null(World.Find("PlayerShadow"));
+        Click("LangButton_ru");
+        Assert.Equal("Выберите устройство ввода", Text("InputTitle"));
     }
 
     [Theory]

@@ -232,7 +232,6 @@ public static class Floors
         if (scene.StartsWith("_treasury")) SavesKit.Treasury(GameObject.Find("Stairs"));
         if (scene.StartsWith("_treasury")) Treasury();
         if (scene == "_shop") ItemsKit.Shop(gm);
-        if (scene == "_shop") InterfaceKit.Hub(gm.transform);
         UsableKit.Room(scene);
         if (scene == "_tutorial_light") InterfaceKit.TutorialLevel(manager);
         StatsKit.Arena(scene, manager);

@@ -1,4 +1,4 @@
-// Interface pieces of the scenes: bestiary, tutorial panels and level, one-time tips, right top bar, blood, movable UI, text by language, hub props.
+// Interface pieces of the scenes: bestiary, tutorial panels and level, one-time tips, right top bar, blood, movable UI.
 using System.Collections.Generic;
 using System.Reflection;
 using Com.TheFallenGames.OSA.Core;
@@ -229,7 +229,7 @@ public static class InterfaceKit
         return tm;
     }
 
-    /// <summary>The HUD pieces of a gameplay scene: right top bar, blood pool, item tips, a movable button, a text by language.</summary>
+    /// <summary>The HUD pieces of a gameplay scene: right top bar, blood pool, item tips, a button of the gamepad/PC controls (TouchUI) the player may move.</summary>
     public static void Hud(Transform gm, Transform ui)
     {
         Register();
@@ -245,41 +245,13 @@ public static class InterfaceKit
             Make.Go<RectTransform>("TipText", p.transform).gameObject.AddComponent<Text>();
         });
         tips.gameObject.SetActive(true);
-        UI_move move = Make.Button("MovableButton", ui, null).gameObject.AddComponent<UI_move>();
+        UI_move move = Make.Button("MovableButton", ui.Find("TouchUI"), null).gameObject.AddComponent<UI_move>();
         move.gameObject.AddComponent<RectTransform>();
         move.id = "butt_movable";
         move.defaultPosition = new Vector2(1100, 100);
         move.clampPositionMin = new Vector2(0, 0);
         move.clampPositionMax = new Vector2(1280, 800);
         move.moveUI = true;
-        SimpleTextLanguage lang = Make.Text("LanguageText", ui, "Здоровье").gameObject.AddComponent<SimpleTextLanguage>();
-        lang.txt_EN = "Health";
-    }
-
-    /// <summary>The hub's props: a pool whose tiles pick their sprites by neighbours and the player's shadow.</summary>
-    public static void Hub(Transform gm)
-    {
-        gm.gameObject.AddComponent<SpriteOverrideManager>().vectors = new List<Vector2>();
-        Transform pool = Make.Go("Pool", gm.parent).transform;
-        for (int x = 0; x < 3; x++)
-            for (int y = 0; y < 3; y++)
-            {
-                SpriteOverride so = Make.Go<SpriteRenderer>("Water_" + x + "_" + y, pool).gameObject.AddComponent<SpriteOverride>();
-                so.transform.position = new Vector2(2 + x, 2 + y);
-                so.defaults = new[] { Make.Sprite("water") };
-                so.TopLeftSprites = new[] { Make.Sprite("water_topLeft") };
-                so.TopSprites = new[] { Make.Sprite("water_top") };
-                so.TopRightSprites = new[] { Make.Sprite("water_topRight") };
-                so.LeftSprites = new[] { Make.Sprite("water_left") };
-                so.RightSprites = new[] { Make.Sprite("water_right") };
-                so.DownLeftSprites = new[] { Make.Sprite("water_downLeft") };
-                so.DownSprites = new[] { Make.Sprite("water_down") };
-                so.DownRightSprites = new[] { Make.Sprite("water_downRight") };
-                so.SingleSprites = new[] { Make.Sprite("water_single") };
-            }
-        FollowForObject shadow = Make.Go<SpriteRenderer>("PlayerShadow", gm.parent).gameObject.AddComponent<FollowForObject>();
-        shadow.target = GameObject.FindGameObjectWithTag("Player").transform;
-        shadow.offset = new Vector3(0, -0.3f);
     }
 
     static void RightTopBar(Transform ui)
