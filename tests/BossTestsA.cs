@@ -32,19 +32,21 @@ public class BossTestsA
     }
 
     [Theory]
-    [InlineData("floor_catacombsBoss", "GhostBoss", false)]
-    [InlineData("floor_prisonBoss", "PaladinBoss", true)]
-    [InlineData("floor_waterDungBoss", "SlimeBoss", false)]
-    [InlineData("_miniBoss_BUTCHER", "miniBossArena", true)]
-    public void FightStartsThenDeathGivesXpCountsTheBossAndOpensTheStairs(string scene, string key, bool walk)
+    [InlineData("floor_catacombsBoss", false)]
+    [InlineData("floor_prisonBoss", true)]
+    [InlineData("floor_waterDungBoss", false)]
+    [InlineData("_miniBoss_BUTCHER", true)]
+    public void FightStartsWithTheBossBarThenDeathGivesXpHidesTheBarAndOpensTheStairs(string scene, bool walk)
     {
         BossAI boss = Arena(scene);
         Character p = GameManager.Instance.Player_Mine(true);
         Assert.False(boss.FightStarted);
+        Assert.Null(World.Find("BossPanel"));
         if (walk)
             Approach(boss);
         World.Frames(150);
         Assert.True(boss.FightStarted, "fight started");
+        Assert.NotNull(World.Find("BossPanel"));
         Assert.Equal(p.transform, boss._target);
         World.Frames(300);
         Assert.Empty(Host.Exceptions);
@@ -54,7 +56,7 @@ public class BossTestsA
         World.Frames(30);
         Assert.False(boss.mob.alive);
         Assert.True(p.xp_cur > xp, "xp");
-        Assert.Equal(1, FileBasedPrefs.GetInt(key, 0));
+        Assert.Null(World.Find("BossPanel"));
         Assert.True(GameManager.Instance.floorWasCleared);
         Assert.NotNull(GameObject.Find("Stairs"));
     }

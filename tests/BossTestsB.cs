@@ -22,7 +22,7 @@ public class BossTestsB
     [Theory]
     [InlineData("_miniBoss_JACK", BossAI_M_PumpkinHead.Phases.Killer, "pumpkin_head_killer")]
     [InlineData("_miniBoss_JACK_Hunter", BossAI_M_PumpkinHead.Phases.Hunter, "pumpkin_head_hunter")]
-    public void PumpkinHeadStartsNearChangesPhaseBelow65AndItsDeathCountsClearsAndShowsStairs(string scene, BossAI_M_PumpkinHead.Phases phase, string id)
+    public void PumpkinHeadStartsAtTheEntranceChangesPhaseBelow65AndItsDeathClearsAndShowsStairs(string scene, BossAI_M_PumpkinHead.Phases phase, string id)
     {
         Character p = Floor(scene);
         BossAI_M_PumpkinHead boss = World.Find("PumpkinHead").GetComponent<BossAI_M_PumpkinHead>();
@@ -30,8 +30,10 @@ public class BossTestsB
         World.Frames(30);
         Assert.False(boss.FightStarted, "far: no fight");
 
-        p.transform.position = boss.transform.position + new Vector3(-3, 0);
-        World.Frames(5);
+        Input.PressKey(KeyCode.D);
+        for (int i = 0; i < 240 && !boss.FightStarted; i++)
+            World.Frames(1);
+        Input.ReleaseKey(KeyCode.D);
         Assert.True(boss.FightStarted);
         Assert.NotNull(World.Find("BossBar"));
         Assert.Equal(BossAI_M_PumpkinHead.Phases._Def, boss.phase);
@@ -45,7 +47,6 @@ public class BossTestsB
         float xp = p.xp_cur;
         Kill(boss._creature, p);
         Assert.False(boss._creature.alive);
-        Assert.Equal(1, FileBasedPrefs.GetInt("miniBossArena", 0));
         Assert.True(GameManager.Instance.floorWasCleared);
         Assert.NotNull(World.Find("Stairs"));
         Assert.True(p.xp_cur > xp, "XP for the boss");

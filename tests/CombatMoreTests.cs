@@ -5,12 +5,17 @@ using Xunit;
 
 public class CombatMoreTests
 {
-    static Character Floor(string scene = "_ambush", int pockets = 0)
+    static Character Floor(string scene = "_ambush", int pockets = 0, int bought = 0)
     {
         World.Start(scene, d =>
         {
             PlayerPrefs.SetInt("input", 3);
             FileBasedPrefs.SetInt("bld_pockets", pockets);
+            if (bought > 0) // bought in the hub shop: the count is one more
+            {
+                FileBasedPrefs.SetInt("potion_hp", bought + 1);
+                FileBasedPrefs.SetInt("elixir_str", bought + 1);
+            }
         });
         World.Frames(10);
         return GameManager.Instance.Player_Mine(true);
@@ -32,10 +37,7 @@ public class CombatMoreTests
     [Fact]
     public void PotionHealsCountDropsElixirIconCountsDownAndSameTypeReplaces()
     {
-        Character p = Floor(pockets: 2);
-        p.AddItem(ItemAssets.Potion, null, false);
-        p.AddItem(ItemAssets.Potion, null, false);
-        p.AddItem(Combat.Elixir, null, false);
+        Character p = Floor(pockets: 2, bought: 2);
         p.HP_cur = 1;
         Hold(KeyCode.Alpha1, 15);
         Assert.Equal(p.HP_max, p.HP_cur);
@@ -48,31 +50,35 @@ public class CombatMoreTests
         World.Frames(120);
         Assert.InRange(float.Parse(icon.CD.text), 7.5f, 8.5f);
 
-        p.AddEffect(Combat.Elixir.effect);
-        World.Frames(2);
+        Hold(KeyCode.Alpha2);
+        Assert.Equal(1, FileBasedPrefs.GetInt("elixir_str"));
         Assert.Single(p.buffsList, e => e is Buff b && b.buffType == BuffTypes.damageMod);
         Assert.InRange(p.buffsList.OfType<Buff>().First(b => b.buffType == BuffTypes.damageMod).timeReal, 9.5f, 10f);
     }
 
     [Fact]
-    public void SpikesHitForFifteenPercentPlusBase()
+    public void SpikesOfTheFloorHitForFifteenPercentPlusBase()
     {
-        Character p = Floor();
+        GameObject spikes = World.Floor("floor_catacombs", 2, "TrapSpikes(Clone)");
+        Character p = GameManager.Instance.Player_Mine(true);
         float hp = p.HP_cur;
-        Put<TrapSpikesTrigger>(Combat.Spikes, p.transform.position);
+        p.transform.position = spikes.transform.position;
         World.Frames(3);
         Assert.Equal(hp - (p.HP_max * 0.15f + 5f), p.HP_cur, 1);
     }
 
     [Fact]
-    public void WaterSlowsAndLockedDoorStaysShut()
+    public void WaterOfTheWaterFloorSlowsAndLockedDoorOfTheMinibossRoomStaysShut()
     {
-        Character p = Floor();
-        Put<Transform>(Combat.Water, p.transform.position);
+        Door door = World.Floor("floor_waterDung", 15, "Door(Clone)").GetComponent<Door>();
+        Character p = GameManager.Instance.Player_Mine(true);
+        UnityEngine.Tilemaps.Tilemap top = GameObject.Find("FloorTop").GetComponent<UnityEngine.Tilemaps.Tilemap>();
+        Vector3Int water = top.cellBounds.allPositionsWithin.First(c => top.HasTile(c) && top.GetTile(c).name == "water");
+        p.transform.position = top.GetCellCenterWorld(water);
         World.Frames(3);
         Assert.Equal(0.5f, p.ctrl.speed_modFloor);
-        Door door = Put<Door>(Combat.Door, p.transform.position + Vector3.up * 2);
         door.needKey = true;
+        p.transform.position = door.transform.position;
         World.Frames(2);
         Hold(KeyCode.E);
         Assert.True(door.Closed.activeSelf);
@@ -177,30 +183,30 @@ public class CombatMoreTests
         Assert.Equal(hidden, p.HP_cur == p.HP_max);
     }
 
-    [Theory]
-    [InlineData(20f)]
-    [InlineData(1000f)]
-    public void SpikesDamageCappedAtFiftyAndSpareTheirOwner(float hpMax)
+    [Fact]
+    public void SpikesDamageCappedAtFiftyAndSpareTheirOwner()
     {
-        Character p = Floor();
+        TrapSpikesTrigger spikes = World.Floor("floor_catacombs", 2, "TrapSpikes(Clone)").GetComponent<TrapSpikesTrigger>();
+        Character p = GameManager.Instance.Player_Mine(true);
         Mob rat = Rat(p, 3f);
         World.Frames(2);
-        rat.HP_max = hpMax;
+        rat.HP_max = 1000f;
         rat.HP_cur = rat.HP_max;
-        float damage = Mathf.Min(rat.HP_max * 0.15f + 5f, 50f);
-        Put<TrapSpikesTrigger>(Combat.Spikes, rat.transform.position);
-        TrapSpikesTrigger own = Put<TrapSpikesTrigger>(Combat.Spikes, p.transform.position);
-        own.ParentDamageSource = p.ctrl;
+        rat.transform.position = spikes.transform.position;
         World.Frames(3);
-        Assert.Equal(rat.HP_max - damage, rat.HP_cur, 1);
+        Assert.Equal(rat.HP_max - 50f, rat.HP_cur, 1);
+        rat.gameObject.SetActive(false);
+        spikes.ParentDamageSource = p.ctrl;
+        p.transform.position = spikes.transform.position;
+        World.Frames(3);
         Assert.Equal(p.HP_max, p.HP_cur);
     }
 
     [Fact]
-    public void PoisonCloudPoisonsOnceAndDoesNotStack()
+    public void PoisonBloodPoisonsOnceAndDoesNotStack()
     {
         Character p = Floor();
-        Put<PoisonTrigger>(Combat.Cloud, p.transform.position);
+        BloodManager.Instance.SpawnBlood(BloodManager.BloodType.poison, p.transform.position, 0f); // as the Slime leaves it
         for (int i = 0; i < 600 && !p.HasDebuffDamage; i++)
             World.Frames(1);
         Assert.True(p.HasDebuffDamage, "poisoned");

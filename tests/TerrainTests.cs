@@ -12,14 +12,17 @@ public class TerrainTests
     }
 
     [Fact]
-    public void SpringHealsFiveAndPlasmaBloodTwoStaminaASecondOverTheNaturalRegen()
+    public void SpringOfTheHandMadeRoomHealsFiveAndPlasmaBloodTwoStaminaASecondOverTheNaturalRegen()
     {
-        Character p = Floor();
+        GameObject spring = World.Floor("floor_catacombs", 1, "HealthSpring", gen => { gen.changeOfAltGeneration = 1f; gen.changeOfManualRoom = 0.4f; });
+        Character p = GameManager.Instance.Player_Mine(true);
+        foreach (AIController mob in Object.FindObjectsOfType<AIController>())
+            mob.gameObject.SetActive(false); // the floor's mobs, which would hit the player by the spring
         p.HP_cur = 10f;
         p.ST_cur = 0f;
         World.Frames(60);
         float hp = p.HP_cur - 10f, st = p.ST_cur;
-        Object.Instantiate(Combat.Spring, p.transform.position, Quaternion.identity);
+        p.transform.position = spring.transform.position;
         BloodManager.Instance.SpawnBlood(BloodManager.BloodType.plasma, p.transform.position, 0f);
         p.HP_cur = 10f;
         p.ST_cur = 0f;

@@ -21,6 +21,22 @@ public static class World
         Boot.Start(Data, scene);
     }
 
+    /// <summary>A generated floor at depth deep (PP curDeep), made again until it holds the named object (its props are random); that object.</summary>
+    public static GameObject Floor(string scene, int deep, string name, Action<Generation> setup = null)
+    {
+        GameObject found = null;
+        for (int i = 0; i < 12 && !found; i++)
+        {
+            Start(scene, d => { PlayerPrefs.SetInt("input", 3); PlayerPrefs.SetInt("curDeep", deep); });
+            if (setup != null)
+                setup(UnityEngine.Object.FindObjectOfType<Generation>());
+            Frames(10);
+            found = Find(name);
+        }
+        Assert.True(found, name + " on " + scene);
+        return found;
+    }
+
     public static void Frames(int n)
     {
         Host.RunFrames(n);
