@@ -150,6 +150,7 @@ public class CombatMoreTests
         World.Frames(2);
         Transform pet = Assert.Single(Object.FindObjectsOfType<Mob>(), m => m.faction == p.faction).transform;
         Assert.InRange(p.ST_cur, 5.5f, 7f);
+        Assert.Empty(Host.Exceptions); // the summon's blood
         Input.PressKey(KeyCode.D);
         World.Frames(60);
         Input.ReleaseKey(KeyCode.D);

@@ -43,6 +43,8 @@ public class CombatTests
         Hold(KeyCode.Space, 1);
         Input.ReleaseKey(KeyCode.A);
         Assert.InRange(p.ST_cur, p.ST_max - 4.5f, p.ST_max - 3.5f);
+        World.Frames(10);
+        Assert.Empty(Host.Exceptions); // the roll's clouds, 0.125 s in
     }
 
     // a rat of the floors one step right of the player, counted by the GameManager
