@@ -36,7 +36,7 @@ public static partial class Bosses
         });
     }
 
-    /// <summary>A boss of the arena at a point: Mob (priority boss) and its BossAI, the HUD's boss bar, the stairs shown on its death.</summary>
+    /// <summary>A boss of the arena at a point: Mob (priority boss) and its BossAI, the HUD's boss bar with its HP text, the stairs shown on its death.</summary>
     static T BossA<T>(string id, Vector2 at, float hp, GameManager gm, Mob.MobClassess cls) where T : BossAI
     {
         if (shotA == null)
@@ -74,6 +74,7 @@ public static partial class Bosses
         ai.hp1 = gm.PIM.bossHp1;
         ai.hp2 = gm.PIM.bossHp2;
         ai.nameText = gm.PIM.bossNameText;
+        ai.hpText = Make.Text("BossHpText", gm.PIM.bossHp1.transform.parent);
         GameObject stairs = GameObject.Find("Stairs");
         stairs.SetActive(false);
         ai.activateOnDeath = new[] { stairs };
