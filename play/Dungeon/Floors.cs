@@ -131,6 +131,7 @@ public static class Floors
             mob.Coins = Resources.Load<GameObject>("_DropGold");
             mob.dropItems.AddRange(new SO_Item[] { ItemAssets.Sword, ItemAssets.Helmet, ItemAssets.Potion });
             mob.dropTrash.AddRange(new SO_Item[] { ItemAssets.Bones, ItemAssets.Idol });
+            mob.bloodParticle = Make.Prefab("BloodParticle_" + id, b => b.AddComponent<SpriteRenderer>());
             AIController ai = Kit.Serialized(p.AddComponent<AIController>());
             ai.targets = 1 << Layers.Player;
             ai.obstaclesLayer = (1 << Layers.Walls) | (1 << Layers.Obstacles);
@@ -203,6 +204,7 @@ public static class Floors
         SavesKit.Floor(gm, gen);
         gen.Altars = UsableKit.Altars;
         Props.Floor(gm, gen);
+        Combat.Floor(type, gen);
         return gm;
     }
 
@@ -233,7 +235,6 @@ public static class Floors
         if (scene.StartsWith("_treasury")) SavesKit.Treasury(GameObject.Find("Stairs"));
         if (scene.StartsWith("_treasury")) Treasury();
         if (scene == "_shop") ItemsKit.Shop(gm);
-        if (scene == "_shop") InterfaceKit.Hub(gm.transform);
         UsableKit.Room(scene);
         if (scene == "_tutorial_light") InterfaceKit.TutorialLevel(manager);
         StatsKit.Arena(scene);

@@ -164,7 +164,7 @@ public static class Props
         mob.GetComponent<AIController>().autoAddToGM = true;
     }
 
-    /// <summary>The hand-made room of the catacombs, a door in the middle of each side: a shrine by floor (1/5/10), an urn left by chance, one of two statues, a chest by depth, a random mob, the old key (a unique drop).</summary>
+    /// <summary>The hand-made room of the catacombs, a door in the middle of each side: a shrine by floor (1/5/10), an urn left by chance, one of two statues, a chest by depth, a random mob, the old key (a unique drop), a healing spring.</summary>
     static ManualRoomChances[] ManualRooms
     {
         get
@@ -197,6 +197,7 @@ public static class Props
                 mob.transform.localPosition = new Vector3(2, -2);
                 mob.catacombsMobs.AddRange(Floors.Mobs);
                 Object.Instantiate(Resources.Load<GameObject>("_DropOldKey"), new Vector3(2, 2), Quaternion.identity, p.transform).name = "_DropOldKey";
+                Object.Instantiate(Combat.Spring, new Vector3(-2, -2), Quaternion.identity, p.transform).name = "HealthSpring";
             });
             manualRooms = new[] { new ManualRoomChances { room = room, value = 1f } };
             return manualRooms;
