@@ -161,6 +161,10 @@ public class ItemsTests
         Assert.Null(pl.Weapon);
         Assert.Equal("sword_01", GameObject.Find("sword_01_drop").GetComponent<ItemDrop>().item.Name);
 
+        GameManager.Instance.ChangeInputType((int)GameManager.InputTypes.GAMEPAD);
+        Click("InvSlot_4");
+        Assert.Equal(1 - 1f / (((int)pl.invSize + pl.inv_mod) / 4), GameManager.Instance.Inventory.VerticalBar.value, 3);
+
         Click("InvTab_Stats");
         Assert.NotNull(World.Find("InvScreen_Stats"));
         Assert.Null(World.Find("InvScreen_Inventory"));

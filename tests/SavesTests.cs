@@ -146,7 +146,9 @@ public class SavesTests
         Assert.Equal("77", World.Find("Coins").GetComponent<UnityEngine.UI.InputField>().text);
         SaveGenerator_Item war = UnityEngine.Object.FindObjectsOfType<SaveGenerator_Item>().Single(i => i.key == "bld_war");
         Assert.Equal("2", war.textField.text);
-        war.textField.text = "3";
+        war.textField.Type("3");
+        Assert.Equal(Color.green, war.textField.image.color);
+        Assert.Equal(Color.green, SaveGenerator_Manager.Instance.BtnSave.image.color);
         Click("SaveButton");
         Assert.Equal(3, SavingDataClass.Load(Application.dataPath + SavingData.path).buildingsLvls[1]);
     }

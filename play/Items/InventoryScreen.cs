@@ -1,5 +1,6 @@
 // The inventory screen of the gameplay scenes: InventoryManager with its slots, equipment, details, buttons, usable slots and tabs.
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class InventoryScreen
@@ -51,6 +52,10 @@ public static class InventoryScreen
             rc.middleClick.AddListener(() => im.OnSlotDown_MiddleClick(index));
             rc.rightClick = new UnityEngine.Events.UnityEvent();
             rc.rightClick.AddListener(() => im.OnSlotDown_RightClick(index));
+            // a selected slot scrolls the bag to its row (gamepad)
+            EventTrigger.Entry select = new EventTrigger.Entry { eventID = EventTriggerType.Select };
+            select.callback.AddListener(d => im.OnSelectMoveVerticalBar(index / 4));
+            im.inventoryMain[i].gameObject.AddComponent<EventTrigger>().triggers.Add(select);
         }
         string[] equipNames = { "Ring", "Head", "Amulet", "Shield", "Body", "Weapon" };
         im.equips = new Image[6];

@@ -116,6 +116,8 @@ public static class SavesKit
             SaveGenerator_Item row = p.AddComponent<SaveGenerator_Item>();
             row.title = Make.Text("Title", p.transform);
             row.textField = Field("Value", p.transform);
+            // an edited value turns its row green and the editor's state to unsaved
+            row.textField.onEndEdit.AddVoidPersistentListener(row.OnChangeValue);
         });
     }
 

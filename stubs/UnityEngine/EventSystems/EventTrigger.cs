@@ -11,7 +11,7 @@ namespace UnityEngine.EventSystems
         Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
     }
 
-    public class EventTrigger : MonoBehaviour
+    public class EventTrigger : MonoBehaviour, ISelectHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData> { }
@@ -35,6 +35,11 @@ namespace UnityEngine.EventSystems
                 any = true;
             }
             return any;
+        }
+
+        public virtual void OnSelect(BaseEventData eventData)
+        {
+            Run(EventTriggerType.Select, eventData);
         }
     }
 }

@@ -11,7 +11,17 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        public int GetPersistentEventCount() { return 0; }
+        // the saved (persistent) listeners that take no argument, called before the runtime ones; Instantiate points those on an object of the cloned tree at its clone
+        private List<UnityAction> persistentCalls = new List<UnityAction>();
+        public int GetPersistentEventCount() { return persistentCalls.Count; }
+
+        // Host hook: a listener as the editor saves it in the scene or prefab (UnityEventTools.AddVoidPersistentListener).
+        public void AddVoidPersistentListener(UnityAction call) { persistentCalls.Add(call); }
+
+        protected void InvokePersistent()
+        {
+            foreach (UnityAction a in persistentCalls.ToArray()) a();
+        }
     }
 
     [Serializable]
@@ -23,6 +33,7 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke()
         {
+            InvokePersistent();
             foreach (UnityAction a in listeners.ToArray()) a();
         }
     }
@@ -36,6 +47,7 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke(T0 arg0)
         {
+            InvokePersistent();
             foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0);
         }
     }
@@ -49,6 +61,7 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke(T0 arg0, T1 arg1)
         {
+            InvokePersistent();
             foreach (UnityAction<T0, T1> a in listeners.ToArray()) a(arg0, arg1);
         }
     }
