@@ -251,6 +251,8 @@ public static partial class Scenes
     static void BuildCustomMap()
     {
         GameManager gm = Kit.Gameplay();
+        // the kit's generation holder, idle on a drawn map (the minimap asks it for the floor), as in the side rooms
+        Make.Go<GenerationManager>("Generation", gm.transform).generateOnStart = false;
         Transform grid = Make.Go<Grid>("Grid").transform;
         Tilemap walls = EditorTilemap("TileMap_Walls", grid);
         walls.gameObject.layer = Layers.Walls;
