@@ -16,9 +16,11 @@ public static partial class GameAssets
             "bersAtckStun", "bersAtckDefence", "bersAtckBloodMP", "bersStrRotate", "bersStrRandom", "bersStrRangeOnce", "bersSpecAngry", "bersSpecMad", "bersSpecBloodHP",
             "necrSpd_DarkSphere", "necrSpd_Flame", "necrSpd_Soul", "necrStr_Spawner", "necrStr_Blood", "necrStr_Ress", "necrSpec_Skeletons", "necrSpec_Archers", "necrSpec_Zombies" }, s => "skill_" + s);
         save.locations = Enum.GetNames(typeof(Locations));
-        save.itemsEquipment = new string[0];
-        save.itemsUsed = new string[0];
-        save.itemsArtifacts = new string[0];
+        // the loadout's prefs keys: the names of the ItemsDB items that Character.LoadItems reads
+        ItemsDataBase db = ItemAssets.DB;
+        save.itemsEquipment = Array.ConvertAll(new SO_Item[] { db.equipmentHead[0], db.equipmentBody[0], db.equipmentWeapon_WARRIOR[0], db.equipmentWeapon_WARRIOR[1], db.equipmentSecondWeapon_WARRIOR[0] }, i => i.Name);
+        save.itemsUsed = Array.ConvertAll(db.usableItems, i => i.Name);
+        save.itemsArtifacts = Array.ConvertAll(db.artifactItems, i => i.Name);
         save.score = Array.ConvertAll(save.locations, l => l + "Endless");
         save.achievements = new string[0];
         save.mobs = new[] { "rat", "skeleton", "zombie" };
