@@ -17,6 +17,7 @@ public class CombatMoreTests
                 FileBasedPrefs.SetInt("elixir_str", bought + 1);
             }
         });
+        Random.InitState(0); // loot and mob moves are rolled: a fixed roll
         World.Frames(10);
         return GameManager.Instance.Player_Mine(true);
     }
