@@ -69,6 +69,8 @@ public static class ItemAssets
         heal.icon = Make.Sprite("HealPotionBuff");
         heal.Custom_TitleEN = "Healing";
         heal.Custom_DescrEN = "Restores {0} HP";
+        heal.Custom_TitleRU = "Лечение";
+        heal.Custom_DescrRU = "Восстанавливает {0} ОЗ";
         Potion = Item<SO_ItemUsable>("potion_hp", "Health potion", 40, ItemsClasses.Usable);
         Potion.effect = heal;
         SO_ItemUsable tome = Item<SO_ItemUsable>("tome_xp", "Tome of knowledge", 30, ItemsClasses._ADD_XP);
