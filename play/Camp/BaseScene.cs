@@ -17,6 +17,7 @@ public static partial class Scenes
     static void BuildBase()
     {
         EventSystem es = Make.Go<EventSystem>("EventSystem");
+        Make.Go<KeyBinding>("KeyBinding");
         CampKit.Popups();
         QuestManager qm = Make.Go<QuestManager>("QuestManager");
         qm.gameObject.AddComponent<QuestList>();
@@ -36,7 +37,7 @@ public static partial class Scenes
         Help help = Make.Go<Help>("Help", canvas.transform);
         help.TextBox = Make.Go("HelpBox", help.transform, false);
         help.helpText = Make.Text("HelpText", help.TextBox.transform);
-        Make.Button("HelpButton", help.transform, () => help.HelpShow("tuts_base"));
+        Button helpButton = Make.Button("HelpButton", help.transform, () => help.HelpShow("tuts_base"));
         BaseChangelog log = Make.Go<BaseChangelog>("Changelog", canvas.transform);
         log.ChangelogOBJ = Make.Go("ChangelogWindow", log.transform, false);
         log.changelogText = Make.Text("ChangelogText", log.ChangelogOBJ.transform);
@@ -44,6 +45,8 @@ public static partial class Scenes
         BaseManager bm = Make.Go<BaseManager>("BaseManager", canvas.transform);
         bm.ES = es;
         bm.canvasGO = canvas;
+        helpButton.onClick.AddListener(() => bm._UpdDefGamepad(1));
+        Make.Button("HelpClose", help.TextBox.transform, () => bm._UpdDefGamepad(0), "X");
         bm.SettingsGO = settings;
         bm.buildButtonsDB = new Button[0];
         Transform top = Make.Go("TopBar", canvas.transform).transform;
@@ -105,6 +108,7 @@ public static partial class Scenes
         Make.Button("ButtonResetConfirm", bm.Warning.transform, bm.ButResetAll, "YES");
         Make.Button("ButtonResetCancel", bm.Warning.transform, () => bm.ButResetWarning(false), "NO");
         bm.ExitWindow = Make.Go("ExitWindow", canvas.transform);
+        Make.Button("ButtonExitConfirm", bm.ExitWindow.transform, bm.ExitButton, "YES");
         Make.Button("ButtonExitCancel", bm.ExitWindow.transform, bm.ExitCancel, "NO");
         bm.LoadGameWarning = Make.Go("LoadWarning", canvas.transform);
         Make.Text("LoadWarningText", bm.LoadGameWarning.transform);
@@ -112,6 +116,7 @@ public static partial class Scenes
         Make.Button("ButtonLoadCancel", bm.LoadGameWarning.transform, bm.CloseLoadWarning, "NO");
         bm.LoadGameNotFoundWarning = Make.Go("LoadNotFound", canvas.transform);
         Make.Text("LoadNotFoundText", bm.LoadGameNotFoundWarning.transform);
+        Make.Button("ButtonLoadNotFoundOk", bm.LoadGameNotFoundWarning.transform, bm.CloseLoadWarning, "OK");
         bm.SaveGameCompleteWarning = Make.Go("SaveComplete", canvas.transform);
         Make.Text("SaveCompleteText", bm.SaveGameCompleteWarning.transform);
         Make.Button("ButtonSaveOk", bm.SaveGameCompleteWarning.transform, bm.CloseLoadWarning);
