@@ -21,6 +21,9 @@ public class BaseChangelog : MonoBehaviour
             changelogText.text = LanguageManager.Instance.GetTextValue(changelogKey);
 
         ChangelogOBJ.SetActive(true);
+        BaseManager bm = FindObjectOfType<BaseManager>();
+        if (bm)
+            bm.UpdateDefGamepad(BaseManager.ScreenStates.changelog);
     }
 
     public void Okay()
