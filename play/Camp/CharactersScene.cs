@@ -12,7 +12,6 @@ public static class CharactersScene
     public static void Build()
     {
         EventSystem es = Make.Go<EventSystem>("EventSystem");
-        Make.Go<KeyBinding>("KeyBinding");
         GameObject canvas = Make.Go("Canvas");
         canvas.AddComponent<Canvas>();
         canvas.AddComponent<RectTransform>();
