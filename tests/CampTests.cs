@@ -171,4 +171,27 @@ public class CampTests
         Assert.NotNull(World.Find(shown));
         Assert.Null(World.Find(hidden));
     }
+
+    static void Key(KeyCode key)
+    {
+        Input.PressKey(key);
+        World.Frames(1);
+        Input.ReleaseKey(key);
+        World.Frames(1);
+    }
+
+    [Fact]
+    public void HelpAndChangelogCloseWithEscape()
+    {
+        Start("Base", "bld_base", 1);
+        Click("HelpButton");
+        Assert.NotNull(World.Find("HelpBox"));
+        Key(KeyCode.Escape);
+        Assert.Null(World.Find("HelpBox"));
+        Key(KeyCode.Tab);
+        Assert.NotNull(World.Find("ChangelogWindow"));
+        Key(KeyCode.Escape);
+        Assert.Null(World.Find("ChangelogWindow"));
+        Assert.Null(World.Find("ExitWindow"));
+    }
 }
