@@ -73,13 +73,16 @@ public class WorldTests
     [Fact]
     public void E3_DailyQuestList_ShowsOnlyUnfinished()
     {
-        World.Start("world", DailyQuests);
+        World.Start("world", d => { DailyQuests(d); Prefs("bld_bestiary", 2, "besty_count_rat", 5); });
         World.Frames(2);
         Click("Tab_Quests");
         Transform list = World.Find("DailyQuests").transform;
         Assert.Equal(1, list.childCount);
         Assert.EndsWith("(3/8)", list.GetChild(0).GetComponent<WorldMap_QuestItem>().description.text);
         Assert.Equal("+10", list.GetChild(0).GetComponent<WorldMap_QuestItem>().reward.text);
+        Click("Description");
+        World.Frames(2);
+        Assert.Equal("RAT", World.Find("BestiaryDetails").transform.Find("Title").GetComponent<Text>().text);
         Assert.Empty(Host.Exceptions);
     }
 

@@ -66,6 +66,7 @@ public static class WorldKit
         WorldMap_QuestList list = tabs.QuestsScreen.AddComponent<WorldMap_QuestList>();
         list.QuestList_Parent = Make.Go("DailyQuests", tabs.QuestsScreen.transform).transform;
         list.QuestItem_Prefab = QuestItem();
+        InterfaceKit.Bestiary(ui);
     }
 
     static LocationsClass Location(WorldManager wm, Transform parent, Locations loc)
