@@ -132,6 +132,21 @@ public class CampTests
     }
 
     [Fact]
+    public void KillQuestRowOpensItsMobInBestiary()
+    {
+        World.Start("Base", d =>
+        {
+            Prefs("bld_base", 1, "bld_bestiary", 2, "besty_count_rat", 5, "maxRaids", 7, "radiantQuest_DAY", DateTime.Now.DayOfYear, "0~rat", 8);
+            FileBasedPrefs.SetString("radiantToday", "0~rat");
+        });
+        World.Frames(2);
+        Click("ButtonQuests", "QuestRow0");
+        World.Frames(2);
+        Assert.Equal("RAT", World.Find("BestiaryDetails").transform.Find("Title").GetComponent<Text>().text);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
     public void LocalSaveThenReset()
     {
         Start("Base", "money", 123, "bld_base", 1);

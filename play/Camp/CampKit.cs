@@ -45,6 +45,7 @@ public static class CampKit
         go.AddComponent<Image>();
         go.AddComponent<Button>();
         QuestBaseMenuButton row = go.AddComponent<QuestBaseMenuButton>();
+        go.GetComponent<Button>().onClick.AddListener(row.ShowBesty);
         row.checkmark = Make.Go("Checkmark", go.transform);
         row.questDescription = Make.Text("QuestText", go.transform);
         row.questDescription.gameObject.AddComponent<RectTransform>();
