@@ -143,5 +143,11 @@ public class WorldTests
         Click("FollowButton");
         Assert.Equal("", FileBasedPrefs.GetString("questInList0"));
         Assert.Null(World.Find("FollowedQuest0"));
+        Prefs("bld_bestiary", 2, "besty_count_rat", 5);
+        UIClick.Click(journal.RadiantQuestsContainer.GetChild(0).gameObject);
+        Click("BestyButton");
+        World.Frames(2);
+        Assert.Equal("RAT", World.Find("BestiaryDetails").transform.Find("Title").GetComponent<Text>().text);
+        Assert.Empty(Host.Exceptions);
     }
 }

@@ -141,7 +141,8 @@ public static class WorldKit
         ui.QuestReward = Make.Text("QuestReward", panel);
         ui.QuestDescription = Make.Text("QuestDescription", panel);
         ui.FollowButton = Make.Button("FollowButton", panel, ui.ButtonFollowThisQuest, "Follow").gameObject;
-        ui.BestyButton = Make.Button("BestyButton", panel, ui.ShowBesty, "Bestiary").gameObject;
+        InventoryTabs tabs = gm.Inventory.GetComponent<InventoryTabs>();
+        ui.BestyButton = Make.Button("BestyButton", panel, () => { tabs.ChangeTab(3); ui.ShowBesty(); }, "Bestiary").gameObject;
         Text[] texts = new Text[3];
         for (int i = 0; i < 3; i++)
         {
