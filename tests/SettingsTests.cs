@@ -167,6 +167,8 @@ public class SettingsTests
         Commands.Key("Escape", 1);
         Click("SettingsButton");
         Assert.NotNull(World.Find("Settings"));
+        Click("TabInput");
+        Click("InputType_arrows");
         Click("SettingsClose");
         Assert.Null(World.Find("Settings"));
 
@@ -178,5 +180,6 @@ public class SettingsTests
         Click("MapClose");
         World.Frames(60);
         Assert.Null(World.Find("MapFullscreen"));
+        Assert.Empty(Host.Exceptions);
     }
 }

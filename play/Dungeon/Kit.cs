@@ -94,6 +94,7 @@ public static class Kit
         gm.InvNewIcon = Make.Go("InvNewIcon", ui, false);
         gm.sensChangeTargetButton = Make.Button("ChangeTargetButton", ui, gm.PIM.UpdateTarget).gameObject;
         gm.inputGO = new[] { Make.Go("TipsPC", ui), Make.Go("TipsGamepad", ui, false), Make.Go("TouchUI", ui, false), Make.Go("TouchUIMin", ui, false) };
+        gm.inputGO[1].AddComponent<MovementArrows>();
         ControlTips tips = Make.Go<ControlTips>("ControlTips", ui);
         tips.tipsPC = new[] { Make.Text("TipPC_Attack", tips.transform, "LMB: attack").gameObject, Make.Text("TipPC_Use", tips.transform, "E: use").gameObject };
         tips.tipsGamepad = new[] { Make.Text("TipPad_Attack", tips.transform, "X: attack").gameObject, Make.Text("TipPad_Use", tips.transform, "A: use").gameObject };
