@@ -90,6 +90,9 @@ public class CampTests
         Commands.Click("ButtonBuy");
         Assert.Equal(left, FileBasedPrefs.GetInt("money", 0));
         Assert.Equal(level, FileBasedPrefs.GetInt("bld_war", 0));
+        Click("ButtonNext");
+        World.Frames(30);
+        Assert.Equal("characters", World.Scene);
     }
 
     [Theory]

@@ -221,6 +221,7 @@ public static class MenuKit
         sm.login_buttonSignUp = Make.Button("SignUpButton", acc, sm.LoginButton_SignUp, "SIGN UP");
         sm.login_onChangeNicknameWarning = Make.Text("NicknameWarning", acc);
         sm.login_CloudSync = Toggle("CloudSync", acc, sm.Login_OnChange_CloudSync);
+        sm.login_CloudSync.SetIsOnWithoutNotify(true); // saved on: an unset set_CloudSync shows on and writes nothing
         sm.login_autosaveCloud = Toggle("AutosaveCloud", acc, sm.Login_OnChange_AutosaveCloud);
         sm.login_autosaveLocal = Toggle("AutosaveLocal", acc, sm.Login_OnChange_AutosaveLocal);
         go.SetActive(active);
