@@ -90,6 +90,9 @@ public class CampTests
         Commands.Click("ButtonBuy");
         Assert.Equal(left, FileBasedPrefs.GetInt("money", 0));
         Assert.Equal(level, FileBasedPrefs.GetInt("bld_war", 0));
+        Click("ButtonNext");
+        World.Frames(30);
+        Assert.Equal("characters", World.Scene);
     }
 
     [Theory]
@@ -132,6 +135,21 @@ public class CampTests
     }
 
     [Fact]
+    public void KillQuestRowOpensItsMobInBestiary()
+    {
+        World.Start("Base", d =>
+        {
+            Prefs("bld_base", 1, "bld_bestiary", 2, "besty_count_rat", 5, "maxRaids", 7, "radiantQuest_DAY", DateTime.Now.DayOfYear, "0~rat", 8);
+            FileBasedPrefs.SetString("radiantToday", "0~rat");
+        });
+        World.Frames(2);
+        Click("ButtonQuests", "QuestRow0");
+        World.Frames(2);
+        Assert.Equal("RAT", World.Find("BestiaryDetails").transform.Find("Title").GetComponent<Text>().text);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
     public void LocalSaveThenReset()
     {
         Start("Base", "money", 123, "bld_base", 1);
@@ -170,5 +188,28 @@ public class CampTests
         Start("Base", "bld_trader", trader);
         Assert.NotNull(World.Find(shown));
         Assert.Null(World.Find(hidden));
+    }
+
+    static void Key(KeyCode key)
+    {
+        Input.PressKey(key);
+        World.Frames(1);
+        Input.ReleaseKey(key);
+        World.Frames(1);
+    }
+
+    [Fact]
+    public void HelpAndChangelogCloseWithEscape()
+    {
+        Start("Base", "bld_base", 1);
+        Click("HelpButton");
+        Assert.NotNull(World.Find("HelpBox"));
+        Key(KeyCode.Escape);
+        Assert.Null(World.Find("HelpBox"));
+        Key(KeyCode.Tab);
+        Assert.NotNull(World.Find("ChangelogWindow"));
+        Key(KeyCode.Escape);
+        Assert.Null(World.Find("ChangelogWindow"));
+        Assert.Null(World.Find("ExitWindow"));
     }
 }
