@@ -60,6 +60,8 @@ public class BossTestsA
         Assert.Null(World.Find("BossPanel"));
         Assert.True(GameManager.Instance.floorWasCleared);
         Assert.NotNull(GameObject.Find("Stairs"));
+        if (boss.bossLvlKey != null) // the next fight's level (GhostBoss, SlimeBoss, PaladinBoss)
+            Assert.Equal(1, FileBasedPrefs.GetInt(boss.bossLvlKey));
     }
 
     [Fact]

@@ -93,6 +93,7 @@ public static partial class Bosses
     static void Ghost(GameManager gm)
     {
         BossAI_Ghost ghost = BossA<BossAI_Ghost>("ghost", new Vector2(2, 0), 120f, gm, Mob.MobClassess.undead);
+        ghost.bossLvlKey = "GhostBoss";
         ghost.circleParent = Make.Go("GhostOrbs").transform;
         ghost.circleOrb = orbA;
         ghost.fireExpl = Make.Prefab("GhostExpl", p => p.AddComponent<SpriteRenderer>());
@@ -112,6 +113,7 @@ public static partial class Bosses
         if (slimeAdd == null)
             slimeAdd = Floors.Mobs[0];
         BossAI_Slime slime = BossA<BossAI_Slime>("slime", new Vector2(2, 0), 150f, gm, Mob.MobClassess.animal);
+        slime.bossLvlKey = "SlimeBoss";
         slime.slimeMob = slimeAdd;
         Spawner spawner = Make.Go<Spawner>("SlimeSpawner");
         spawner.transform.position = new Vector3(4, 4);
@@ -127,6 +129,7 @@ public static partial class Bosses
     static void Paladin(GameManager gm)
     {
         BossAI_Paladin pal = BossA<BossAI_Paladin>("paladin", new Vector2(3, 0), 200f, gm, Mob.MobClassess.humanoid);
+        pal.bossLvlKey = "PaladinBoss";
         pal.agrRange = 12f;
         Transform t = pal.transform;
         pal.HummerChild = Make.Go("Hummer", t);

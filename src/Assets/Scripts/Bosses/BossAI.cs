@@ -12,6 +12,7 @@ public class BossAI : AIController
     public bool FightStarted;
     public bool isHero;
     public bool NotGetArrows;
+    public string bossLvlKey; // the pref the boss reads as its level (GhostBoss, SlimeBoss, PaladinBoss): one more a kill
     public GameObject[] activateOnDeath;
     public new Mob _creature
     {
@@ -250,6 +251,10 @@ public class BossAI : AIController
 
         if (!isHero)
         {
+            if (!string.IsNullOrEmpty(bossLvlKey))
+            {
+                FileBasedPrefs.SetInt(bossLvlKey, FileBasedPrefs.GetInt(bossLvlKey, 0) + 1);
+            }
             if (GameManager.Instance)
             {
                 GameManager.Instance.floorWasCleared = true;
