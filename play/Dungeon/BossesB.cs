@@ -213,7 +213,7 @@ public static partial class Bosses
     {
         get
         {
-            return heroArrow = heroArrow ?? Make.Prefab("BossArrow", p =>
+            return heroArrow = heroArrow ?? Make.Prefab("HeroArrow", p =>
             {
                 p.AddComponent<SpriteRenderer>();
                 p.AddComponent<Rigidbody2D>().gravityScale = 0f;
