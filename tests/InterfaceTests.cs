@@ -77,9 +77,9 @@ public class InterfaceTests
         Click("TutorialTipText");
         Assert.Equal(1, FileBasedPrefs.GetInt("tut_camp"));
         Assert.Equal(1f, Time.timeScale);
-        World.Find("TutorialTipText").GetComponent<Text>().text = "";
+        Assert.Null(World.Find("TutorialTipText"));
         Click("ButtonTip");
-        Assert.Equal("", Text("TutorialTipText"));
+        Assert.Null(World.Find("TutorialTipText"));
     }
 
     // typed commands as the start reads them, ';' between lines

@@ -210,6 +210,7 @@ public class UsableTests
         Assert.Equal("2. I brought your gold.", Answers(DialogueSystem.Instance)[1]);
         Go(null);
         Assert.False(DialogueSystem.Instance.show);
+        Assert.Null(World.Find("AnswerButton(Clone)"));
     }
 
     static string[] Answers(DialogueSystem ds)

@@ -223,10 +223,19 @@ public static class InterfaceKit
         foreach (string trigger in new[] { "Show", "Update", "Hide" })
             anim.MapTrigger(trigger, trigger);
         anim.AddStateEvent("Update", "ChangeText");
+        // the tip stays on for its next tip: Show and Update hold its text up, Hide (leaving them) takes it down
+        MenuKit.PanelState shown = ScriptableObject.CreateInstance<MenuKit.PanelState>();
+        shown.content = shown.active = true;
+        foreach (string state in new[] { "Show", "Update" })
+        {
+            anim.AddStateBehaviour(state, shown);
+            anim.SetStateLength(state, float.PositiveInfinity);
+        }
         TutorialManager tm = go.AddComponent<TutorialManager>();
         tm.show = true;
         tm.tuts = new[] { new Tutorial { tutID = tutID, tutTexts = new[] { "Это твой лагерь.", "Строй здания за золото." } } };
         tm.tutorialTextObj = Make.Text("TutorialTipText", go.transform);
+        tm.tutorialTextObj.gameObject.SetActive(false);
         tm.tutorialTextObj.gameObject.AddComponent<Button>().onClick.AddListener(tm.TutorialTap);
         Make.Button("ButtonTip", parent, () => tm.ShowTutorial(tutID), "?");
         return tm;

@@ -83,12 +83,12 @@ public static class MenuKit
         return f;
     }
 
-    /// <summary>A panel whose Animator bool "Show" shows or hides its first child (the language and input panels).</summary>
-    public static Animator ShowPanel(string name, Transform parent, bool active = true)
+    /// <summary>A panel whose Animator bool ("Show") shows or hides its first child (the language and input panels, the dialogue window).</summary>
+    public static Animator ShowPanel(string name, Transform parent, bool active = true, string show = "Show")
     {
         GameObject go = Make.Go(name, parent, active);
         Animator a = go.AddComponent<Animator>();
-        a.MapBool("Show", "Shown");
+        a.MapBool(show, "Shown");
         PanelState state = ScriptableObject.CreateInstance<PanelState>();
         state.content = state.active = true;
         a.AddStateBehaviour("Shown", state);

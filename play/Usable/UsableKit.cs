@@ -58,11 +58,13 @@ public static class UsableKit
     public static DialogueSystem Ui(GameManager gm, Transform ui)
     {
         Register();
-        Animator anim = Make.Go<Animator>("DialogueSystem", ui, false);
+        // the window stays on (its Update and FixedUpdate read show); its bool "show" shows its content
+        Animator anim = MenuKit.ShowPanel("DialogueSystem", ui, false, "show");
         DialogueSystem ds = anim.gameObject.AddComponent<DialogueSystem>();
-        ds.NPC_Name = Make.Text("NPC_Name", ds.transform);
-        ds.NPC_Text = Make.Text("NPC_Text", ds.transform);
-        ds.AnswersContainer = Make.Go("Answers", ds.transform).transform;
+        Transform box = anim.transform.GetChild(0);
+        ds.NPC_Name = Make.Text("NPC_Name", box);
+        ds.NPC_Text = Make.Text("NPC_Text", box);
+        ds.AnswersContainer = Make.Go("Answers", box).transform;
         ds.AnswerButtonPrefab = answerButton;
         ds.ConditionsToReset = new string[0];
         ds.gameObject.SetActive(true);
