@@ -145,7 +145,7 @@ public class CampTests
         World.Frames(2);
         Click("ButtonQuests", "QuestRow0");
         World.Frames(2);
-        Assert.Equal("RAT", World.Find("BestiaryDetails").transform.Find("Title").GetComponent<Text>().text);
+        Assert.Equal("RAT", World.Find("BestiaryDetails").transform.Find("Content/Title").GetComponent<Text>().text);
         Assert.Empty(Host.Exceptions);
     }
 

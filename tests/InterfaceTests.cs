@@ -40,6 +40,8 @@ public class InterfaceTests
         Assert.Equal("1 of 3", Text("UpperCount"));
         Click("Tab_skills");
         Assert.Contains("Requires 3rd rank", World.Find("BestiaryDescr(Clone)").GetComponent<Text>().text);
+        Click("DetailsClose");
+        Assert.Null(World.Find("Tab_skills"));
         Assert.Empty(Host.Exceptions);
     }
 
@@ -63,6 +65,8 @@ public class InterfaceTests
         Click("ButtonLocations");
         Assert.Equal(needLibrary, World.Find("NeedLibrary") != null);
         Assert.Equal(rows, World.Find("Locations").transform.childCount);
+        Click("LocationsDone");
+        Assert.Null(World.Find("LocationsPanel"));
     }
 
     [Fact]

@@ -82,7 +82,7 @@ public class WorldTests
         Assert.Equal("+10", list.GetChild(0).GetComponent<WorldMap_QuestItem>().reward.text);
         Click("Description");
         World.Frames(2);
-        Assert.Equal("RAT", World.Find("BestiaryDetails").transform.Find("Title").GetComponent<Text>().text);
+        Assert.Equal("RAT", World.Find("BestiaryDetails").transform.Find("Content/Title").GetComponent<Text>().text);
         Assert.Empty(Host.Exceptions);
     }
 
@@ -147,7 +147,7 @@ public class WorldTests
         UIClick.Click(journal.RadiantQuestsContainer.GetChild(0).gameObject);
         Click("BestyButton");
         World.Frames(2);
-        Assert.Equal("RAT", World.Find("BestiaryDetails").transform.Find("Title").GetComponent<Text>().text);
+        Assert.Equal("RAT", World.Find("BestiaryDetails").transform.Find("Content/Title").GetComponent<Text>().text);
         Assert.Empty(Host.Exceptions);
     }
 }

@@ -115,7 +115,7 @@ public static class InterfaceKit
         ui.Details = Details(root);
 
         BestiaryLocationsSelector sel = Make.Go<BestiaryLocationsSelector>("LocationsSelector", root);
-        Transform panel = Make.Go<PRUI_Controller>("LocationsPanel", sel.transform, false).transform;
+        Transform panel = CampKit.Panel("LocationsPanel", sel.transform, false).transform;
         sel.OSA = ui.OSA;
         sel.locRoot = Make.Go("Locations", panel).transform;
         sel.textNeedLibrary = Make.Text("NeedLibrary", panel, "Requires Level 2 'Library' Building");
@@ -133,10 +133,10 @@ public static class InterfaceKit
 
     static BestiaryDetailsManager Details(Transform root)
     {
-        GameObject go = Make.Go("BestiaryDetails", root);
-        go.AddComponent<Animator>();
+        // the details stay on (the list shows a creature through them); their bool "show" shows their content
+        GameObject go = MenuKit.ShowPanel("BestiaryDetails", root, true, "show").gameObject;
         BestiaryDetailsManager d = go.AddComponent<BestiaryDetailsManager>();
-        Transform t = go.transform;
+        Transform t = go.transform.GetChild(0);
         d.behDatabase = go.AddComponent<AIBehaviorDatabase>();
         d.allLocationIcons = new LocationSpriteDictionary();
         d.mainLocationTiles = new LocationSpriteDictionary();

@@ -163,7 +163,7 @@ public static class StatsKit
         Set(csm, "ButtonApply", Make.Button("StatsApply", go.transform, csm.ApplyUpgrades, "APPLY").gameObject);
         Set(csm, "ButtonReset", Make.Button("StatsReset", go.transform, csm.ResetUpgrades, "RESET").gameObject);
         Help help = Make.Go<Help>("StatsHelp", go.transform);
-        help.TextBox = Make.Go<PRUI_Controller>("HelpBox", help.transform, false).gameObject;
+        help.TextBox = CampKit.Panel("HelpBox", help.transform, false);
         help.helpText = Make.Text("HelpText", help.TextBox.transform);
         Set(csm, "help", help);
         for (int i = 1; i <= 3; i++)
