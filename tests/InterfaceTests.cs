@@ -40,6 +40,8 @@ public class InterfaceTests
         Assert.Equal("1 of 3", Text("UpperCount"));
         Click("Tab_skills");
         Assert.Contains("Requires 3rd rank", World.Find("BestiaryDescr(Clone)").GetComponent<Text>().text);
+        Click("DetailsClose");
+        Assert.Null(World.Find("Tab_skills"));
         Assert.Empty(Host.Exceptions);
     }
 
@@ -63,6 +65,8 @@ public class InterfaceTests
         Click("ButtonLocations");
         Assert.Equal(needLibrary, World.Find("NeedLibrary") != null);
         Assert.Equal(rows, World.Find("Locations").transform.childCount);
+        Click("LocationsDone");
+        Assert.Null(World.Find("LocationsPanel"));
     }
 
     [Fact]
@@ -77,9 +81,9 @@ public class InterfaceTests
         Click("TutorialTipText");
         Assert.Equal(1, FileBasedPrefs.GetInt("tut_camp"));
         Assert.Equal(1f, Time.timeScale);
-        World.Find("TutorialTipText").GetComponent<Text>().text = "";
+        Assert.Null(World.Find("TutorialTipText"));
         Click("ButtonTip");
-        Assert.Equal("", Text("TutorialTipText"));
+        Assert.Null(World.Find("TutorialTipText"));
     }
 
     // typed commands as the start reads them, ';' between lines

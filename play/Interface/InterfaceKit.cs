@@ -115,7 +115,7 @@ public static class InterfaceKit
         ui.Details = Details(root);
 
         BestiaryLocationsSelector sel = Make.Go<BestiaryLocationsSelector>("LocationsSelector", root);
-        Transform panel = Make.Go<PRUI_Controller>("LocationsPanel", sel.transform, false).transform;
+        Transform panel = CampKit.Panel("LocationsPanel", sel.transform, false).transform;
         sel.OSA = ui.OSA;
         sel.locRoot = Make.Go("Locations", panel).transform;
         sel.textNeedLibrary = Make.Text("NeedLibrary", panel, "Requires Level 2 'Library' Building");
@@ -133,10 +133,10 @@ public static class InterfaceKit
 
     static BestiaryDetailsManager Details(Transform root)
     {
-        GameObject go = Make.Go("BestiaryDetails", root);
-        go.AddComponent<Animator>();
+        // the details stay on (the list shows a creature through them); their bool "show" shows their content
+        GameObject go = MenuKit.ShowPanel("BestiaryDetails", root, true, "show").gameObject;
         BestiaryDetailsManager d = go.AddComponent<BestiaryDetailsManager>();
-        Transform t = go.transform;
+        Transform t = go.transform.GetChild(0);
         d.behDatabase = go.AddComponent<AIBehaviorDatabase>();
         d.allLocationIcons = new LocationSpriteDictionary();
         d.mainLocationTiles = new LocationSpriteDictionary();
@@ -223,10 +223,19 @@ public static class InterfaceKit
         foreach (string trigger in new[] { "Show", "Update", "Hide" })
             anim.MapTrigger(trigger, trigger);
         anim.AddStateEvent("Update", "ChangeText");
+        // the tip stays on for its next tip: Show and Update hold its text up, Hide (leaving them) takes it down
+        MenuKit.PanelState shown = ScriptableObject.CreateInstance<MenuKit.PanelState>();
+        shown.content = shown.active = true;
+        foreach (string state in new[] { "Show", "Update" })
+        {
+            anim.AddStateBehaviour(state, shown);
+            anim.SetStateLength(state, float.PositiveInfinity);
+        }
         TutorialManager tm = go.AddComponent<TutorialManager>();
         tm.show = true;
         tm.tuts = new[] { new Tutorial { tutID = tutID, tutTexts = new[] { "Это твой лагерь.", "Строй здания за золото." } } };
         tm.tutorialTextObj = Make.Text("TutorialTipText", go.transform);
+        tm.tutorialTextObj.gameObject.SetActive(false);
         tm.tutorialTextObj.gameObject.AddComponent<Button>().onClick.AddListener(tm.TutorialTap);
         Make.Button("ButtonTip", parent, () => tm.ShowTutorial(tutID), "?");
         return tm;
