@@ -62,6 +62,8 @@ public class CombatMoreTests
     {
         GameObject spikes = World.Floor("floor_catacombs", 2, "TrapSpikes(Clone)");
         Character p = GameManager.Instance.Player_Mine(true);
+        foreach (Mob mob in Object.FindObjectsOfType<Mob>()) // only the spikes hit
+            mob.gameObject.SetActive(false);
         float hp = p.HP_cur;
         p.transform.position = spikes.transform.position;
         World.Frames(3);
