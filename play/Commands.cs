@@ -1,4 +1,4 @@
-// The typed commands of the start: frames, click, key, type, set, mouse, drag, show, quit.
+// The typed commands of the start: frames, click, key, press, release, type, set, mouse, drag, show, quit.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -26,6 +26,12 @@ public static class Commands
             case "key":
                 Key(parts[1], parts.Length > 2 ? int.Parse(parts[2]) : 1);
                 break;
+            case "press":
+                Hold(parts.Length > 1 ? parts[1] : "", true);
+                break;
+            case "release":
+                Hold(parts.Length > 1 ? parts[1] : "", false);
+                break;
             case "type":
                 Type(parts[1], parts.Length > 2 ? parts[2] : "");
                 break;
@@ -49,10 +55,31 @@ public static class Commands
         return !Host.QuitRequested;
     }
 
+    // NAME is the first active object of that name, NAME#N the Nth, in the order show prints them.
     public static GameObject FindActive(string name)
     {
-        return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-            .FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        int hash = name.LastIndexOf('#'), n;
+        if (hash <= 0 || !int.TryParse(name.Substring(hash + 1), out n))
+        {
+            hash = name.Length;
+            n = 1;
+        }
+        return Shown().Where(t => t.name == name.Substring(0, hash)).Skip(n - 1).Select(t => t.gameObject).FirstOrDefault();
+    }
+
+    // The open scenes' active objects, depth first, as show prints them.
+    static System.Collections.Generic.IEnumerable<Transform> Shown()
+    {
+        var stack = new System.Collections.Generic.Stack<Transform>(UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Reverse());
+        while (stack.Count > 0)
+        {
+            Transform t = stack.Pop();
+            if (!t.gameObject.activeSelf)
+                continue;
+            yield return t;
+            for (int i = t.childCount - 1; i >= 0; i--)
+                stack.Push(t.GetChild(i));
+        }
     }
 
     public static bool Click(string name)
@@ -71,6 +98,27 @@ public static class Commands
 
     public static void Key(string keys, int frames)
     {
+        var codes = Codes(keys);
+        if (codes == null)
+            return;
+        codes.ForEach(Input.PressKey);
+        Host.RunFrames(Math.Max(1, frames));
+        codes.ForEach(Input.ReleaseKey);
+        Host.RunFrames(1);
+    }
+
+    // press: the keys stay down until release lets them go; one frame runs.
+    public static void Hold(string keys, bool down)
+    {
+        var codes = Codes(keys);
+        if (codes == null)
+            return;
+        codes.ForEach(down ? Input.PressKey : Input.ReleaseKey);
+        Host.RunFrames(1);
+    }
+
+    static System.Collections.Generic.List<KeyCode> Codes(string keys)
+    {
         var codes = new System.Collections.Generic.List<KeyCode>();
         foreach (string key in keys.Split('+'))
         {
@@ -78,14 +126,11 @@ public static class Commands
             if (!Enum.TryParse(key, true, out code))
             {
                 Console.WriteLine("no key named " + key);
-                return;
+                return null;
             }
             codes.Add(code);
         }
-        codes.ForEach(Input.PressKey);
-        Host.RunFrames(Math.Max(1, frames));
-        codes.ForEach(Input.ReleaseKey);
-        Host.RunFrames(1);
+        return codes;
     }
 
     public static bool Type(string name, string text)
@@ -150,20 +195,20 @@ public static class Commands
         return true;
     }
 
+    // An object that is not the first of its name is printed NAME#N, as click, type, set and drag find it.
     public static void Show()
     {
         Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
-            Show(t, 0);
-    }
-
-    static void Show(Transform t, int depth)
-    {
-        if (!t.gameObject.activeSelf)
-            return;
-        Text text = t.GetComponent<Text>();
-        Console.WriteLine(new string(' ', depth * 2) + t.name + (text != null && !string.IsNullOrEmpty(text.text) ? ": " + text.text : ""));
-        for (int i = 0; i < t.childCount; i++)
-            Show(t.GetChild(i), depth + 1);
+        var seen = new System.Collections.Generic.Dictionary<string, int>();
+        foreach (Transform t in Shown())
+        {
+            int n;
+            seen[t.name] = n = seen.TryGetValue(t.name, out n) ? n + 1 : 1;
+            int depth = 0;
+            for (Transform p = t.parent; p != null; p = p.parent)
+                depth++;
+            Text text = t.GetComponent<Text>();
+            Console.WriteLine(new string(' ', depth * 2) + t.name + (n > 1 ? "#" + n : "") + (text != null && !string.IsNullOrEmpty(text.text) ? ": " + text.text : ""));
+        }
     }
 }

@@ -16,5 +16,6 @@ public static class Program
             if (!Commands.Run(line.Trim()))
                 break;
         }
+        UnityEngine.Host.Quit();
     }
 }

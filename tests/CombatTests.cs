@@ -38,10 +38,10 @@ public class CombatTests
         Assert.True(p.ST_cur < st, "running drains stamina");
 
         p.ST_cur = p.ST_max;
-        Input.PressKey(KeyCode.A);
-        World.Frames(2);
-        Hold(KeyCode.Space, 1);
-        Input.ReleaseKey(KeyCode.A);
+        Commands.Hold("A", true);
+        World.Frames(1);
+        Commands.Key("Space", 1);
+        Commands.Hold("A", false);
         Assert.InRange(p.ST_cur, p.ST_max - 4.5f, p.ST_max - 3.5f);
         World.Frames(10);
         Assert.Empty(Host.Exceptions); // the roll's clouds, 0.125 s in

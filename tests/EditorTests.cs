@@ -58,6 +58,8 @@ public class EditorTests
         NewMapWithFloor();
         Commands.Click("Brush_1");
         ClickAt(3, 3);
+        Commands.Click("TileButton(Clone)#2");
+        ClickAt(13, 13);
 
         Assert.Equal(28, Man.CurrentMap.SizeX);
         Assert.Equal("Floor_Stone", Man.CurrentMap.Map[12, 12].name);
@@ -65,6 +67,7 @@ public class EditorTests
         Assert.Null(Man.tilemap_Walls.GetTile(new Vector3Int(14, 14, 0)));
         Assert.Equal("Wall_Stone", Man.CurrentMap.Map[3, 3].name);
         Assert.Equal("Wall_Stone", Man.CurrentMap.Map[15, 15].name);
+        Assert.Equal("Wall_Stone", Man.CurrentMap.Map[13, 13].name);
     }
 
     [Fact]

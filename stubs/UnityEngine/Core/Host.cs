@@ -122,6 +122,13 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Sends OnApplicationQuit to the active scripts, as Unity does before the player quits.</summary>
+        public static void Quit()
+        {
+            foreach (Component c in s_Components.ToArray())
+                if (c.m_On && !c.m_Destroyed) Messages.Call(c, "OnApplicationQuit");
+        }
+
         static void StartPass()
         {
             int n = s_Components.Count;
