@@ -313,7 +313,9 @@ public class OnlineTests
         World.Frames(30);
         Assert.Equal("world", World.Scene);
         Wire();
-        PlayFabLogin.Instance.ShowSignInScreen();
+        Click("OnlineButton");
+        Click("LobbyAskConfirm");
+        World.Frames(60);
         Type("LoginPassword", "123456");
         Click("LoginButton");
         World.Frames(30);

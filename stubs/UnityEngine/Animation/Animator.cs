@@ -225,6 +225,12 @@ namespace UnityEngine
             stateTime = 0f;
         }
 
+        // Switched off, it forgets its state and parameters and starts again from the default state when switched on.
+        private void OnDisable()
+        {
+            if (!keepAnimatorControllerStateOnDisable) Rebind();
+        }
+
         // Advances the state machine by deltaTime seconds.
         private void Advance(float deltaTime)
         {
@@ -278,6 +284,7 @@ namespace UnityEngine
             {
                 AnimatorStateInfo old = Info(state);
                 foreach (StateMachineBehaviour b in Behaviours(state)) b.OnStateExit(this, old, 0);
+                if (state == null) return; // an exit that switched the object off has reset the machine
             }
             state = stateName;
             stateTime = 0f;
