@@ -45,15 +45,16 @@ public class CampTests
     }
 
     [Theory]
-    [InlineData(1, 1, "SELECTED")]
-    [InlineData(0, 0, "SELECT")]
-    public void SkillBoughtWithPoints(int points, int level, string select)
+    [InlineData(1, 1, "SELECTED", "Next level:\n+20% damage (Now 10%)")]
+    [InlineData(0, 0, "SELECT", "")]
+    public void SkillBoughtWithPoints(int points, int level, string select, string upgrade)
     {
         Start("characters", "bld_war", 2, "curPoints0", points);
         Click("Skill_warrior_1", "ButtonBuySkill");
         Assert.Equal(level, FileBasedPrefs.GetInt("skill_spdAtckStun", 0));
         Assert.Equal(0, FileBasedPrefs.GetInt("curPoints0", 0));
         Assert.StartsWith(select, Text("ButtonSelectSkill"));
+        Assert.Equal(upgrade, World.Find("SkillUpgrade").GetComponent<Text>().text);
     }
 
     [Fact]

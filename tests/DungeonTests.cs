@@ -18,6 +18,12 @@ public class DungeonTests
         Assert.Equal(new Vector2((int)room0.centerX, (int)room0.centerY), (Vector2)p.transform.position);
         Assert.NotEmpty(GameManager.Instance.mobsGo);
         Assert.All(GameManager.Instance.mobsGo, m => Assert.InRange(m.GetComponent<Mob>().lvl, 4, 25));
+        FileBasedPrefs.SetInt("besty_count_rat", 1); // known mobs: no bestiary message over the floor's
+        FileBasedPrefs.SetInt("besty_count_skeleton", 1);
+        foreach (GameObject mob in GameManager.Instance.mobsGo.ToArray())
+            mob.GetComponent<Mob>().SetDamage(1e6f);
+        World.Frames(2);
+        Assert.Equal("Catacombs\nFloor cleared!", GameManager.Instance.MessageText.text);
         Assert.Empty(Host.Exceptions);
     }
 

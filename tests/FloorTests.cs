@@ -126,6 +126,8 @@ public class FloorTests
         Generation gen = Generation.Instance;
         Vector3Int cell = Vector3Int.RoundToInt(wall.transform.position);
         Assert.Equal(Floor.TileTypes.destr, gen.floor.GetTile(cell.x, cell.y));
+        World.Frames(60); // a second after the walls start, each takes the sprite of its place in its block
+        Assert.StartsWith("destrWall_", wall.GetComponent<SpriteRenderer>().sprite.name);
         wall.SetDamage(2f, wall.transform.position);
         World.Frames(1);
         Assert.True(wall);

@@ -21,9 +21,15 @@ public class InterfaceTests
         Assert.True(Commands.Click(name), name);
     }
 
-    static void OpenRat(int bestiaryLevel)
+    // every floor opened, the rats of the floors killed count times
+    static void OpenRat(int bestiaryLevel, int count = 60)
     {
-        World.Start("Base", d => Prefs("bld_base", 1, "bld_bestiary", bestiaryLevel, "besty_count_rat", 60, "catacombs", 1));
+        World.Start("Base", d =>
+        {
+            Prefs("bld_base", 1, "bld_bestiary", bestiaryLevel, "besty_count_rat", count);
+            foreach (LocationData l in Floors.MobLocations)
+                Prefs(l.location.ToString(), 1);
+        });
         World.Frames(5);
         Click("ButtonBestiary");
         World.Frames(3);
@@ -46,6 +52,14 @@ public class InterfaceTests
     }
 
     [Fact]
+    public void Bestiary_Rank3_SkillsListWhatTheMobDoes()
+    {
+        OpenRat(1, 200);
+        Click("Tab_skills");
+        Assert.Equal("Melee combat", World.Find("BestiarySkill(Clone)").GetComponent<AIBehaviorDataUI>().title.text);
+    }
+
+    [Fact]
     public void Bestiary_LevelInput_ClampsToSliderRange()
     {
         OpenRat(1);
@@ -58,15 +72,21 @@ public class InterfaceTests
 
     [Theory]
     [InlineData(1, true, 0)]
-    [InlineData(2, false, 1)]
+    [InlineData(2, false, 7)]
     public void Bestiary_LocationFilter_NeedsLibrary(int level, bool needLibrary, int rows)
     {
         OpenRat(level);
+        Click("Tab_locations");
+        Assert.Equal(rows, World.Find("TabContent").GetComponentsInChildren<LocationDataUI>().Length);
         Click("ButtonLocations");
         Assert.Equal(needLibrary, World.Find("NeedLibrary") != null);
-        Assert.Equal(rows, World.Find("Locations").transform.childCount);
+        Transform list = World.Find("Locations").transform;
+        Assert.Equal(rows, list.childCount);
+        foreach (Transform row in list)
+            Assert.True(UnityEngine.EventSystems.UIClick.Click(row.gameObject)); // every place of the rat unticked
         Click("LocationsDone");
         Assert.Null(World.Find("LocationsPanel"));
+        Assert.Equal(needLibrary, System.Array.Exists(Object.FindObjectsOfType<Text>(), t => t.text == "Rat (60)"));
     }
 
     [Fact]
@@ -106,6 +126,7 @@ public class InterfaceTests
         World.Frames(12);
         Commands.Key("E", 1);
         World.Frames(200);
+        Assert.Null(World.Find("TutorialText"));
         Assert.Equal("Go to the Mentor", Text("QuestText"));
         Assert.Equal("Use WASD to move", Text("TutorialMessage"));
         Play("key D+W 120; key D 60; key D+W 20");

@@ -98,6 +98,23 @@ public class ItemsTests
         Assert.Contains(found.Quality, new[] { Qualities.COMMON1, Qualities.UNCOMMON2, Qualities.RARE3 });
     }
 
+    [Fact]
+    public void ElixirOfTheMobsLootFoundAsRecipeGoesOnSale()
+    {
+        Character pl = Start(d => FileBasedPrefs.SetFloat("lastRecipeTime", -1000f));
+        SO_Item elixir = Floors.Mobs[0].GetComponent<Mob>().dropItems.Find(i => i.Name == "elixir_str");
+        ItemDrop found = null;
+        for (int i = 0; i < 200 && found == null; i++)
+        {
+            ItemDrop d = Drop(elixir, pl.transform.position + Vector3.up * 3);
+            if (d.recipe)
+                found = d;
+        }
+        WalkOnto(pl, found);
+        Assert.Equal(1, FileBasedPrefs.GetInt("elixir_str", 0));
+        Assert.Equal(1, FileBasedPrefs.GetInt("NewUsable", 0));
+    }
+
     [Theory]
     [InlineData(1, true)]
     [InlineData(0, false)]
@@ -220,6 +237,10 @@ public class ItemsTests
         Click("ChestBuyGold");
         Assert.Equal(6, FileBasedPrefs.GetInt("chestSlots", 5));
         Assert.Equal(0, FileBasedPrefs.GetInt("money", 0));
+        GameManager.Instance.ShowInventory(true);
+        World.Frames(1);
+        Click("InvSlot_0");
+        Assert.Equal("Quality: Uncommon", World.Find("InvDetStats3").GetComponent<UnityEngine.UI.Text>().text);
     }
 
     [Theory]

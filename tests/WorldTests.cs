@@ -100,7 +100,12 @@ public class WorldTests
         GameManager gm = GameManager.Instance;
         Character player = gm.Player_Mine(true);
         float xp = player.xp_cur;
-        gm.QM.SendCondition(QuestTypes.FIND_ITEM, "torch");
+        SO_Item torch = gm.mobsGo[0].GetComponent<Mob>().dropTrash.Find(i => i.Name == "torch"); // the floor's mobs drop what the quests ask for
+        GameObject drop = torch.CreateDrop(player.transform.position + Vector3.right * 2, false);
+        gm.CreateLoot(new System.Collections.Generic.List<GameObject> { drop }, drop.transform.position);
+        World.Frames(30);
+        player.transform.position = drop.transform.position;
+        World.Frames(10);
         Assert.Equal(1, FileBasedPrefs.GetInt("2~torch_value"));
         Assert.DoesNotContain(LanguageManager.Instance.GetTextValue("questReady"), gm.MessageText.text);
         gm.QM.SendCondition(QuestTypes.FIND_ITEM, "torch");

@@ -38,6 +38,9 @@ public static class CharactersScene
         Skill[][] skills = new Skill[6][];
         cm.SkillsGoDb = new GameObject[6];
         SavingData save = (SavingData)Resources.Load("Save");
+        StatsKit.Register();
+        SkillsDataBase db = Resources.Load<GameObject>("SkillsDB").GetComponent<SkillsDataBase>();
+        SO_Skill[][] classSkills = { db.WarriorSkills, db.ArcherSkills, db.WizardSkills, db.HunterSkills, db.BerserkerSkills, db.NecromancerSkills };
         for (int c = 0; c < 6; c++)
         {
             int index = c;
@@ -57,7 +60,7 @@ public static class CharactersScene
                 skill.nameID = save.heroes[c * 9 + i].Substring(6);
                 skill._default = i % 3 == 0;
                 skill.icon = Make.Sprite(skill.nameID);
-                skill.upgrades = new List<UpgradeClass>();
+                skill.upgrades = classSkills[c][i].upgrades; // as the class's skill in SkillsDB
                 skills[c][i] = skill;
             }
         }

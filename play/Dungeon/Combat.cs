@@ -62,15 +62,8 @@ public static class Combat
                 buff.icon = Make.Sprite("StrengthElixirBuff");
                 buff.Custom_TitleEN = buff.Custom_TitleRU = "Strength";
                 buff.Custom_DescrEN = buff.Custom_DescrRU = "";
-                elixir = ScriptableObject.CreateInstance<SO_ItemUsable>();
-                elixir.name = elixir.Name = "elixir_str";
-                elixir.TitleEN = elixir.TitleRU = "Elixir of strength";
-                elixir.Icon = Make.Sprite("elixir_str");
-                elixir.PriceNormal = 60;
-                elixir.itemClass = ItemsClasses.Usable;
-                elixir.savingObjectPath = "Items/elixir_str";
+                elixir = ItemAssets.Item<SO_ItemUsable>("elixir_str", "Elixir of strength", 60, ItemsClasses.Usable);
                 elixir.effect = buff;
-                Resources.Register(elixir.savingObjectPath, elixir);
             }
             return elixir;
         }

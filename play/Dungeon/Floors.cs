@@ -86,13 +86,24 @@ public static class Floors
         }
     }
 
+    /// <summary>The generated floors' locations with their floors (those before a boss end at 5, the others go on), where the floors' mobs live.</summary>
+    public static readonly List<LocationData> MobLocations = new List<LocationData>
+    {
+        new LocationData(Locations.catacombs, 1, 5), new LocationData(Locations.crypt, 1, 99), new LocationData(Locations.prison, 1, 5), new LocationData(Locations.tomb, 1, 99),
+        new LocationData(Locations.waterDung, 1, 5), new LocationData(Locations.ruins, 1, 99), new LocationData(Locations.dirtDung, 1, 99)
+    };
+
     /// <summary>The mobs of the floors: a rat and a skeleton (AIController + Mob), then the bosses.</summary>
     public static GameObject[] Mobs
     {
         get
         {
             if (mobs == null)
+            {
                 mobs = new[] { MobPrefab("rat", 8f, 2f, global::Mob.MobClassess.animal), MobPrefab("skeleton", 14f, 3f, global::Mob.MobClassess.undead) };
+                foreach (GameObject mob in mobs)
+                    mob.GetComponent<global::Mob>().locations.AddRange(MobLocations);
+            }
             return mobs;
         }
     }
@@ -129,8 +140,9 @@ public static class Floors
             mob.mobPrice = 10;
             Kit.Serialized(mob);
             mob.Coins = Resources.Load<GameObject>("_DropGold");
-            mob.dropItems.AddRange(new SO_Item[] { ItemAssets.Sword, ItemAssets.Helmet, ItemAssets.Potion });
-            mob.dropTrash.AddRange(new SO_Item[] { ItemAssets.Bones, ItemAssets.Idol });
+            mob.dropItems.AddRange(new SO_Item[] { ItemAssets.Sword, ItemAssets.Helmet, ItemAssets.Potion, Combat.Elixir });
+            mob.dropTrash.AddRange(new SO_Item[] { ItemAssets.Bones, ItemAssets.Idol, UsableKit.Torch });
+            mob.dropTrash.AddRange(ItemAssets.Finds);
             mob.bloodParticle = Make.Prefab("BloodParticle_" + id, b => b.AddComponent<SpriteRenderer>());
             AIController ai = Kit.Serialized(p.AddComponent<AIController>());
             ai.targets = 1 << Layers.Player;

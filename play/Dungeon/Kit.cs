@@ -55,6 +55,7 @@ public static class Kit
         Canvas canvas = Make.Go<Canvas>("Canvas", go.transform);
         Transform ui = canvas.transform;
         GameManager gm = go.AddComponent<GameManager>();
+        Serialized(go.AddComponent<SpriteOverrideManager>());
 
         // camera
         GameObject camGo = Make.Go("Main Camera", root);

@@ -220,6 +220,10 @@ public static class Props
                     Set(wall, "HP", 3f);
                     Set(wall, "damageParticles", Particles);
                     Set(wall, "destroyParticles", Particles);
+                    // a block of breakable walls joins: each takes the sprite of its place in the block (SpriteOverride)
+                    SpriteOverride join = p.AddComponent<SpriteOverride>();
+                    foreach (FieldInfo f in typeof(SpriteOverride).GetFields())
+                        f.SetValue(join, new[] { Make.Sprite("destrWall_" + f.Name) });
                 });
                 Resources.Register(destrWall.name, destrWall);
             }

@@ -120,7 +120,7 @@ public static class InterfaceKit
         sel.locRoot = Make.Go("Locations", panel).transform;
         sel.textNeedLibrary = Make.Text("NeedLibrary", panel, "Requires Level 2 'Library' Building");
         sel.locPrefab = locationRow;
-        sel.locations = new List<LocationData> { new LocationData(Locations.catacombs, 1, 5), new LocationData(Locations.prison, 1, 5) };
+        sel.locations = Floors.MobLocations;
         Make.Button("ButtonLocations", root, () =>
         {
             if (!sel.initialized)
@@ -138,6 +138,8 @@ public static class InterfaceKit
         BestiaryDetailsManager d = go.AddComponent<BestiaryDetailsManager>();
         Transform t = go.transform.GetChild(0);
         d.behDatabase = go.AddComponent<AIBehaviorDatabase>();
+        d.behDatabase.behaviors.Add(AIController.BEHAVIORS.COMBAT_MELEE, Make.Sprite("beh_COMBAT_MELEE")); // what the floors' mobs do
+        ((ISerializationCallbackReceiver)d.behDatabase.behaviors).OnBeforeSerialize(); // as the scene saves it: Contains reads the saved keys
         d.allLocationIcons = new LocationSpriteDictionary();
         d.mainLocationTiles = new LocationSpriteDictionary();
         d.mainLocation_default = Make.Sprite("locationDefault");
@@ -292,9 +294,18 @@ public static class InterfaceKit
         Register();
         manager.customCharacterPosition = new Vector2(22.5f, 15f);
         Transform ui = Object.FindObjectOfType<Canvas>().transform;
-        TutorialNew panel = Make.Go<Animation>("TutorialPanel", ui).gameObject.AddComponent<TutorialNew>();
+        Animation anim = Make.Go<Animation>("TutorialPanel", ui);
+        TutorialNew panel = anim.gameObject.AddComponent<TutorialNew>();
         panel.tutorialText = Make.Text("TutorialText", panel.transform);
         panel.tutorialTextLeft = Make.Text("TutorialTextLeft", panel.transform);
+        // the panel's clips: show and change hold the mentor's text (right, then left one) up, hide takes it down
+        string[] clips = { panel.show, panel.change, panel.hide, panel.showLeft, panel.changeLeft, panel.hideLeft };
+        for (int i = 0; i < clips.Length; i++)
+        {
+            AnimationClip clip = new AnimationClip { length = 0.5f };
+            clip.SetCurve(i < 3 ? "TutorialText" : "TutorialTextLeft", typeof(GameObject), "m_IsActive", new AnimationCurve(new Keyframe(0f, i % 3 == 2 ? 0f : 1f)));
+            anim.AddClip(clip, clips[i]);
+        }
         panel.Hand = Make.Go<RectTransform>("Hand", panel.transform);
         panel.tutMessageText = Make.Text("TutorialMessage", panel.transform);
         panel.tutMessageText.gameObject.AddComponent<Animator>();

@@ -18,6 +18,8 @@ public static class ItemAssets
     public static SO_ItemTrash Bones;
     public static SO_ItemTrash Idol;
     public static SO_ItemTrash OldKey;
+    // the trash the daily "find" quests ask for (QuestManager.findItems, less the torch), titled by the tables (trash_NAME)
+    public static SO_ItemTrash[] Finds;
     public static ItemsDataBase DB;
 
     public static void Register()
@@ -85,6 +87,8 @@ public static class ItemAssets
         Idol = Trash("idol", "Lucky idol", 400, true);
         Idol.ArtEffects = new[] { luck };
         OldKey = Trash("old_key", "Old key", 10, false);
+        Finds = new[] { Trash("agate", null, 40, false), Trash("silverCoin", null, 20, false), Trash("opal", null, 60, false), Trash("meat", null, 10, false),
+            Trash("bread", null, 8, false), Trash("mushroom", null, 6, false), Trash("cheese", null, 12, false), Trash("ruby", null, 120, false), Trash("sapphire", null, 150, false) };
         OldKey.unique = true;
         OldKey.CanBeRecipe = false;
 
@@ -151,7 +155,7 @@ public static class ItemAssets
         go.AddComponent<BoltEntity>().gameObject.AddComponent<DropPhotonController>();
     }
 
-    static T Item<T>(string name, string title, int price, ItemsClasses itemClass) where T : SO_Item
+    public static T Item<T>(string name, string title, int price, ItemsClasses itemClass) where T : SO_Item
     {
         T item = ScriptableObject.CreateInstance<T>();
         item.name = name;
@@ -187,7 +191,7 @@ public static class ItemAssets
         return w;
     }
 
-    static SO_ItemTrash Trash(string name, string title, int price, bool artifact)
+    public static SO_ItemTrash Trash(string name, string title, int price, bool artifact)
     {
         SO_ItemTrash t = Item<SO_ItemTrash>(name, title, price, ItemsClasses.Trash);
         t.Artifact = artifact;

@@ -1,6 +1,5 @@
 // Builder methods for the usable objects (UsableObject + an IUO), the NPC who talks, and the dialogue UI of a gameplay scene.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,16 +24,7 @@ public static class UsableKit
         registered = true;
         altarBuff = ClassKit.Effect<Buff>("AltarBuff", b => { b.buffType = BuffTypes.damageMod; b.value = 0.25f; }, 30f);
         summonBuff = ClassKit.Effect<Buff>("SummonBuff", b => b.buffType = BuffTypes.damageMod, 30f);
-        torch = ScriptableObject.CreateInstance<SO_ItemTrash>();
-        torch.name = torch.Name = "torch";
-        torch.TitleEN = torch.TitleRU = "Torch";
-        torch.Icon = Make.Sprite("torch");
-        torch.PriceNormal = 5;
-        torch.itemClass = ItemsClasses.Trash;
-        torch.ArtEffects = new ItemEffectArtifact[0];
-        torch.savingObjectPath = "Items/torch";
-        typeof(SO_Item).GetField("dropObj", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(torch, Resources.Load<GameObject>("_DropItem"));
-        Resources.Register(torch.savingObjectPath, torch);
+        torch = ItemAssets.Trash("torch", "Torch", 5, false);
         answerButton = Make.Prefab("AnswerButton", p =>
         {
             p.AddComponent<Image>();
