@@ -87,10 +87,10 @@ public static class ItemAssets
         Idol = Trash("idol", "Lucky idol", 400, true);
         Idol.ArtEffects = new[] { luck };
         OldKey = Trash("old_key", "Old key", 10, false);
-        Finds = new[] { Trash("agate", null, 40, false), Trash("silverCoin", null, 20, false), Trash("opal", null, 60, false), Trash("meat", null, 10, false),
-            Trash("bread", null, 8, false), Trash("mushroom", null, 6, false), Trash("cheese", null, 12, false), Trash("ruby", null, 120, false), Trash("sapphire", null, 150, false) };
         OldKey.unique = true;
         OldKey.CanBeRecipe = false;
+        Finds = new[] { Trash("agate", null, 40, false), Trash("silverCoin", null, 20, false), Trash("opal", null, 60, false), Trash("meat", null, 10, false),
+            Trash("bread", null, 8, false), Trash("mushroom", null, 6, false), Trash("cheese", null, 12, false), Trash("ruby", null, 120, false), Trash("sapphire", null, 150, false) };
 
         Resources.Register("_DropOldKey", Make.Prefab("_DropOldKey", go =>
         {
