@@ -84,7 +84,8 @@ public class CampTests
     [InlineData(100, 100, 0)]
     public void BuildingBought(int money, int left, int level)
     {
-        Start("Base", "money", money);
+        World.Start("Base", d => { Prefs("money", money); PlayerPrefs.SetInt("set_CloudSync", 1); }); // NEXT after a purchase autosaves first; no save yet: its read fails and NEXT goes on
+        World.Frames(2);
         Click("Building_war");
         Assert.Equal(level == 1, World.Find("ButtonBuy").GetComponent<Button>().interactable);
         Commands.Click("ButtonBuy");

@@ -17,8 +17,8 @@ public class CombatMoreTests
                 FileBasedPrefs.SetInt("elixir_str", bought + 1);
             }
         });
-        Random.InitState(0); // loot and mob moves are rolled: a fixed roll
         World.Frames(10);
+        Random.InitState(0); // loot and mob moves are rolled: a fixed roll
         return GameManager.Instance.Player_Mine(true);
     }
 

@@ -165,13 +165,41 @@ public class FloorTests
     {
         Start("_ambush", d => FileBasedPrefs.SetInt("maxRaids", raids));
         Assert.Equal(stays, World.Find("VeteransGate") != null);
-        if (!stays)
-            return;
+    }
+
+    // the ambush as a floor's detour leaves it (prevLocation): its region's mobs; through the veterans' gate to the
+    // treasury and back, the room as it was left (a mob killed, the player's HP), its return gate to the floor
+    [Fact]
+    public void SideRoomComesBackAsLeftAfterAGateTrip()
+    {
+        Start("_ambush", d => { FileBasedPrefs.SetInt("maxRaids", 5); PlayerPrefs.SetString("prevLocation", "floor_catacombs"); });
+        Mob[] mobs = Object.FindObjectsOfType<Mob>();
+        Assert.Equal(3, mobs.Length);
+        Assert.Equal(3, GameManager.Instance.mobsCount);
+        mobs[0].SetDamage(1e6f);
+        Character p = GameManager.Instance.Player_Mine(true);
+        p.HP_cur = 13f;
+        World.Frames(2);
+        string left = Mobs();
+        Random.InitState(0); // no random detour on the way
         Use(World.Find("VeteransGate").transform);
         World.Frames(200);
         Assert.Equal("_treasury3", World.Scene);
-        Assert.True(DungeonSaving.HaveSave());
+        Use(World.Find("ReturnGate").transform);
+        World.Frames(200);
+        Assert.Equal("_ambush", World.Scene);
+        Assert.Equal(left, Mobs());
+        Assert.Equal(13, (int)p.HP_cur);
+        Assert.Equal(0, FileBasedPrefs.GetInt("NeedLoading", 0));
+        Use(World.Find("ReturnGate").transform);
+        World.Frames(200);
+        Assert.Equal("floor_catacombs", World.Scene);
         Assert.Empty(Host.Exceptions);
+    }
+
+    static string Mobs()
+    {
+        return string.Join(" ", Object.FindObjectsOfType<Mob>().Select(m => m.name + (Vector2)m.transform.position).OrderBy(s => s));
     }
 
     [Fact]

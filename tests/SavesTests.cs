@@ -23,23 +23,24 @@ public class SavesTests
         Assert.Equal(scene, World.Scene);
     }
 
-    // a generated floor holds a gate on 30% of the floors below the first, and often an altar (generation seeds itself from the clock): start floors until one does
-    static GameObject FloorWithGate(bool altar = false)
+    // a generated floor holds a gate on 30% of the floors below the first, often an altar and a wall beam (generation seeds itself from the clock): start floors until one does
+    static GameObject FloorWithGate(bool kept = false)
     {
         for (int i = 0; i < 60; i++)
         {
             World.Start("floor_catacombs", d => { PlayerPrefs.SetInt("input", 3); PlayerPrefs.SetInt("curDeep", 3); });
             World.Frames(30);
             UO_Move_to_Location gate = UnityEngine.Object.FindObjectOfType<UO_Move_to_Location>();
-            if (gate && (!altar || Altars() != ""))
+            if (gate && (!kept || Kept().Contains("Altar") && Kept().Contains("WallBeam")))
                 return gate.gameObject;
         }
         throw new Exception("no gate generated");
     }
 
-    static string Altars()
+    // the floor's altars and wall beams
+    static string Kept()
     {
-        return string.Join(" ", UnityEngine.Object.FindObjectsOfType<SavingObject>().Where(s => s.GetComponent<UO_Altar>() || s.GetComponent<UO_AltarSpawnCreature>()).Select(s => s.path + (Vector2)s.transform.position).OrderBy(s => s));
+        return string.Join(" ", UnityEngine.Object.FindObjectsOfType<SavingObject>().Where(s => s.GetComponent<UO_Altar>() || s.GetComponent<UO_AltarSpawnCreature>() || s.GetComponent<DestroyWall_Beam>()).Select(s => s.path + (Vector2)s.transform.position).OrderBy(s => s));
     }
 
     // the player steps on the object and presses Use; the random detours of travel are seeded off
@@ -75,14 +76,16 @@ public class SavesTests
         World.Start("Base", d => FileBasedPrefs.SetInt("bld_base", 1));
         World.Frames(2);
         Click("ButtonSettings", "ButtonLocalLoad");
-        Assert.NotNull(World.Find("LoadNotFound"));
+        Assert.Equal("No save found", World.Find("LoadNotFoundText").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Null(World.Find("LoadWarning"));
+        Assert.IsAssignableFrom<System.IO.IOException>(Assert.Single(Host.Exceptions)); // the failed read, logged by the catch
     }
 
     [Fact]
     public void GateSavesFloorAndStairsBackRestoreIt()
     {
         GameObject gate = FloorWithGate(true);
-        string altars = Altars();
+        string kept = Kept();
         GameManager.Instance.Inventory.EquipItem(SO_ItemWeapon.Copy(ItemAssets.Sword, null));
         Character p = GameManager.Instance.Player_Mine();
         p.HP_cur = 13;
@@ -100,10 +103,15 @@ public class SavesTests
         Assert.Equal("Items/sword_01", p.Weapon.savingObjectPath);
         Assert.Contains(p.inventory, i => i && i.name == "potion_hp");
         Assert.Equal(mobs, Mobs());
-        Assert.Equal(altars, Altars());
+        Assert.Equal(kept, Kept());
         Assert.Equal(tiles, GenerationManager.Instance.GEN.tilemap_Floor.GetUsedTilesCount());
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<UO_Move_to_Location>());
         Assert.Equal(0, PlayerPrefs.GetInt("helloFromGates"));
+        DestroyWall_Beam beam = UnityEngine.Object.FindObjectOfType<DestroyWall_Beam>(); // still breaks the wall behind it
+        Vector3Int wall = Vector3Int.RoundToInt(beam.transform.position - beam.transform.right);
+        beam.GetComponentInChildren<Container>().SetDamage(5f, true);
+        World.Frames(2);
+        Assert.Equal(Floor.TileTypes.floor, GenerationManager.Instance.GEN.floor.GetTile(wall.x, wall.y));
         Assert.Empty(Host.Exceptions);
     }
 

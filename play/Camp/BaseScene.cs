@@ -115,7 +115,9 @@ public static partial class Scenes
         Make.Button("ButtonLoadConfirm", bm.LoadGameWarning.transform, bm.LoadComplete, "YES");
         Make.Button("ButtonLoadCancel", bm.LoadGameWarning.transform, bm.CloseLoadWarning, "NO");
         bm.LoadGameNotFoundWarning = Make.Go("LoadNotFound", canvas.transform);
-        Make.Text("LoadNotFoundText", bm.LoadGameNotFoundWarning.transform);
+        SimpleTextLanguage notFound = Make.Text("LoadNotFoundText", bm.LoadGameNotFoundWarning.transform).gameObject.AddComponent<SimpleTextLanguage>();
+        notFound.txt_EN = "No save found";
+        notFound.txt_RU = "Сохранение не найдено";
         Make.Button("ButtonLoadNotFoundOk", bm.LoadGameNotFoundWarning.transform, bm.CloseLoadWarning, "OK");
         bm.SaveGameCompleteWarning = Make.Go("SaveComplete", canvas.transform);
         Make.Text("SaveCompleteText", bm.SaveGameCompleteWarning.transform);

@@ -237,10 +237,28 @@ public static class Floors
         if (scene == "_shop") ItemsKit.Shop(gm);
         UsableKit.Room(scene);
         if (scene == "_tutorial_light") InterfaceKit.TutorialLevel(manager);
+        if (scene.StartsWith("_ambush")) Ambush();
         StatsKit.Arena(scene);
         Props.Room(scene, floor, walls);
         Bosses.Arena(scene, gm);
+        foreach (SavingObject saved in Object.FindObjectsOfType<SavingObject>())
+            if (!saved.GetComponent<Creature>())
+                Object.DestroyImmediate(saved); // the room's own stairs, gates, altars: brought back from a save (LoadObjects adds the saved objects to the scene's), it keeps them as built
         return gm;
+    }
+
+    // the ambush's mobs: three random mobs of the region (RandomMob), made as the room starts, saved with the room
+    static void Ambush()
+    {
+        foreach (GameObject mob in Mobs)
+            SavesKit.Saved(mob);
+        foreach (Vector3 at in new[] { new Vector3(2, 3), new Vector3(4, 0), new Vector3(2, -3) })
+        {
+            RandomMob spot = Kit.Serialized(Make.Go<RandomMob>("RandomMob"));
+            spot.transform.position = at;
+            foreach (List<GameObject> list in new[] { spot.catacombsMobs, spot.cryptMobs, spot.prisonMobs, spot.tombMobs, spot.waterDungMobs, spot.ruinsMobs, spot.grottoMobs })
+                list.AddRange(Mobs);
+        }
     }
 
     // the treasury's manager (LM_TreasuryManager): greets with the dungeon's name; its two locked doors open by OpenDoorLeft/OpenDoorRight

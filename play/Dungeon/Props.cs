@@ -9,10 +9,10 @@ public static class Props
     static GameObject door, particles, arrow;
     static PalaceRoom[] palaceRooms;
     static ManualRoomChances[] manualRooms;
-    static GameObject destrWall, beam;
+    static GameObject destrWall, beam, chains;
     static Dictionary<string, TileBase> tiles = new Dictionary<string, TileBase>();
 
-    /// <summary>A generated floor's extras: palace rooms and door, hand-made rooms, breakable walls, the arrow to the stairs.</summary>
+    /// <summary>A generated floor's extras: palace rooms and door, hand-made rooms, breakable walls, wall beams and chains, the arrow to the stairs.</summary>
     public static void Floor(GameManager gm, Generation gen)
     {
         GeneratePalace palace = gen as GeneratePalace;
@@ -26,6 +26,7 @@ public static class Props
         gen.useDestrWalls = true;
         gen.storeDestrData = true;
         gen.trapsOnWalls = new[] { Beam };
+        gen.decorOnWalls = new List<GameObject> { Chains };
         gm.DirArrowPrefab = Arrow;
         Minimap();
     }
@@ -53,7 +54,8 @@ public static class Props
         context.tile_Hill = Tile("floor_hill");
         context.tile_Borderlands = Tile("floor_borderlands");
         Gate("ReturnGate", new Vector2(-6, -5), null, 0).GetComponent<UO_Move_to_Location>()._returnToDungeon = true;
-        Gate("VeteransGate", new Vector2(6, -5), "maxRaids", 5).GetComponent<UO_Move_to_Location>().targetSceneID = "_treasury3";
+        if (scene != "_treasury3" && !scene.StartsWith("_miniBoss")) // not into itself, nor out of a boss fight (the arena's stairs stand hidden until its boss dies)
+            Gate("VeteransGate", new Vector2(6, -5), "maxRaids", 5).GetComponent<UO_Move_to_Location>().targetSceneID = "_treasury3";
     }
 
     static GameObject Gate(string name, Vector2 position, string condition, int value)
@@ -227,7 +229,7 @@ public static class Props
         }
     }
 
-    /// <summary>A beam on a wall (DestroyWall_Beam): its prop (a Container taking its parent down) breaks the wall behind it.</summary>
+    /// <summary>A beam on a wall (DestroyWall_Beam), a saved object of the floor: its prop (a Container taking its parent down) breaks the wall behind it.</summary>
     static GameObject Beam
     {
         get
@@ -247,8 +249,20 @@ public static class Props
                     box.hp = 3f;
                     box.DestroyParent = true;
                     box.canBeDestroyedByTrap = false;
+                    SavesKit.Saved(p);
                 });
             return beam;
+        }
+    }
+
+    /// <summary>Chains hanging on the walls (Generation.decorOnWalls), made again with the floor: objects on walls fall with their wall.</summary>
+    static GameObject Chains
+    {
+        get
+        {
+            if (chains == null)
+                chains = Make.Prefab("WallChains", p => p.AddComponent<SpriteRenderer>());
+            return chains;
         }
     }
 

@@ -90,13 +90,9 @@ public class SavingDataClass
         }
     }
 
+    // a missing save fails as reading it does (an IOException): the callers' catch tells "not found"
     public static SavingDataClass Load(string path)
     {
-        if (!File.Exists(path))
-        {
-            Debug.Log("No local save: " + path);
-            return null;
-        }
         return LoadFromCloud(Encoding.UTF8.GetString(File.ReadAllBytes(path)));
     }
 

@@ -1,7 +1,9 @@
+using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 // Holds the floor's generation settings and runs its Generation (GenerateCatacombs / GeneratePalace), or restores a
-// saved floor when the player comes back to it.
+// saved floor or hand-made room when the player comes back to it.
 public class GenerationManager : MonoBehaviour
 {
     public static GenerationManager Instance;
@@ -48,15 +50,19 @@ public class GenerationManager : MonoBehaviour
 
     void Start()
     {
+        DungeonSaving saving = GameManager.Instance ? GameManager.Instance.GetComponent<DungeonSaving>() : null;
         if (!generateOnStart || WasGenerated)
         {
             if (useCustomCP && GEN)
             {
                 GEN.CreateCharacter(customCharacterPosition, false);
             }
+            if (!WasGenerated)
+            {
+                StartRoom(saving);
+            }
             return;
         }
-        DungeonSaving saving = GameManager.Instance ? GameManager.Instance.GetComponent<DungeonSaving>() : null;
         if (saving && FileBasedPrefs.GetInt("NeedLoading", 0) == 1)
         {
             FileBasedPrefs.SetInt("NeedLoading", 0);
@@ -74,6 +80,30 @@ public class GenerationManager : MonoBehaviour
             }
         }
         GenerateFunction();
+    }
+
+    // A hand-made room: the save it left for a side trip is its own (the scene saved in _data0) when the player comes
+    // back, and brings it back as it was left; else its random mobs are made from the region's (loc), as for a floor's rooms.
+    void StartRoom(DungeonSaving saving)
+    {
+        bool resume = saving && FileBasedPrefs.GetInt("NeedLoading", 0) == 1 && DungeonSaving.HaveSave()
+            && JsonUtility.FromJson<Dung>(File.ReadAllText(Path.Combine(Application.persistentDataPath + "/data/", "_data0.json"))).sceneName == SceneManager.GetActiveScene().name;
+        if (resume)
+        {
+            FileBasedPrefs.SetInt("NeedLoading", 0);
+            saving.LoadFloor();
+            saving.LoadObjects();
+        }
+        foreach (RandomMob mob in FindObjectsOfType<RandomMob>())
+        {
+            if (resume)
+            {
+                mob.gameObject.SetActive(false);
+                continue;
+            }
+            mob.next = FileBasedPrefs.GetString("loc", "");
+            mob.Init();
+        }
     }
 
     Generation FindGeneration()

@@ -687,7 +687,7 @@ public class DungeonSaving : MonoBehaviour
 		dung = new Dung();
 		dung.location = (int)GM.location;
 		dung.locationGen = (int)Gen.mapType;
-		dung.locationName = GM.location.ToString();
+		dung.locationName = PlayerPrefs.GetString("prevLocation");
 		dung.sceneName = SceneManager.GetActiveScene().name;
 		dung.hp_cur = (int)GM.Player_Mine().HP_cur;
 		if (dung.hp_cur == 0)
@@ -701,7 +701,7 @@ public class DungeonSaving : MonoBehaviour
 		dung.inv_mod = GM.Player_Mine().inv_mod;
 		dung.petAlive = GM.Player_Mine().ctrl.HasOwnPet();
 		dung.fullSaving = !doClearOnly;
-		dung.staticLocation = false;
+		dung.staticLocation = LobbyManager.CheckStaticLocation();
 		if ((bool)GameManager.Instance)
 		{
 			dung.wasCleared = GameManager.Instance.floorWasCleared;
