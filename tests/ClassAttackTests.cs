@@ -5,8 +5,8 @@ using Xunit;
 
 public class ClassAttackTests
 {
-    // the class's player on the ambush floor (PC input), a rat of level 4 locked one step to its right
-    static Mob Ambush(int cls, string skillKey = null, int skill = 0)
+    // the class's player on the ambush floor (PC input), a rat (of level 4) locked one step to its right
+    static Mob Ambush(int cls, string skillKey = null, int skill = 0, int level = 4)
     {
         World.Start("_ambush", d =>
         {
@@ -18,7 +18,7 @@ public class ClassAttackTests
         World.Frames(10);
         Character p = GameManager.Instance.Player_Mine(true);
         Mob rat = Object.Instantiate(Floors.Mobs[0], p.transform.position + new Vector3(0.8f, 0), Quaternion.identity).GetComponent<Mob>();
-        rat.lvl = 4;
+        rat.lvl = level;
         rat.Init();
         GameManager.Instance.AddMob(rat.GetComponent<AIController>());
         World.Frames(2);
@@ -52,6 +52,7 @@ public class ClassAttackTests
     [InlineData(4, KeyCode.Mouse1, "_str", 2)]
     [InlineData(1, KeyCode.Mouse2, "_spc", 2)]
     [InlineData(3, KeyCode.Mouse2, "_spc", 1)]
+    [InlineData(5, KeyCode.Mouse0, "_spd", 1)]
     public void ClassAttackHurtsMobAndCostsStamina(int cls, KeyCode key, string skillKey = null, int skill = 0)
     {
         Mob rat = Ambush(cls, skillKey, skill);
@@ -70,14 +71,26 @@ public class ClassAttackTests
     [InlineData(4, KeyCode.Mouse2, "damageMod")]
     [InlineData(5, KeyCode.Mouse1, "MP_Seal")]
     [InlineData(5, KeyCode.Mouse1, "NecroLife", "_str", 1)]
+    [InlineData(0, KeyCode.Mouse0, "Bleeding", "_spd", 2)]
+    [InlineData(0, KeyCode.Mouse1, "Stun", "_str", 1)]
+    [InlineData(0, KeyCode.Mouse2, "DamageMirror", "_spc", 0)]
+    [InlineData(0, KeyCode.Mouse2, "PushOnEnemyAttack", "_spc", 1)]
+    [InlineData(0, KeyCode.Mouse2, "UndeadStunOnAttack", "_spc", 2)]
+    [InlineData(2, KeyCode.Mouse1, "Control", "_str", 1)]
+    [InlineData(4, KeyCode.Mouse2, "ArmorDefence_Mod", "_spc", 1)]
     public void AttackPutsItsEffect(int cls, KeyCode key, string effect, string skillKey = null, int skill = 0)
     {
-        Mob rat = Ambush(cls, skillKey, skill);
+        Mob rat = Ambush(cls, skillKey, skill, 0); // a rat of level 0: the wizard's control takes mobs up to his level
         Character p = GameManager.Instance.Player_Mine(true);
-        p.ST_cur = p.ST_max;
-        Hold(key, 2);
-        World.Frames(5);
+        rat.HP_cur = rat.HP_max = 1000f; // lives through the swings a chance effect may take
+        for (int i = 0; i < 40 && !rat.buffsList.Concat(p.buffsList).Any(e => (e as Debuff)?.debuffType.ToString() == effect || (e as Buff)?.buffType.ToString() == effect); i++)
+        {
+            p.ST_cur = p.ST_max;
+            Hold(key, 2);
+            World.Frames(30);
+        }
         Assert.Contains(rat.buffsList.Concat(p.buffsList), e => (e as Debuff)?.debuffType.ToString() == effect || (e as Buff)?.buffType.ToString() == effect);
+        Assert.Empty(Host.Exceptions);
     }
 
     [Theory]

@@ -87,10 +87,11 @@ public class CombatMoreTests
         Assert.True(door.Closed.activeSelf);
     }
 
-    static Mob Rat(Character p, float dx = 0.6f)
+    static Mob Rat(Character p, float dx = 0.6f, Mob.MobUppers upper = Mob.MobUppers.normal)
     {
         Mob mob = Put<Mob>(Floors.Mobs[0], p.transform.position + new Vector3(dx, 0));
         mob.lvl = 4;
+        mob.upper = upper;
         mob.Init();
         GameManager.Instance.AddMob(mob.GetComponent<AIController>());
         return mob;
@@ -138,13 +139,17 @@ public class CombatMoreTests
         Assert.NotEmpty(Object.FindObjectsOfType<ItemDrop>());
     }
 
-    [Fact]
-    public void NecromancerSummonsSkeletonThatFollows()
+    [Theory]
+    [InlineData(0, "skeleton")]
+    [InlineData(1, "skeletonArcher")]
+    [InlineData(2, "zombie")]
+    public void NecromancerSummonsPetOfHisSpecialThatFollows(int special, string id)
     {
         World.Start("_ambush", d =>
         {
             PlayerPrefs.SetInt("input", 3);
             FileBasedPrefs.SetInt("curChar", 5);
+            FileBasedPrefs.SetInt("curSkill5_spc", special);
         });
         World.Frames(10);
         Character p = GameManager.Instance.Player_Mine(true);
@@ -152,6 +157,7 @@ public class CombatMoreTests
         Hold(KeyCode.Mouse2, 2);
         World.Frames(2);
         Transform pet = Assert.Single(Object.FindObjectsOfType<Mob>(), m => m.faction == p.faction).transform;
+        Assert.Equal(id, pet.GetComponent<Mob>().creatureID);
         Assert.InRange(p.ST_cur, 5.5f, 7f);
         Assert.Empty(Host.Exceptions); // the summon's blood
         Input.PressKey(KeyCode.D);
@@ -169,7 +175,7 @@ public class CombatMoreTests
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void MobSeesWalksToAndHitsPlayerUnlessHidden(bool hidden)
+    public void MobSeesWalksToAndHitsPlayerUnlessHidden_PoisonUpperPoisons(bool hidden)
     {
         World.Start("_ambush", d =>
         {
@@ -181,10 +187,12 @@ public class CombatMoreTests
         if (hidden)
             Hold(KeyCode.Mouse2, 2);
         Assert.Equal(hidden, p.ctrl.stealth);
-        Mob rat = Rat(p, 3f);
+        Mob rat = Rat(p, 3f, Mob.MobUppers.poison_1);
         World.Frames(240);
         Assert.Equal(hidden, (rat.transform.position - p.transform.position).magnitude > 2.5f);
         Assert.Equal(hidden, p.HP_cur == p.HP_max);
+        Assert.Equal(hidden, p.PoisonCur == 0f && !p.HasDebuffDamage);
+        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]

@@ -161,16 +161,30 @@ public class EditorTests
     }
 
     [Fact]
-    public void M3_PlayPutsTheCharacterAtTheSpawnPoint()
+    public void M3_PlayPutsTheCharacterAtTheSpawnPointAndThePlacedRatFights()
     {
         NewMapWithFloor();
         Pick("Tab_Objects");
         ClickAt(13, 13);
+        Pick("Tab_Creatures");
+        ClickAt(11, 11);
+        PlayerPrefs.SetInt("input", 3);
         Commands.Click("Btn_Play");
         World.Frames(2);
 
+        Character p = Object.FindObjectOfType<Character>();
         Assert.Equal("CUSTOM_MAP", World.Scene);
-        Assert.Equal(new Vector3(13, 13, 0), Object.FindObjectOfType<Character>().transform.position);
+        Assert.Equal(new Vector3(13, 13, 0), p.transform.position);
         Assert.Equal("floor_stone", Object.FindObjectOfType<CustomMapManager>().tilemap_Floor[0].GetTile(new Vector3Int(12, 12, 0)).name);
+        World.Frames(180);
+        Assert.True(p.HP_cur < p.HP_max, "bitten by the rat");
+        Commands.Key("F", 1);
+        for (int i = 0; i < 6 && Object.FindObjectOfType<Mob>(); i++)
+        {
+            Commands.Key("Mouse0", 2);
+            World.Frames(30);
+        }
+        Assert.Null(Object.FindObjectOfType<Mob>());
+        Assert.True(p.xp_cur > 0, "XP for the rat");
     }
 }

@@ -126,11 +126,16 @@ public class FloorTests
         Generation gen = Generation.Instance;
         Vector3Int cell = Vector3Int.RoundToInt(wall.transform.position);
         Assert.Equal(Floor.TileTypes.destr, gen.floor.GetTile(cell.x, cell.y));
-        wall.SetDamage(2f, wall.transform.position);
-        World.Frames(1);
-        Assert.True(wall);
-        wall.SetDamage(2f, wall.transform.position);
-        World.Frames(2);
+        Vector3Int side = new[] { Vector3Int.left, Vector3Int.right, Vector3Int.down, Vector3Int.up }.First(d => gen.floor.GetTile(cell.x + d.x, cell.y + d.y) == Floor.TileTypes.floor);
+        Character p = GameManager.Instance.Player_Mine(true);
+        for (int i = 0; i < 12 && wall; i++) // the player's swings (mouse button) at the wall beside him
+        {
+            p.transform.position = cell + side;
+            p.ST_cur = p.ST_max;
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(cell));
+            Commands.Key("Mouse0", 2);
+            World.Frames(40);
+        }
         Assert.False(wall);
         Assert.Equal(Floor.TileTypes.floor, gen.floor.GetTile(cell.x, cell.y));
         Assert.Null(gen.tilemap_Walls.GetTile(cell));

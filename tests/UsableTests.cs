@@ -63,7 +63,7 @@ public class UsableTests
     }
 
     [Fact]
-    public void Door_OpensAndCloses_KeyDoorOffersNothing()
+    public void Door_OpensAndCloses_KeyDoorOffersNothingAndBarsTheWay()
     {
         Room();
         Go("Door");
@@ -71,8 +71,11 @@ public class UsableTests
         Confirm();
         Assert.True(On("Door/Closed"));
         Assert.False(On("Door/Opened"));
-        UsableKit.Door(new Vector2(0, 0), null, true);
-        Go("KeyDoor");
+        Player.transform.position = new Vector3(-7, 3); // below the treasury's locked DoorLeft at (-7, 5), walking up at it
+        Input.PressKey(KeyCode.W);
+        World.Frames(60);
+        Input.ReleaseKey(KeyCode.W);
+        Assert.InRange(Player.transform.position.y, 4f, 4.35f);
         Assert.False(Prompt);
     }
 

@@ -3,9 +3,9 @@ using UnityEngine;
 
 public static class ClassKit
 {
-    static GameObject arrow, slowArrow, knife, fireball, lightball, necroArrow, particles, runeSpawner, runeBlood, runeRes;
-    static Buff rage, mad, vamp;
-    static Debuff sign, slowly, seal;
+    static GameObject arrow, slowArrow, knife, fireball, lightball, necroArrow, particles, runeSpawner, runeBlood, runeRes, skeletonArcher, zombie;
+    static Buff rage, mad, vamp, mirror, push, undeadStun, damageMod, control;
+    static Debuff sign, slowly, seal, blood, stun;
 
     /// <summary>Wires a player prefab's attack states (as its animation clips call them) and hands on the projectiles and effects its class uses.</summary>
     public static void Arm(PlayerController pc, Animator anim, CharacterClasses cls)
@@ -34,12 +34,19 @@ public static class ClassKit
         pc.necroSoul = necroArrow;
         particles = particles ?? Make.Prefab("Particles", p => p.AddComponent<SpriteRenderer>());
         pc.rollParticles = pc.healParticles = pc.fireExpl = pc.hunterSignParticles = pc.ExplClouds = pc.RollClouds = particles;
-        pc.GetComponent<Character>().FireCoroutineSound = new[] { Make.Clip("DarkFire") };
+        Character ch = pc.GetComponent<Character>();
+        ch.FireCoroutineSound = new[] { Make.Clip("DarkFire") };
+        ch.BowSound = Make.Clip("Bow");
+        ch.ExplosionSound = Make.Clip("Explosion");
+        ch.ShieldHit = Make.Clip("ShieldHit");
+        ch.WizShieldSound = Make.Clip("WizShield");
+        ch.WizHealSound = Make.Clip("WizHeal");
+        ch.WizCntrlSound = Make.Clip("WizControl");
 
         sign = sign ?? Effect<Debuff>("HunterSignDebuff", d => { d.debuffType = DebuffTypes.HunterSign; d.value = 0.2f; });
         slowly = slowly ?? Effect<Debuff>("SlowlyDebuff", d => { d.debuffType = DebuffTypes.Slowly; d.value = 0.5f; });
         rage = rage ?? Effect<Buff>("BersRage", b => { b.buffType = BuffTypes.damageMod; b.value = 0.2f; });
-        mad = mad ?? Effect<Buff>("BersCombatMad", b => { b.buffType = BuffTypes.ArmorDefence_Mod; b.value = 0.2f; });
+        mad = mad ?? Effect<Buff>("BersCombatMad", b => { b.buffType = BuffTypes.ArmorDefence_Mod; b.value = 0.2f; b.OnUseGo = particles; });
         vamp = vamp ?? Effect<Buff>("BersVampHP", b => { b.buffType = BuffTypes.HP_reg; b.value = 1f; });
         pc.hunterSignDebuff = sign;
         pc.SlowlyDebuff = slowly;
@@ -50,6 +57,22 @@ public static class ClassKit
         pc.necroRune_Spawner = runeSpawner = runeSpawner ?? Make.Prefab("NecroRune_Spawner", p => p.AddComponent<SpriteRenderer>());
         pc.necroRune_Blood = runeBlood = runeBlood ?? Rune("NecroRune_Blood", DebuffTypes.NecroLife);
         pc.necroRune_Ressurection = runeRes = runeRes ?? Rune("NecroRune_Ressurection", DebuffTypes.NecroRessurection);
+
+        // the warrior's blocks and bleeding, the wizard's control, the necromancer's fire and summons, the stun of shield and explosion hits
+        pc.shield_Mirror = mirror = mirror ?? Effect<Buff>("ShieldMirror", b => { b.buffType = BuffTypes.DamageMirror; b.OnUseGo = particles; });
+        pc.shield_PushOnDamage = push = push ?? Effect<Buff>("ShieldPush", b => { b.buffType = BuffTypes.PushOnEnemyAttack; b.OnUseGo = particles; });
+        pc.shield_UndeadStun = undeadStun = undeadStun ?? Effect<Buff>("ShieldUndeadStun", b => { b.buffType = BuffTypes.UndeadStunOnAttack; b.OnUseGo = particles; });
+        pc.shield_DamageMod = damageMod = damageMod ?? Effect<Buff>("ShieldDamageMod", b => b.buffType = BuffTypes.DamageModMulti);
+        pc.BloodDebuff = blood = blood ?? Effect<Debuff>("BloodDebuff", d => d.debuffType = DebuffTypes.Bleeding, 3f);
+        ch.stuning = stun = stun ?? Effect<Debuff>("Stun", d => d.debuffType = DebuffTypes.Stun, 1f);
+        pc.controlParticles = particles;
+        pc.ctrl_icon = Make.Sprite("ControlIcon");
+        pc.ctrl_effect = control = control ?? Effect<Buff>("Control", b => b.buffType = BuffTypes.Control);
+        pc.necroFire = Make.Go("NecroFire", pc.transform, false);
+        skeletonArcher = skeletonArcher ?? Floors.MobPrefab("skeletonArcher", 10f, 2f, Mob.MobClassess.undead, arrow);
+        zombie = zombie ?? Floors.MobPrefab("zombie", 18f, 3f, Mob.MobClassess.undead);
+        pc.SkeletonArchers = new[] { skeletonArcher, skeletonArcher, skeletonArcher };
+        pc.Zombies = new[] { zombie, zombie, zombie, zombie };
     }
 
     static void State(Animator anim, string state, string method, object argument)

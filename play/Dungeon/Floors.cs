@@ -97,7 +97,8 @@ public static class Floors
         }
     }
 
-    public static GameObject MobPrefab(string id, float hp, float damage, global::Mob.MobClassess cls)
+    /// <summary>A mob fighting in melee, or shooting the arrow given (its Arch state calls ArchEvent) from afar.</summary>
+    public static GameObject MobPrefab(string id, float hp, float damage, global::Mob.MobClassess cls, GameObject arrow = null)
     {
         return Make.Prefab("Mob_" + id, p =>
         {
@@ -113,10 +114,17 @@ public static class Floors
                 anim.MapTrigger(state, state);
                 anim.AddStateEvent(state, "AttackEvent");
             }
+            if (arrow)
+            {
+                anim.MapTrigger("Arch", "Arch");
+                anim.AddStateEvent("Arch", "ArchEvent");
+                p.AddComponent<Pathfinding.AIPath>(); // a shooter keeps its distance along the path
+            }
             GameObject range = Make.Go("RangeTrigger", p.transform);
+            range.transform.localScale = new Vector3(8f, 8f, 1f); // a sight of 4 from a circle of 0.5: the map editor's overlap check (InEditor_Manager.CheckColls) probes each collider's own radius
             CircleCollider2D trigger = range.AddComponent<CircleCollider2D>();
             trigger.isTrigger = true;
-            trigger.radius = 4f;
+            trigger.radius = 0.5f;
             range.AddComponent<RangeTrigger>();
             global::Mob mob = p.AddComponent<global::Mob>();
             mob.creatureID = id;
@@ -136,7 +144,9 @@ public static class Floors
             ai.targets = 1 << Layers.Player;
             ai.obstaclesLayer = (1 << Layers.Walls) | (1 << Layers.Obstacles);
             ai.speed_move = 4f;
-            ai.behaviorsList = new List<AIController.BEHAVIORS> { AIController.BEHAVIORS.COMBAT_MELEE };
+            ai.behaviorsList = new List<AIController.BEHAVIORS> { arrow ? AIController.BEHAVIORS.COMBAT_DISTANCE : AIController.BEHAVIORS.COMBAT_MELEE };
+            ai.arrowGo = arrow;
+            ai.AttackDebuff = Combat.Poison; // what a poison upper's hit gives
             p.AddComponent<BoltEntity>().gameObject.AddComponent<CreaturePhotonController>();
         });
     }

@@ -213,7 +213,7 @@ public static class Props
             {
                 destrWall = Make.Prefab("DestrWall", p =>
                 {
-                    p.layer = Layers.Walls;
+                    p.layer = Layers.Destructible; // a destructible obstacle: hides what is behind it (Controller.destrObstaclesLayer), struck by the attacks' targets
                     p.AddComponent<SpriteRenderer>();
                     p.AddComponent<BoxCollider2D>();
                     DestroyableWall wall = Kit.Serialized(p.AddComponent<DestroyableWall>());

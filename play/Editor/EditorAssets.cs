@@ -30,27 +30,9 @@ public static partial class GameAssets
             Kit.Serialized(p.AddComponent<Container>()).hp = 3;
             p.AddComponent<SavingObject>().path = "Prefabs/Objects/Barrel_01";
         });
-        EditorRat = Make.Prefab("Rat_Catacombs", p =>
-        {
-            p.layer = Layers.Mobs;
-            Make.Go<SpriteRenderer>("Sprite", p.transform).sprite = Make.Sprite("rat");
-            p.AddComponent<Rigidbody2D>().gravityScale = 0f;
-            p.AddComponent<CircleCollider2D>().radius = 0.3f;
-            p.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = "Mob_rat" };
-            Make.Go("RangeTrigger", p.transform).AddComponent<RangeTrigger>().gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
-            Mob mob = Kit.Serialized(p.AddComponent<Mob>());
-            mob.creatureID = "rat";
-            mob.faction = c.Factions.Monster;
-            mob.SetBaseStats(8f, 10f);
-            AIController ai = Kit.Serialized(p.AddComponent<AIController>());
-            ai.targets = 1 << Layers.Player;
-            ai.obstaclesLayer = (1 << Layers.Walls) | (1 << Layers.Obstacles);
-            ai.speed_move = 4f;
-            ai.behaviorsList = new List<AIController.BEHAVIORS> { AIController.BEHAVIORS.COMBAT_MELEE };
-            p.AddComponent<SavingObject>().path = "Prefabs/Mobs/Rat_Catacombs";
-        });
+        EditorRat = Floors.Mobs[0]; // the floors' rat, loaded back by its name as a floor's save does
+        SavesKit.Saved(EditorRat);
         Resources.Register("Barrel_01", EditorBarrel);
-        Resources.Register("Rat_Catacombs", EditorRat);
     }
 
     static T EditorTile<T>(string name, int index, int z) where T : InEditor_Tile

@@ -123,8 +123,11 @@ public static class UsableKit
         {
             d.needKey = needKey;
             d.GetComponent<UsableObject>().disableButtonOnUse = false;
+            d.GetComponent<CircleCollider2D>().radius = 0.8f; // reached past its closed leaf
             d.Opened = Make.Go("Opened", d.transform, false);
             d.Closed = Make.Go("Closed", d.transform);
+            d.Closed.layer = Layers.Door; // as the palace door's: closed blocks the way
+            d.Closed.AddComponent<BoxCollider2D>();
             d.gameObject.AddComponent<BoltEntity>().gameObject.AddComponent<UsableObjectPhotonController>();
         });
     }
