@@ -8,7 +8,7 @@ public class BossTestsA
     static T Arena<T>(string scene) where T : BossAI
     {
         World.Start(scene, d => PlayerPrefs.SetInt("input", 3));
-        Random.InitState(0); // the bosses' moves are rolled: a fixed roll (e.g. no rock phase of the Paladin's before he turns)
+        Random.InitState(0); // the bosses' moves are rolled: a fixed roll
         World.Frames(10);
         return Object.FindObjectOfType<T>();
     }
@@ -48,6 +48,7 @@ public class BossTestsA
         World.Frames(150);
         Assert.True(boss.FightStarted, "fight started");
         Assert.NotNull(World.Find("BossPanel"));
+        Assert.NotEqual("", World.Find("BossName").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal(p.transform, boss._target);
         World.Frames(300);
         Assert.Empty(Host.Exceptions);
@@ -93,14 +94,19 @@ public class BossTestsA
     }
 
     [Fact]
-    public void PaladinShutsTheDoorsAndTurnsMutantUnderFortyFivePercent()
+    public void PaladinShutsTheDoorsEndsHisRockPhaseAndTurnsMutantUnderFortyFivePercent()
     {
         BossAI_Paladin pal = Arena<BossAI_Paladin>("floor_prisonBoss");
+        GameManager.Instance.Player_Mine().Immortal = true;
         Approach(pal);
         World.Frames(120);
         Assert.True(pal.doorEnter.needKey && pal.doorExit.needKey, "doors locked");
         Hp(pal, 0.5f);
-        World.Frames(5);
+        for (int i = 0; i < 600 && !pal.RockParticles.activeSelf; i++) // under 60%: at times he calls the rocks down
+            World.Frames(1);
+        Assert.True(pal.RockParticles.activeSelf, "rock phase");
+        World.Frames(330);
+        Assert.False(pal.RockParticles.activeSelf, "rock phase over");
         Assert.Equal(Mob.MobClassess.humanoid, pal.mob.mobClass);
         Hp(pal, 0.4f);
         World.Frames(5);

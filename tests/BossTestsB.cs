@@ -80,6 +80,9 @@ public class BossTestsB
         Assert.True(giant.FightStarted && giant.isHero);
         World.Frames(20);
         Assert.Equal(p.transform, giant._target);
+        Commands.Key("F", 1); // locked: the HUD names the hero in its priority's colour
+        Assert.Equal(giant._creature, p.ctrl.playerTarget);
+        Assert.Equal(Color.red, GameManager.Instance.PIM.mobStatsText.color);
         Assert.Equal(giant.defaultMat, giant.bladeL.sharedMaterial);
 
         giant._creature.HP_cur = giant._creature.HP_max * 0.5f;

@@ -89,14 +89,17 @@ public class SavesTests
         p.AddItem(ItemDrop.ItemCopy(ItemAssets.Potion), null, false);
         string mobs = Mobs();
         int tiles = GenerationManager.Instance.GEN.tilemap_Floor.GetUsedTilesCount();
+        UnityEngine.Object.FindObjectOfType<Mob>().transform.position = gate.transform.position; // a mob at the gate: in range when the floor loads back
         Use(gate);
         Until("_treasury1");
         Assert.True(DungeonSaving.HaveSave());
         Assert.Equal("floor_catacombs", PlayerPrefs.GetString("prevLocation"));
         p.HP_cur = 20;
+        p.Immortal = true; // the mob at the gate strikes
         Use(GameObject.Find("Stairs"));
         Until("floor_catacombs");
         Assert.Equal(13, (int)p.HP_cur);
+        Assert.Equal(p.transform, UnityEngine.Object.FindObjectsOfType<AIController>().OrderBy(m => (m.transform.position - p.transform.position).sqrMagnitude).First()._target);
         Assert.Equal("Items/sword_01", p.Weapon.savingObjectPath);
         Assert.Contains(p.inventory, i => i && i.name == "potion_hp");
         Assert.Equal(mobs, Mobs());

@@ -106,6 +106,8 @@ public class UsableTests
         Assert.Equal(id, pet.creatureID);
         Assert.Equal(LayerMask.NameToLayer("Pets"), pet.gameObject.layer);
         Assert.Equal(0, pet.XP_price);
+        World.Frames(300); // on the heroes' side: it leaves the player be
+        Assert.Equal(Player.HP_max, Player.HP_cur);
         Go(null);
         Go("Altar_Summon");
         Assert.False(Prompt);

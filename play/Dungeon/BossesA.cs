@@ -149,6 +149,8 @@ public static partial class Bosses
         Animator anim = pal.GetComponent<Animator>();
         anim.MapTrigger("SecondPhase", "SecondPhase");
         anim.AddStateEvent("SecondPhase", "SecondPhaseEvent");
+        anim.MapBool("rockPhase", "Rock");
+        anim.AddStateEvent("Rock", "RockEvent");
         anim.MapTrigger("Attack360", "Attack360");
         anim.AddStateEvent("Attack360", "Attack360Event");
         anim.MapTrigger("Arch", "Arch");

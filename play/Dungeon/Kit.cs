@@ -153,6 +153,7 @@ public static class Kit
         pim.pointBg = Make.Image("PointBg", hud);
         Transform mob = Make.Go("MobPanel", hud, false).transform;
         pim.mobStatsText = Make.Text("MobStats", mob);
+        pim.mobNameColor = new[] { Color.white, Color.green, Color.yellow, Color.red }; // by MobPriority: normal, upper, elite, hero
         pim.mobClassText = Make.Text("MobClass", mob);
         pim.mobHp1 = Make.Image("MobHp1", mob);
         pim.mobHp2 = Make.Image("MobHp2", mob);

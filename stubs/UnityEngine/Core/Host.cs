@@ -129,15 +129,19 @@ namespace UnityEngine
                 if (c.m_On && !c.m_Destroyed) Messages.Call(c, "OnApplicationQuit");
         }
 
+        // Repeats until nothing is pending: what a Start makes or turns on starts before the frame's FixedUpdate and physics, as in Unity.
         static void StartPass()
         {
-            int n = s_Components.Count;
-            for (int i = 0; i < n; i++)
+            for (bool started = true; started;)
             {
-                Component c = s_Components[i];
-                if (c.m_Started || !c.m_On || c.m_Destroyed) continue;
-                c.m_Started = true;
-                Messages.Call(c, "Start");
+                started = false;
+                for (int i = 0; i < s_Components.Count; i++)
+                {
+                    Component c = s_Components[i];
+                    if (c.m_Started || !c.m_On || c.m_Destroyed) continue;
+                    c.m_Started = started = true;
+                    Messages.Call(c, "Start");
+                }
             }
         }
 

@@ -45,8 +45,10 @@ public class BossAI : AIController
     float damageLimitValue;
     bool bossDead;
 
-    protected void Start()
+    // Every boss runs this (the Ghost's, Paladin's and Slime's own Start hides Start).
+    protected new void Awake()
     {
+        base.Awake();
         InstanceOnFloor = this;
         mob = GetComponent<Mob>();
         isHero = isHero || (mob != null && mob.mobPriority == Mob.MobPriority.hero);
@@ -63,6 +65,11 @@ public class BossAI : AIController
         {
             nameText.text = SmartLocalization.LanguageManager.Instance.GetTextValue("mobName_" + mob.creatureID);
         }
+    }
+
+    // The bosses' own Start calls it; the setup is in Awake.
+    protected void Start()
+    {
     }
 
     protected void Update()
