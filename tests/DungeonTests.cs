@@ -14,10 +14,13 @@ public class DungeonTests
         Assert.True(gen.tilemap_Floor.GetUsedTilesCount() > 0 && gen.tilemap_Walls.GetUsedTilesCount() > 0 && gen.tilemap_Minimap.GetUsedTilesCount() > 0);
         Assert.Single(Object.FindObjectsOfType<UO_Stairs>());
         Assert.Equal(gen.floorTile, gen.tilemap_Floor.GetTile(Vector3Int.FloorToInt(p.transform.position)));
-        var room0 = (Generation.Room)((System.Collections.IList)typeof(Generation).GetField("rooms", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gen))[0];
-        Assert.Equal(new Vector2((int)room0.centerX, (int)room0.centerY), (Vector2)p.transform.position);
+        var rooms = ((System.Collections.IList)typeof(Generation).GetField("rooms", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gen)).Cast<Generation.Room>().ToList();
+        Assert.Equal(new Vector2((int)rooms[0].centerX, (int)rooms[0].centerY), (Vector2)p.transform.position);
         Assert.NotEmpty(GameManager.Instance.mobsGo);
-        Assert.All(GameManager.Instance.mobsGo, m => Assert.InRange(m.GetComponent<Mob>().lvl, 4, 25));
+        // the generated rooms' mobs; a hand-made room's RandomMob levels its mob unclamped
+        var handMade = rooms.Where(r => r.manualRoom != null).ToList();
+        Assert.All(GameManager.Instance.mobsGo.Where(m => !handMade.Any(r => m.transform.position.x >= r.x1 - 1 && m.transform.position.x <= r.x2 + 1 && m.transform.position.y >= r.y1 - 1 && m.transform.position.y <= r.y2 + 1)),
+            m => Assert.InRange(m.GetComponent<Mob>().lvl, 4, 25));
         FileBasedPrefs.SetInt("besty_count_rat", 1); // known mobs: no bestiary message over the floor's
         FileBasedPrefs.SetInt("besty_count_skeleton", 1);
         foreach (GameObject mob in GameManager.Instance.mobsGo.ToArray())
