@@ -1,4 +1,4 @@
-// The typed commands of the start: frames, click, key, press, release, type, set, mouse, drag, show, quit.
+// The typed commands of the start: frames, click, key, press, release, type, set, mouse, drag, show, where, quit.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -47,6 +47,9 @@ public static class Commands
                 break;
             case "show":
                 Show();
+                break;
+            case "where":
+                Where(parts.Length > 1 ? line.Substring(6).Trim() : "");
                 break;
             default:
                 Console.WriteLine("unknown command: " + parts[0]);
@@ -193,6 +196,13 @@ public static class Commands
         go.GetComponents<IEndDragHandler>().ToList().ForEach(h => UIClick.Run(() => h.OnEndDrag(data)));
         Host.RunFrames(1);
         return true;
+    }
+
+    // Where the active object NAME stands in the world (x, y, z), as a user sees it on screen.
+    public static void Where(string name)
+    {
+        GameObject go = FindActive(name);
+        Console.WriteLine(go == null ? "no active object named " + name : name + " at " + go.transform.position);
     }
 
     // An object that is not the first of its name is printed NAME#N, as click, type, set and drag find it.
