@@ -121,7 +121,9 @@ public class FloorTests
         {
             Start("floor_catacombs");
             Generation g = Generation.Instance; // walls near the border are tougher (DestroyableWall.Awake)
-            wall = Object.FindObjectsOfType<DestroyableWall>().FirstOrDefault(w => w.transform.position.x > 8 && w.transform.position.x < g.sizeX - 8 && w.transform.position.y > 9 && w.transform.position.y < g.sizeY - 9);
+            // a floor built twice (its corridors failed) leaves the first build's walls in the SpriteOverrideManager
+            wall = Object.FindObjectsOfType<DestroyableWall>().FirstOrDefault(w => w.transform.position.x > 8 && w.transform.position.x < g.sizeX - 8 && w.transform.position.y > 9 && w.transform.position.y < g.sizeY - 9
+                && SpriteOverrideManager.Instance.dictionary.ContainsValue(w.GetComponent<SpriteOverride>()));
         }
         Generation gen = Generation.Instance;
         Vector3Int cell = Vector3Int.RoundToInt(wall.transform.position);
