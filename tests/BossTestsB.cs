@@ -83,6 +83,7 @@ public class BossTestsB
         Commands.Key("F", 1); // locked: the HUD names the hero in its priority's colour
         Assert.Equal(giant._creature, p.ctrl.playerTarget);
         Assert.Equal(Color.red, GameManager.Instance.PIM.mobStatsText.color);
+        Assert.StartsWith("Skeleton Giant lvl", GameManager.Instance.PIM.mobStatsText.text);
         Assert.Equal(giant.defaultMat, giant.bladeL.sharedMaterial);
 
         giant._creature.HP_cur = giant._creature.HP_max * 0.5f;
