@@ -94,12 +94,17 @@ public class BossTestsA
     }
 
     [Fact]
-    public void PaladinShutsTheDoorsEndsHisRockPhaseAndTurnsMutantUnderFortyFivePercent()
+    public void PaladinShutsTheDoorsThrowsHisHammerEndsHisRockPhaseAndTurnsMutantUnderFortyFivePercent()
     {
         BossAI_Paladin pal = Arena<BossAI_Paladin>("floor_prisonBoss");
         GameManager.Instance.Player_Mine().Immortal = true;
         Approach(pal);
-        World.Frames(120);
+        for (int i = 0; i < 300 && !pal.HummerGo.activeSelf; i++) // the player out of his reach: he throws his hammer (Hummer)
+            World.Frames(1);
+        Assert.False(pal.HummerChild.activeSelf, "hammer thrown");
+        for (int i = 0; i < 300 && pal.HummerGo.activeSelf; i++)
+            World.Frames(1);
+        Assert.True(pal.HummerChild.activeSelf, "hammer back in his hand");
         Assert.True(pal.doorEnter.needKey && pal.doorExit.needKey, "doors locked");
         Hp(pal, 0.5f);
         for (int i = 0; i < 600 && !pal.RockParticles.activeSelf; i++) // under 60%: at times he calls the rocks down

@@ -133,8 +133,13 @@ public static partial class Bosses
         pal.agrRange = 12f;
         Transform t = pal.transform;
         pal.HummerChild = Make.Go("Hummer", t);
-        pal.HummerGo = Make.Go("HummerThrown", null, false);
-        pal.HummerGo.AddComponent<PaladinHummer>();
+        pal.HummerGo = Make.Go("HummerThrown", null, false); // the hammer he throws (Hummer): it flies at the player and back to his hand
+        pal.HummerGo.AddComponent<Rigidbody2D>().gravityScale = 0f;
+        pal.HummerGo.AddComponent<CircleCollider2D>().isTrigger = true;
+        PaladinHummer hummer = pal.HummerGo.AddComponent<PaladinHummer>();
+        hummer.hummer = Make.Go<SpriteRenderer>("Sprite", pal.HummerGo.transform).transform;
+        hummer.parent = t;
+        hummer.timeToActive = 1.5f;
         pal.SecondHandLeft = Make.Go<SpriteRenderer>("SecondHandLeft", t).gameObject;
         pal.SecondHandRight = Make.Go<SpriteRenderer>("SecondHandRight", t).gameObject;
         pal.Particles2 = Make.Prefab("PaladinParticles", p => p.AddComponent<SpriteRenderer>());
@@ -155,6 +160,13 @@ public static partial class Bosses
         anim.AddStateEvent("Attack360", "Attack360Event");
         anim.MapTrigger("Arch", "Arch");
         anim.AddStateEvent("Arch", "ArchEvent", 1f);
+        anim.MapTrigger("Hummer", "Hummer");
+        anim.AddStateEvent("Hummer", "HummerSkillEvent");
+        foreach (string state in new[] { "AttackHunt", "AttackStr2", "AttackHunt2" })
+        {
+            anim.MapTrigger(state, state);
+            anim.AddStateEvent(state, "AttackEvent");
+        }
     }
 
     static UO_Door DoorA(string name, Vector2 at)
