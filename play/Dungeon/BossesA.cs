@@ -81,12 +81,18 @@ public static partial class Bosses
         GameObject stairs = GameObject.Find("Stairs");
         stairs.SetActive(false);
         ai.activateOnDeath = new[] { stairs };
-        foreach (string state in new[] { "Attack", "AttackStr" })
-        {
-            anim.MapTrigger(state, state);
-            anim.AddStateEvent(state, "AttackEvent");
-        }
+        Strikes(anim, "AttackEvent", "Attack", "AttackStr");
         return ai;
+    }
+
+    // strike states: each trigger plays its state, which sends the event
+    static void Strikes(Animator anim, string method, params string[] triggers)
+    {
+        foreach (string t in triggers)
+        {
+            anim.MapTrigger(t, t);
+            anim.AddStateEvent(t, method);
+        }
     }
 
     // the Ghost: its fight opens by itself, its orbs circle it (8 under 40% HP)
@@ -162,11 +168,7 @@ public static partial class Bosses
         anim.AddStateEvent("Arch", "ArchEvent", 1f);
         anim.MapTrigger("Hummer", "Hummer");
         anim.AddStateEvent("Hummer", "HummerSkillEvent");
-        foreach (string state in new[] { "AttackHunt", "AttackStr2", "AttackHunt2" })
-        {
-            anim.MapTrigger(state, state);
-            anim.AddStateEvent(state, "AttackEvent");
-        }
+        Strikes(anim, "AttackEvent", "AttackHunt", "AttackStr2", "AttackHunt2");
     }
 
     static UO_Door DoorA(string name, Vector2 at)
@@ -207,10 +209,6 @@ public static partial class Bosses
         Entrance(() => anim.SetTrigger("StartFight"));
         anim.MapTrigger("throwKnives", "throwKnives");
         anim.AddStateEvent("throwKnives", "ArchEvent_3");
-        foreach (string state in new[] { "blade180", "blade180_short", "axeAttack", "attackKick", "attack360", "attackLunge", "attackRun" })
-        {
-            anim.MapTrigger(state, state);
-            anim.AddStateEvent(state, "AttackEvent");
-        }
+        Strikes(anim, "AttackEvent", "blade180", "blade180_short", "axeAttack", "attackKick", "attack360", "attackLunge", "attackRun");
     }
 }

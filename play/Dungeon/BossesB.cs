@@ -198,15 +198,12 @@ public static partial class Bosses
         });
     }
 
-    // attack states: each trigger plays its state, which sends the event and locks the boss while it lasts (MB_Staing)
+    // attack states: strikes (Strikes) that lock the boss while they last (MB_Staing)
     static void Attacks(Animator anim, string method, params string[] triggers)
     {
+        Strikes(anim, method, triggers);
         foreach (string t in triggers)
-        {
-            anim.MapTrigger(t, t);
-            anim.AddStateEvent(t, method);
             anim.AddStateBehaviour(t, ScriptableObject.CreateInstance<MB_Staing>());
-        }
     }
 
     static GameObject HeroArrow
