@@ -139,6 +139,22 @@ public class CombatMoreTests
         Assert.NotEmpty(Object.FindObjectsOfType<ItemDrop>());
     }
 
+    [Fact]
+    public void NecromancersSkeletonStrikesRat()
+    {
+        World.Start("_ambush", d => { PlayerPrefs.SetInt("input", 3); FileBasedPrefs.SetInt("curChar", 5); });
+        World.Frames(10);
+        Character p = GameManager.Instance.Player_Mine(true);
+        p.ST_cur = 20;
+        Hold(KeyCode.Mouse2, 2);
+        World.Frames(2);
+        Mob skeleton = Object.FindObjectsOfType<Mob>().Single(m => m.faction == p.faction);
+        Mob rat = StatsTests.RatBeyond(p, skeleton);
+        for (int i = 0; i < 30 && rat.HP_cur == rat.HP_max; i++)
+            World.Frames(10);
+        Assert.True(rat.HP_cur < rat.HP_max);
+    }
+
     [Theory]
     [InlineData(0, "skeleton")]
     [InlineData(1, "skeletonArcher")]

@@ -50,7 +50,12 @@ public class CombatTests
     // a rat of the floors one step right of the player, counted by the GameManager
     static Mob Rat(Character p, float dx = 0.6f)
     {
-        GameObject go = Object.Instantiate(Floors.Mobs[0], p.transform.position + new Vector3(dx, 0), Quaternion.identity);
+        return Rat(p.transform.position + new Vector3(dx, 0));
+    }
+
+    public static Mob Rat(Vector3 at)
+    {
+        GameObject go = Object.Instantiate(Floors.Mobs[0], at, Quaternion.identity);
         Mob mob = go.GetComponent<Mob>();
         mob.lvl = 4;
         mob.Init();

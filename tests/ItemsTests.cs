@@ -45,6 +45,9 @@ public class ItemsTests
         Assert.Equal(10, FileBasedPrefs.GetInt("money", 0));
         Assert.False(gold.gameObject.activeSelf);
         Assert.Contains(Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == "+10");
+        GameManager.Instance.CreateLoot(new List<GameObject> { Object.Instantiate(ItemAssets.GoldDrop) }, pl.transform.position);
+        World.Frames(60); // a coin that lands within reach is taken once it rests
+        Assert.Equal(20, FileBasedPrefs.GetInt("money", 0));
 
         for (int i = 0; i < (int)pl.invSize; i++)
             pl.AddItem(ItemAssets.Bones, null, false);

@@ -108,6 +108,30 @@ public class StatsTests
         Assert.Equal("2", row.lvl.text);
     }
 
+    // a mob of the floors one step beyond the creature, away from the player, so that the two face each other
+    public static Mob RatBeyond(Character pl, Component creature)
+    {
+        Vector3 away = (creature.transform.position - pl.transform.position).normalized;
+        return CombatTests.Rat(creature.transform.position + (away == Vector3.zero ? Vector3.right : away) * 0.8f);
+    }
+
+    [Fact]
+    public void PetDogFollowsThePlayerAndTradesBitesWithRat()
+    {
+        Character pl = Start("_shop", () => { PlayerPrefs.SetInt("input", 3); FileBasedPrefs.SetString("pet0", "dog0"); });
+        Mob dog = System.Array.Find(Object.FindObjectsOfType<Mob>(), m => m.creatureID == "dog");
+        Input.PressKey(KeyCode.S);
+        World.Frames(90);
+        Input.ReleaseKey(KeyCode.S);
+        World.Frames(90);
+        Assert.InRange((dog.transform.position - pl.transform.position).magnitude, 0.3f, 1.5f);
+        Mob rat = RatBeyond(pl, dog);
+        for (int i = 0; i < 30 && (rat.HP_cur == rat.HP_max || dog.HP_cur == dog.HP_max); i++)
+            World.Frames(10);
+        Assert.True(rat.HP_cur < rat.HP_max, "the dog bites the rat");
+        Assert.True(dog.HP_cur < dog.HP_max, "the rat bites the dog");
+    }
+
     [Theory]
     [InlineData(0, false, 5)] // no water dungeon opened yet: it leaves and counts the miss
     [InlineData(1, true, 0)]  // missed 4 times before floor 5: it stays

@@ -68,7 +68,7 @@ public static partial class Bosses
         mob.Coins = Resources.Load<GameObject>("_DropGold");
         mob.bloodParticle = Make.Prefab("BloodParticle_" + id, p => p.AddComponent<SpriteRenderer>());
         T ai = Kit.Serialized(go.AddComponent<T>());
-        ai.targets = 1 << Layers.Player;
+        ai.targets = (1 << Layers.Player) | (1 << Layers.Pets);
         ai.obstaclesLayer = (1 << Layers.Walls) | (1 << Layers.Obstacles);
         ai.speed_move = 2f;
         ai.behaviorsList = new List<AIController.BEHAVIORS> { AIController.BEHAVIORS.COMBAT_MELEE };
@@ -86,7 +86,7 @@ public static partial class Bosses
     }
 
     // strike states: each trigger plays its state, which sends the event
-    static void Strikes(Animator anim, string method, params string[] triggers)
+    public static void Strikes(Animator anim, string method, params string[] triggers)
     {
         foreach (string t in triggers)
         {

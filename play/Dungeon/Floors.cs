@@ -120,23 +120,13 @@ public static class Floors
             p.AddComponent<CircleCollider2D>().radius = 0.2f;
             Animator anim = p.AddComponent<Animator>();
             anim.runtimeAnimatorController = new RuntimeAnimatorController { name = "Mob_" + id };
-            foreach (string state in new[] { "Attack", "AttackSlow", "AttackStr" })
-            {
-                anim.MapTrigger(state, state);
-                anim.AddStateEvent(state, "AttackEvent");
-            }
+            Fighter(anim);
             if (arrow)
             {
                 anim.MapTrigger("Arch", "Arch");
                 anim.AddStateEvent("Arch", "ArchEvent");
                 p.AddComponent<Pathfinding.AIPath>(); // a shooter keeps its distance along the path
             }
-            GameObject range = Make.Go("RangeTrigger", p.transform);
-            range.transform.localScale = new Vector3(8f, 8f, 1f); // a sight of 4 from a circle of 0.5: the map editor's overlap check (InEditor_Manager.CheckColls) probes each collider's own radius
-            CircleCollider2D trigger = range.AddComponent<CircleCollider2D>();
-            trigger.isTrigger = true;
-            trigger.radius = 0.5f;
-            range.AddComponent<RangeTrigger>();
             global::Mob mob = p.AddComponent<global::Mob>();
             mob.creatureID = id;
             mob.faction = c.Factions.Monster;
@@ -153,7 +143,7 @@ public static class Floors
             mob.dropTrash.AddRange(ItemAssets.Finds);
             mob.bloodParticle = Make.Prefab("BloodParticle_" + id, b => b.AddComponent<SpriteRenderer>());
             AIController ai = Kit.Serialized(p.AddComponent<AIController>());
-            ai.targets = 1 << Layers.Player;
+            ai.targets = (1 << Layers.Player) | (1 << Layers.Pets) | (1 << Layers.Mobs); // the faction check keeps each side off its own
             ai.obstaclesLayer = (1 << Layers.Walls) | (1 << Layers.Obstacles);
             ai.speed_move = 4f;
             ai.behaviorsList = new List<AIController.BEHAVIORS> { arrow ? AIController.BEHAVIORS.COMBAT_DISTANCE : AIController.BEHAVIORS.COMBAT_MELEE };
@@ -161,6 +151,18 @@ public static class Floors
             ai.AttackDebuff = Combat.Poison; // what a poison upper's hit gives
             p.AddComponent<BoltEntity>().gameObject.AddComponent<CreaturePhotonController>();
         });
+    }
+
+    /// <summary>A melee fighter's parts: the strike states that call AttackEvent, and the RangeTrigger its AIController sees through.</summary>
+    public static void Fighter(Animator anim)
+    {
+        Bosses.Strikes(anim, "AttackEvent", "Attack", "AttackSlow", "AttackStr");
+        GameObject range = Make.Go("RangeTrigger", anim.transform);
+        range.transform.localScale = new Vector3(8f, 8f, 1f); // a sight of 4 from a circle of 0.5: the map editor's overlap check (InEditor_Manager.CheckColls) probes each collider's own radius
+        CircleCollider2D trigger = range.AddComponent<CircleCollider2D>();
+        trigger.isTrigger = true;
+        trigger.radius = 0.5f;
+        range.AddComponent<RangeTrigger>();
     }
 
     static void Tiles()

@@ -201,7 +201,9 @@ public static class StatsKit
             Make.Go<SpriteRenderer>("Sprite", p.transform);
             p.AddComponent<Rigidbody2D>().gravityScale = 0f;
             p.AddComponent<CircleCollider2D>().radius = 0.2f;
-            p.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = "Mob_" + id };
+            Animator anim = p.AddComponent<Animator>();
+            anim.runtimeAnimatorController = new RuntimeAnimatorController { name = "Mob_" + id };
+            Floors.Fighter(anim);
             Mob mob = Kit.Serialized(p.AddComponent<Mob>());
             mob.creatureID = id;
             mob.faction = c.Factions.Pet;

@@ -18,6 +18,8 @@ namespace UnityEngine
             public Collider2D A;
             public Collider2D B;
             public Vector2 Normal;
+            public Rigidbody2D BodyA;
+            public Rigidbody2D BodyB;
         }
 
         private static long Key(Collider2D a, Collider2D b)
@@ -293,17 +295,31 @@ namespace UnityEngine
                     float depth = Penetration(a, b, boxes[i], boxes[j], Skin, out normal);
                     if (float.IsNegativeInfinity(depth)) continue;
                     if (!trigger && depth > 0f) PushOut(ra, rb, dynA, dynB, normal, depth);
-                    now[Key(a, b)] = new Contact { A = a, B = b, Normal = normal };
+                    now[Key(a, b)] = new Contact { A = a, B = b, Normal = normal, BodyA = ra, BodyB = rb };
                 }
             }
 
             List<System.Action> sends = new List<System.Action>();
+            foreach (KeyValuePair<long, Contact> kv in contacts)
+            {
+                Contact next;
+                // a collider whose body was removed or changed leaves the contact; it enters again at the next step
+                if (now.TryGetValue(kv.Key, out next) && !SameBodies(kv.Value, next))
+                    now.Remove(kv.Key);
+            }
             foreach (KeyValuePair<long, Contact> kv in now)
                 Queue(sends, kv.Value, contacts.ContainsKey(kv.Key) ? "Stay2D" : "Enter2D");
             foreach (KeyValuePair<long, Contact> kv in contacts)
                 if (!now.ContainsKey(kv.Key) && kv.Value.A != null && kv.Value.B != null) Queue(sends, kv.Value, "Exit2D");
             contacts = now;
             foreach (System.Action send in sends) send();
+        }
+
+        // the same two colliders on the same two bodies, whichever collider came first
+        private static bool SameBodies(Contact x, Contact y)
+        {
+            bool swapped = !ReferenceEquals(x.A, y.A);
+            return ReferenceEquals(x.BodyA, swapped ? y.BodyB : y.BodyA) && ReferenceEquals(x.BodyB, swapped ? y.BodyA : y.BodyB);
         }
 
         private static void PushOut(Rigidbody2D ra, Rigidbody2D rb, bool dynA, bool dynB, Vector2 normal, float depth)
