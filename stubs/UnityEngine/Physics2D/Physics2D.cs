@@ -295,18 +295,15 @@ namespace UnityEngine
                     float depth = Penetration(a, b, boxes[i], boxes[j], Skin, out normal);
                     if (float.IsNegativeInfinity(depth)) continue;
                     if (!trigger && depth > 0f) PushOut(ra, rb, dynA, dynB, normal, depth);
-                    now[Key(a, b)] = new Contact { A = a, B = b, Normal = normal, BodyA = ra, BodyB = rb };
+                    Contact contact = new Contact { A = a, B = b, Normal = normal, BodyA = ra, BodyB = rb };
+                    Contact was;
+                    // a collider whose body was removed or changed leaves the contact; it enters again at the next step
+                    if (contacts.TryGetValue(Key(a, b), out was) && !SameBodies(was, contact)) continue;
+                    now[Key(a, b)] = contact;
                 }
             }
 
             List<System.Action> sends = new List<System.Action>();
-            foreach (KeyValuePair<long, Contact> kv in contacts)
-            {
-                Contact next;
-                // a collider whose body was removed or changed leaves the contact; it enters again at the next step
-                if (now.TryGetValue(kv.Key, out next) && !SameBodies(kv.Value, next))
-                    now.Remove(kv.Key);
-            }
             foreach (KeyValuePair<long, Contact> kv in now)
                 Queue(sends, kv.Value, contacts.ContainsKey(kv.Key) ? "Stay2D" : "Enter2D");
             foreach (KeyValuePair<long, Contact> kv in contacts)
