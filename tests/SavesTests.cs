@@ -93,12 +93,12 @@ public class SavesTests
         string mobs = Mobs();
         int tiles = GenerationManager.Instance.GEN.tilemap_Floor.GetUsedTilesCount();
         UnityEngine.Object.FindObjectOfType<Mob>().transform.position = gate.transform.position; // a mob at the gate: in range when the floor loads back
+        p.Immortal = true; // the mob at the gate strikes, before the floor is saved and when it loads back
         Use(gate);
         Until("_treasury1");
         Assert.True(DungeonSaving.HaveSave());
         Assert.Equal("floor_catacombs", PlayerPrefs.GetString("prevLocation"));
         p.HP_cur = 20;
-        p.Immortal = true; // the mob at the gate strikes
         Use(GameObject.Find("Stairs"));
         Until("floor_catacombs");
         Assert.Equal(13, (int)p.HP_cur);
