@@ -64,9 +64,9 @@ public class BossTestsB
     {
         Tilemap walls = GenerationManager.Instance.GEN.tilemap_Walls;
         Vector3 at = p.transform.position;
-        int props = (1 << Layers.Destructible) | (1 << Layers.Obstacles); // a hero put inside a barrel sees the player through none of its rays
+        int props = (1 << Layers.Destructible) | (1 << Layers.Obstacles); // a hero put inside or behind a barrel sees the player through none of its rays, nor the player him
         foreach (Vector3 d in new[] { Vector3.right, Vector3.left, Vector3.up, Vector3.down })
-            if (!walls.HasTile(Vector3Int.RoundToInt(at + d)) && !walls.HasTile(Vector3Int.RoundToInt(at + d * 2)) && !Physics2D.OverlapCircle(at + d * 2, 0.5f, props))
+            if (!walls.HasTile(Vector3Int.RoundToInt(at + d)) && !walls.HasTile(Vector3Int.RoundToInt(at + d * 2)) && !Physics2D.OverlapCircle(at + d, 0.5f, props) && !Physics2D.OverlapCircle(at + d * 2, 0.5f, props))
                 return at + d * 2;
         return at + Vector3.right;
     }
