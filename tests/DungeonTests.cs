@@ -23,9 +23,12 @@ public class DungeonTests
             m => Assert.InRange(m.GetComponent<Mob>().lvl, 4, 25));
         FileBasedPrefs.SetInt("besty_count_rat", 1); // known mobs: no bestiary message over the floor's
         FileBasedPrefs.SetInt("besty_count_skeleton", 1);
-        foreach (GameObject mob in GameManager.Instance.mobsGo.ToArray())
-            mob.GetComponent<Mob>().SetDamage(1e6f);
-        World.Frames(2);
+        for (int pass = 0; pass < 3 && GameManager.Instance.mobsGo.Count > 0; pass++) // a poisonous rat's upper splits it into small rats on death
+        {
+            foreach (GameObject mob in GameManager.Instance.mobsGo.ToArray())
+                mob.GetComponent<Mob>().SetDamage(1e6f);
+            World.Frames(2);
+        }
         Assert.Equal("Catacombs\nFloor cleared!", GameManager.Instance.MessageText.text);
         Assert.Empty(Host.Exceptions);
     }
