@@ -132,6 +132,7 @@ public class FloorTests
         Assert.StartsWith("destrWall_", wall.GetComponent<SpriteRenderer>().sprite.name);
         Vector3Int side = new[] { Vector3Int.left, Vector3Int.right, Vector3Int.down, Vector3Int.up }.First(d => gen.floor.GetTile(cell.x + d.x, cell.y + d.y) == Floor.TileTypes.floor);
         Character p = GameManager.Instance.Player_Mine(true);
+        p.Immortal = true; // a mob of a near room could kill him while he swings, and the floor would load again
         for (int i = 0; i < 12 && wall; i++) // the player's swings (mouse button) at the wall beside him
         {
             p.transform.position = cell + side;
