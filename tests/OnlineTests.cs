@@ -250,7 +250,7 @@ public class OnlineTests
         World.Frames(2);
         Assert.Equal(gold + 25, FileBasedPrefs.GetInt("money", 0));
         Assert.True(me.xp_cur > xpNow, "the friend's XP share");
-        Assert.Equal(sent, BoltNetwork.SentToRemote.Count); // a share is not shared again
+        Assert.DoesNotContain(BoltNetwork.SentToRemote.Skip(sent), e => e is GlobalEvent_GetMoney || e is GlobalEvent_GetXP); // a share is not shared again; the floor's mobs may send their own events meanwhile
 
         Assert.Empty(Host.Exceptions);
 
