@@ -160,7 +160,7 @@ public class InterfaceTests
         World.Start("_shop");
         World.Frames(5);
         GameObject player = GameObject.FindGameObjectWithTag("Player");
-        player.GetComponent<Character>().SetDamage(2f);
+        player.GetComponent<Character>().SetDamage(2f, 0f); // no critical (1% by default, which makes it -3.0)
         World.Frames(1);
         Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.text == "-2.0" && t.gameObject.activeInHierarchy);
         Assert.True(BloodManager.Instance.CheckStaingOnBlood(player.transform.position));
