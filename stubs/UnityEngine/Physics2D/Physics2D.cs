@@ -296,10 +296,11 @@ namespace UnityEngine
                     if (float.IsNegativeInfinity(depth)) continue;
                     if (!trigger && depth > 0f) PushOut(ra, rb, dynA, dynB, normal, depth);
                     Contact contact = new Contact { A = a, B = b, Normal = normal, BodyA = ra, BodyB = rb };
+                    long key = Key(a, b);
                     Contact was;
                     // a collider whose body was removed or changed leaves the contact; it enters again at the next step
-                    if (contacts.TryGetValue(Key(a, b), out was) && !SameBodies(was, contact)) continue;
-                    now[Key(a, b)] = contact;
+                    if (contacts.TryGetValue(key, out was) && !SameBodies(was, contact)) continue;
+                    now[key] = contact;
                 }
             }
 
