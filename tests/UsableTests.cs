@@ -117,6 +117,23 @@ public class UsableTests
     }
 
     [Fact]
+    public void SummonAltar_PetKnockedDownIsStunnedThenStandsAgain()
+    {
+        Room(d => PlayerPrefs.SetInt("curDeep", 3));
+        Go("Altar_Summon");
+        Confirm();
+        Mob pet = Object.FindObjectsOfType<Mob>().Single(m => m.faction == c.Factions.Human);
+        pet.SetDamage(pet.HP_max * 10f, 0f);
+        World.Frames(2);
+        Assert.False(pet.alive);
+        Assert.True(pet.stuningParticles.activeInHierarchy);
+        World.Frames(16 * 60 + 10);
+        Assert.True(pet.alive);
+        Assert.False(pet.stuningParticles.activeSelf);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
     public void Switch_Cycles012Then0()
     {
         Room();

@@ -142,6 +142,7 @@ public static class Floors
             mob.dropTrash.AddRange(new SO_Item[] { ItemAssets.Bones, ItemAssets.Idol, UsableKit.Torch });
             mob.dropTrash.AddRange(ItemAssets.Finds);
             mob.bloodParticle = Make.Prefab("BloodParticle_" + id, b => b.AddComponent<SpriteRenderer>());
+            mob.stuningParticles = Make.Prefab("StunParticles_" + id, b => b.AddComponent<SpriteRenderer>());
             AIController ai = Kit.Serialized(p.AddComponent<AIController>());
             ai.targets = (1 << Layers.Player) | (1 << Layers.Pets) | (1 << Layers.Mobs); // the faction check keeps each side off its own
             ai.obstaclesLayer = (1 << Layers.Walls) | (1 << Layers.Obstacles);
