@@ -179,7 +179,7 @@ public class ArrowController : MonoBehaviour
 	{
 		if ((UnityEngine.Object)findTargetTrigger != (UnityEngine.Object)null && findTargetTrigger.targetsList.Count > 0 && (UnityEngine.Object)findTargetTrigger.targetsList[0] != (UnityEngine.Object)null && !once)
 		{
-			once = false;
+			once = true;
 			speedMod *= 1.3f;
 			dir = findTargetTrigger.targetsList[0].ctrl.myTransform.position - base.transform.position;
 			try
