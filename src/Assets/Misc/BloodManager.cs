@@ -61,6 +61,7 @@ public class BloodManager : MonoBehaviour
                 Destroy(col);
             }
 
+            blood.GetComponent<PoisonTrigger>().UsePoisoning = false;
             if (type == BloodType.poison)
             {
                 bloodController.SR.color = new Color(poisonBrownLike, 1 - poisonY, poisonBrownLike, Random.Range(.75f, 1f));
@@ -79,7 +80,7 @@ public class BloodManager : MonoBehaviour
             else if (type == BloodType.plasma)
             {
                 bloodController.SR.color = new Color(poisonBrownLike, 1 - poisonBrownLike, 1f, Random.Range(.75f, 1f));
-                var manaRegen = blood.GetComponent<ManaRegen>() ?? blood.AddComponent<ManaRegen>();
+                if (!blood.TryGetComponent(out ManaRegen manaRegen)) manaRegen = blood.AddComponent<ManaRegen>();
                 manaRegen.speed = 2;
             }
             else
