@@ -483,7 +483,7 @@ public class BossAI_M_PumpkinHead : BossAI
             gArrow = Controller.photonArrowSpawn ? CustomPhotonNetwork.Instantiate(arrowGo.name, pos, Quaternion.identity) : Instantiate(arrowGo, pos, Quaternion.identity);
 
             ArrowController arrow = gArrow.GetComponent<ArrowController>();
-            arrow.Init(crossbowInHand.transform.right, c.Factions.Demons, damAmount * attackDamageMod, attackStunningMod, 1, 1.0f, 1.0f, 0.0f, 1, SFXController.Instance, true, this, null);
+            arrow.Init(crossbowInHand.transform.right, _creature.faction, damAmount * attackDamageMod, attackStunningMod, 1, 1.0f, 1.0f, 0.0f, 1, SFXController.Instance, true, this, null);
         }
 		}
 
