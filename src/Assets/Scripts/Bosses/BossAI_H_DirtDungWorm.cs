@@ -61,6 +61,7 @@ public class BossAI_H_DirtDungWorm : BossAI
             if (wormHoleGo != null)
             {
                 Destroy(wormHoleGo);
+                wormHoleGo = null;
                 (_creature as Mob).Armor = 0;
                 _creature.HP_cur /= 2;
                 GetComponent<CircleCollider2D>().enabled = true;
