@@ -112,10 +112,11 @@ public class BossAI_H_ZombieGuardian : BossAI
             }
             else if (Time.time > nextChangeTargetPosition || (tempTargetPosition - myTransform.position).sqrMagnitude < 0.2f)
             {
+                int tries = 0;
                 do
                 {
                     tempTargetPosition = _target.position + new Vector3(Random.Range(-2f, 2f), Random.Range(-2f, 2f));
-                } while (ObstacleToTarget(tempTargetPosition));
+                } while (ObstacleToTarget(tempTargetPosition) && ++tries < 20);
 
                 nextChangeTargetPosition = Time.time + 1.5f;
             }
