@@ -18,8 +18,8 @@ public class DestroyWall_Beam : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 		Vector2 v = transform.position - transform.right;
 		positionInt = new Vector2Int(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y));
-		Collider[] cols = GenerationManager.Instance.GEN.GetDestroyableWallsCache(positionInt).GetComponents<Collider>();
-		foreach (Collider col in cols) {
+		Collider2D[] cols = GenerationManager.Instance.GEN.GetDestroyableWallsCache(positionInt).GetComponents<Collider2D>();
+		foreach (Collider2D col in cols) {
 			col.enabled = false;
 		}
 	}
