@@ -68,6 +68,7 @@ public class ClassAttackTests
 
     [Theory]
     [InlineData(3, KeyCode.Mouse2, "HunterSign", "_spc", 2)]
+    [InlineData(3, KeyCode.Mouse1, "Slowly", "_str", 2)]
     [InlineData(4, KeyCode.Mouse2, "damageMod")]
     [InlineData(5, KeyCode.Mouse1, "MP_Seal")]
     [InlineData(5, KeyCode.Mouse1, "NecroLife", "_str", 1)]

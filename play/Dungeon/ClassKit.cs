@@ -49,7 +49,7 @@ public static class ClassKit
         mad = mad ?? Effect<Buff>("BersCombatMad", b => { b.buffType = BuffTypes.ArmorDefence_Mod; b.value = 0.2f; b.OnUseGo = particles; });
         vamp = vamp ?? Effect<Buff>("BersVampHP", b => { b.buffType = BuffTypes.HP_reg; b.value = 1f; });
         pc.hunterSignDebuff = sign;
-        pc.SlowlyDebuff = slowly;
+        pc.SlowlyDebuff = slowArrow.GetComponent<ArrowController>().debuff = slowly;
         pc.BersRage = rage;
         pc.BersCombatMad = mad;
         pc.BersVampHP = vamp;

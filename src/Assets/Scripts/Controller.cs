@@ -18,6 +18,8 @@ public partial class Controller : MonoBehaviour {
 		GetComponent<Collider2D>().enabled = false;
 		while (target == null || (target.position - transform.position).sqrMagnitude > 0.05f) {
 			if (target == null) {
+				GetComponent<Collider2D>().enabled = true;
+				bersMoveToTargetCoroutine = null;
 				yield break; // break 이후 DisableBersTrail을 실행시키지 않는걸로..
 			} else {
 				transform.position = Vector2.MoveTowards (transform.position, target.position, Time.deltaTime * 35); //dash speed
