@@ -603,7 +603,7 @@ public class Creature : MonoBehaviour
                 }
 
                 // devouring
-                if (((Character)((PlayerController)source)._creature).eff_murderer)
+                if (((Character)((PlayerController)source)._creature).eff_devouring)
                 {
                     Debuff deb = ScriptableObject.CreateInstance<Debuff>();
                     deb.debuffType = DebuffTypes.CantRegen;
@@ -1972,7 +1972,7 @@ public class Creature : MonoBehaviour
                 // CUSTOM DATA
 
                 case BuffTypes.LifeAura:
-                    HP_reg += effect.value;
+                    hp_reg += effect.value;
                     break;
                 case BuffTypes.Blood:
                     damageMod += 0.1f;
@@ -2231,7 +2231,7 @@ public class Creature : MonoBehaviour
                     if (_lightAlternative) Destroy(_lightAlternative.gameObject);
                     break;
                 case BuffTypes.ArmorDefence_Mod: armorMod -= effect.value; break;
-                case BuffTypes.LifeAura: HP_reg -= effect.value; break;
+                case BuffTypes.LifeAura: hp_reg -= effect.value; break;
                 case BuffTypes.Blood:
                     damageMod -= 0.1f;
                     mpMod -= 10f; hpMod += 10f;
@@ -2714,7 +2714,7 @@ public class Creature : MonoBehaviour
 
     public bool ArmorEffect_Contains(List<ItemEffectArmor> effects, ArmorEffect ef)
     {
-        if (ef == ArmorEffect._addEffect && effects != null && effects.Count > 0)
+        if (effects != null && effects.Count > 0)
         {
             for (int i = 0; i < effects.Count; i++)
             {
@@ -2764,7 +2764,7 @@ public class Creature : MonoBehaviour
         while (count > 0)
         {
             yield return new WaitForSeconds(0.5f);
-            SetDamage(damage, 1f, true, transform);
+            SetDamage(damage, 1f, true, null);
 
             count--;
         }
