@@ -66,8 +66,10 @@ public class CustomMapManager : MonoBehaviour
         RedrawMap();
         Debug.Log("SpawnPositions count: " + CurrentMap.SpawnPosition.Count);
         Debug.Log("SpawnRotation count: " + CurrentMap.SpawnRotation.Count);
-        Debug.Log("SpawnPositions[0]: " + CurrentMap.SpawnPosition[0]);
-        Debug.Log("SpawnRotation[0]: " + CurrentMap.SpawnRotation[0]);
+        if (CurrentMap.SpawnPosition.Count > 0)
+            Debug.Log("SpawnPositions[0]: " + CurrentMap.SpawnPosition[0]);
+        if (CurrentMap.SpawnRotation.Count > 0)
+            Debug.Log("SpawnRotation[0]: " + CurrentMap.SpawnRotation[0]);
         InstantiateCharacter();
         CurrentMap.LoadObjects(false);
     }
