@@ -623,7 +623,7 @@ public class AIController : Controller {
                     {
                         if (GameManager.Instance.dropCoins.Count > 0)
                         {
-                            if (multiplyCheckIndex * 10 > GameManager.Instance.dropCoins.Count || (secondTarget == null || !secondTarget.gameObject.activeInHierarchy))
+                            if (multiplyCheckIndex * 10 > GameManager.Instance.dropCoins.Count)
                             {
                                 if (tempCheckIndex == -1 || tempCheckIndex >= GameManager.Instance.dropCoins.Count ||
                                     GameManager.Instance.dropCoins.Count == 0 ||
