@@ -45,7 +45,11 @@ public class InEditor_Console : MonoBehaviour {
         temp.transform.SetAsFirstSibling();
 
         if (consoleContainer.childCount > maxConsoleLines)
-            Destroy(consoleContainer.GetChild(consoleContainer.childCount - 1).gameObject);
+        {
+            Transform last = consoleContainer.GetChild(consoleContainer.childCount - 1);
+            last.SetParent(null);
+            Destroy(last.gameObject);
+        }
     }
     #endregion
 
