@@ -335,7 +335,7 @@ public class InventoryManager : MonoBehaviour
     }
     void QuickDestroy(SO_Item item, int index)
     {
-        if (!(item is SO_ItemUsable))
+        if (item != null && !(item is SO_ItemUsable) && !item.unique)
         {
             DestroyThis(item, index);
             character.EquipCheckDefaults();
@@ -1389,6 +1389,7 @@ public class InventoryManager : MonoBehaviour
 
     public void Drop(SO_Item item)
     {
+        if (item == null) { return; }
         GameObject drop = (item == character.Shield && character.ShieldWeapon != null ? (SO_Item)character.ShieldWeapon : item).CreateDrop(character.transform.position, true);
         bool isUsable = false;
         if (item is SO_ItemUsable)
