@@ -34,13 +34,14 @@ public class SpriteOverrideManager : MonoBehaviour
 
     public void AddToDictionary(Vector2 position, SpriteOverride SO)
     {
-        if (!dictionary.ContainsKey(position) || dictionary[position] == null)
+        Vector2 pos = new Vector2(MercenaryController.RoundToFraction(position.x, 0.5f), MercenaryController.RoundToFraction(position.y, 0.5f));
+        if (!dictionary.ContainsKey(pos) || dictionary[pos] == null)
         {
             if (SO != null)
             {
-                Vector2 pos = new Vector2(MercenaryController.RoundToFraction(position.x, 0.5f), MercenaryController.RoundToFraction(position.y, 0.5f));
-                vectors.Add(pos);
-                dictionary.Add(pos, SO);
+                if (!dictionary.ContainsKey(pos))
+                    vectors.Add(pos);
+                dictionary[pos] = SO;
             }
         }
     }
