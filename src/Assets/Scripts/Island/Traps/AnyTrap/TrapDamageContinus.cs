@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public class TrapDamageContinus : MonoBehaviour
 {
     public float timeCD = 0.2f;
     private float currentTime;
+    private readonly Dictionary<Collider2D, float> nextTimes = new Dictionary<Collider2D, float>();
 
     public float damage = 0.3f;
     public LayerMask obstacles = 2097408;
@@ -15,10 +17,12 @@ public class TrapDamageContinus : MonoBehaviour
     private void OnEnable()
     {
         currentTime = 0;
+        nextTimes.Clear();
     }
 
     private void OnTriggerStay2D(Collider2D collision)
     {
+        nextTimes.TryGetValue(collision, out currentTime);
         if (Time.time > currentTime) // damage with CD
         {
             if (parent != null && collision.transform == parent)
@@ -42,6 +46,7 @@ public class TrapDamageContinus : MonoBehaviour
                 collision.GetComponent<Container>().SetDamage(damage < 1 ? damage : damage / 3, true, false, null);
 
             currentTime = Time.time + timeCD;
+            nextTimes[collision] = currentTime;
         }
     }
 }
