@@ -239,6 +239,7 @@ public class MusicController : MonoBehaviour
         {
             nextClip = Time.time + audio.length;
             AS.clip = audio; AS.Play();
+            MusicNormalizeCoroutine = StartCoroutine(MusicNormalize());
         }        
     }
 
