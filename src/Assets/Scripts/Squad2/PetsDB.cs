@@ -61,25 +61,25 @@ public class PetsDB : MonoBehaviour
         mob.lvl = 1 + FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_hp") +
             FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_dmg") +
             FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def");
-        if (mob.lvl > 50)
+        while (mob.lvl > 50)
         {
             if (FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_hp") >= FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_dmg"))
             {
                 if (FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_hp") >= FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def"))
                 {
-                    for (int ii = mob.lvl; ii > 50; ii--)
+                    for (int ii = mob.lvl; ii > 50 && FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_hp") > 0; ii--)
                     {
                         FileBasedPrefs.SetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0).ToString(), FileBasedPrefs.GetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0).ToString())
-                                           + FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_hp"));
+                                           + 1);
                         FileBasedPrefs.SetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_hp", FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_hp") - 1);
                     }
                 }
                 else
                 {
-                    for (int ii = mob.lvl; ii > 50; ii--)
+                    for (int ii = mob.lvl; ii > 50 && FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def") > 0; ii--)
                     {
                         FileBasedPrefs.SetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0).ToString(), FileBasedPrefs.GetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0).ToString())
-                                           + FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def"));
+                                           + 1);
                         FileBasedPrefs.SetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def", FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def") - 1);
                     }
                 }
@@ -90,29 +90,29 @@ public class PetsDB : MonoBehaviour
                 {
                     if (FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_dmg") >= FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def"))
                     {
-                        for (int ii = mob.lvl; ii > 50; ii--)
+                        for (int ii = mob.lvl; ii > 50 && FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_dmg") > 0; ii--)
                         {
                             FileBasedPrefs.SetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0).ToString(), FileBasedPrefs.GetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0).ToString())
-                                            + FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_dmg"));
+                                            + 1);
                             FileBasedPrefs.SetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_dmg", FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_dmg") - 1);
                         }
                     }
                     else
                     {
-                        for (int ii = mob.lvl; ii > 50; ii--)
+                        for (int ii = mob.lvl; ii > 50 && FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def") > 0; ii--)
                         {
                             FileBasedPrefs.SetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0).ToString(), FileBasedPrefs.GetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0).ToString())
-                                            + FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def"));
+                                            + 1);
                             FileBasedPrefs.SetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def", FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def") - 1);
                         }
                     }
                 }
                 else
                 {
-                    for (int ii = mob.lvl; ii > 50; ii--)
+                    for (int ii = mob.lvl; ii > 50 && FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def") > 0; ii--)
                     {
                         FileBasedPrefs.SetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0).ToString(), FileBasedPrefs.GetInt("curPoints" + FileBasedPrefs.GetInt("curChar", 0).ToString())
-                                         + FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def"));
+                                         + 1);
                         FileBasedPrefs.SetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def", FileBasedPrefs.GetInt(pet + FileBasedPrefs.GetInt("curChar", 0).ToString() + "_def") - 1);
                     }
                 }
