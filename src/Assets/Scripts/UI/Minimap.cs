@@ -10,6 +10,7 @@ public class Minimap : MonoBehaviour
 	RawImage image;
 	PlayerController PC;
 	GameManager GM;
+	Texture2D lastTexture;
 
 	void Start () {
 		image = gameObject.GetComponent<RawImage>();
@@ -42,6 +43,8 @@ public class Minimap : MonoBehaviour
 			mapTexture.filterMode = FilterMode.Point;
 			mapTexture.Apply();
 
+			if (lastTexture != null) Destroy(lastTexture);
+			lastTexture = mapTexture;
 			image.texture = mapTexture;
 		}
 
@@ -77,7 +80,7 @@ public class Minimap : MonoBehaviour
 				color = Floor_color;
 			}
 
-			if ((int)PC.transform.position.x == position.x && (int)PC.transform.position.y == position.y)
+			if (PC && (int)PC.transform.position.x == position.x && (int)PC.transform.position.y == position.y)
 			{
 				color = Color.green;
 			}
