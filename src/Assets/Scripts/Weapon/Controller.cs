@@ -234,10 +234,10 @@ public partial class Controller : MonoBehaviour {
 					}
 					break;
 				case CharacterClasses.HUNTER:
-					switch (hunterSkill_Speed) {
-						case HunterSkillsSpeed.huntAtckSpd   	: return (int)huntSpec1;
-						case HunterSkillsSpeed.huntAtckBlood 	: return (int)huntSpec2;
-						case HunterSkillsSpeed.huntAtckRange 	: return (int)huntSpec3;
+					switch (hunterSkill_Special) {
+						case HunterSkillsSpecial.huntSpecStep   	: return (int)huntSpec1;
+						case HunterSkillsSpecial.huntSpecThrow 	: return (int)huntSpec2;
+						case HunterSkillsSpecial.huntSpecSign 	: return (int)huntSpec3;
 					}
 					break;
 				case CharacterClasses.BERSERKER:
@@ -284,10 +284,10 @@ public partial class Controller : MonoBehaviour {
 					}
 					break;
 				case CharacterClasses.HUNTER:
-					switch (hunterSkill_Speed) {
-						case HunterSkillsSpeed.huntAtckSpd   	: huntSpec1 = Mathf.Clamp(value, 0, 25); break;
-						case HunterSkillsSpeed.huntAtckBlood 	: huntSpec2 = Mathf.Clamp(value, 0, 25); break;
-						case HunterSkillsSpeed.huntAtckRange 	: huntSpec3 = Mathf.Clamp(value, 0, 25); break;
+					switch (hunterSkill_Special) {
+						case HunterSkillsSpecial.huntSpecStep   	: huntSpec1 = Mathf.Clamp(value, 0, 25); break;
+						case HunterSkillsSpecial.huntSpecThrow 	: huntSpec2 = Mathf.Clamp(value, 0, 25); break;
+						case HunterSkillsSpecial.huntSpecSign 	: huntSpec3 = Mathf.Clamp(value, 0, 25); break;
 					}
 					break;
 				case CharacterClasses.BERSERKER:
