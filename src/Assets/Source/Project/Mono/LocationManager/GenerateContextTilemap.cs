@@ -72,7 +72,7 @@ public class GenerateContextTilemap : MonoBehaviour
         foreach (Vector3Int localPos in tilemap.cellBounds.allPositionsWithin)
         {
             Vector3Int localPlace = new Vector3Int(localPos.x, localPos.y, localPos.z);
-            Vector3 place = tilemap.CellToWorld(localPlace);
+            Vector3 place = localPlace;
             if (tilemap.HasTile(localPlace))
             {
                 switch (location)
