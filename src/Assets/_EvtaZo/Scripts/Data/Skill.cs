@@ -121,7 +121,7 @@ public class Skill : MonoBehaviour {
                                 } else {
                                     s += "\n";
                                 }
-                                s += Mathf.FloorToInt(u.valueDefault + u.valuePerLvl * ((lvl) ) - 1).ToString();
+                                s += (Mathf.FloorToInt(u.valueDefault + u.valuePerLvl * (lvl)) - (Mathf.FloorToInt(u.valueDefault + u.valuePerLvl * (lvl)) % 2 == 0 ? 1 : 0)).ToString();
                                 if (lvl < 25) {
                                     s += ")";
                                 } else {
