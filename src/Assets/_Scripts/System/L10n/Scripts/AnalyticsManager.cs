@@ -11,6 +11,11 @@ public class AnalyticsManager : MonoBehaviour
         timer = 0;
     }
 
+    void Update()
+    {
+        timer += Time.deltaTime;
+    }
+
     public void SendOnApplicationQuit()
     {
         FileBasedPrefs.SetInt("SessionNumber", FileBasedPrefs.GetInt("SessionNumber", 0) + 1);
