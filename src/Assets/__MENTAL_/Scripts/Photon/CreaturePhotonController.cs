@@ -56,7 +56,7 @@ public class CreaturePhotonController : EntityEventListener<ICreatureState>
 
                                 GameObject mobGo = BoltNetwork.Instantiate(Resources.Load<GameObject>(fullPath) ?? Resources.Load<GameObject>(pat[pat.Length - 1]), transform.position, transform.rotation) as GameObject;
 
-                                if ((AIController)ctrl)
+                                if (ctrl is AIController)
                                 {
                                     mobGo.GetComponent<AIController>().SetAutoAdd(((AIController)ctrl).autoAddToGM);
                                 }
