@@ -265,7 +265,7 @@ public partial class Controller : MonoBehaviour
                                 (transform.position + hitColliders[i].transform.position) / 2f, Quaternion.identity), 1f);
                         }
 
-                        container.SetDamage(1, this is AIController, weaponEffects, _creature.BoltEntityCreature.entity);
+                        container.SetDamage(1, this is AIController, weaponEffects, _creature.BoltEntityCreature?.entity);
                     }
                     else
                     {
