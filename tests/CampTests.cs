@@ -99,6 +99,7 @@ public class CampTests
 
     [Theory]
     [InlineData(3, "+150")]
+    [InlineData(10, "+400")]
     [InlineData(100000, "+400")]
     [InlineData(0, "0")]
     public void GuildGold(int hoursAgo, string shown)

@@ -1268,7 +1268,7 @@ public class BaseManager : MonoBehaviour
             {
                 if (DateTime.Now.Day - day == 0)
                 {
-                    if (DateTime.Now.Hour - hour >= 12)
+                    if (DateTime.Now.Hour - hour >= maxGoldTime)
                     {
 
                         return false;
@@ -1285,7 +1285,7 @@ public class BaseManager : MonoBehaviour
                         if (hour > 18)
                         {
                             var a = 24 - hour;
-                            if (DateTime.Now.Hour < (12 - a))
+                            if (DateTime.Now.Hour < (maxGoldTime - a))
                             {
                                 offset = (a + DateTime.Now.Hour);
 
@@ -1319,7 +1319,7 @@ public class BaseManager : MonoBehaviour
                     if (DateTime.Now.Hour < 12)
                     {
                         var a = 24 - hour;
-                        if (DateTime.Now.Hour < (12 - a))
+                        if (DateTime.Now.Hour < (maxGoldTime - a))
                         {
                             offset = (a + DateTime.Now.Hour);
 
