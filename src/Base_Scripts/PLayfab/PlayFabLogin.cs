@@ -981,9 +981,15 @@ public class PlayFabLogin : MonoBehaviour
         }
         GameData = "";
         GetDataFromCloud_ToString();
-        while (string.IsNullOrEmpty(GameData))
+        while (!complete)
         {
             yield return new WaitForSecondsRealtime(0.05f);
+        }
+        if (string.IsNullOrEmpty(GameData))
+        {
+            ShowDebug("");
+            savingSucces = true;
+            yield break;
         }
         if (GameData != "null")
         {
