@@ -602,7 +602,7 @@ public partial class Controller : MonoBehaviour
                     break;
 
                 case 47:     //fireball
-                    attackDamageMod = 1f + 0.03f * necrSpAtck1 * (_creature.ST_cur > _creature.attackSTPrice ? 1f : 0.65f);
+                    attackDamageMod = 1f + 0.03f * necrSpAtck2 * (_creature.ST_cur > _creature.attackSTPrice ? 1f : 0.65f);
                     anim.SetTrigger("WizAtckSpd");
 
                     break;
