@@ -355,7 +355,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		if ((bool)GameManager.Instance)
 		{
-			GenerationManager.Instance.GEN.stairsOnThisFloor = GameObject.FindGameObjectWithTag("Stairs").gameObject;
+			GenerationManager.Instance.GEN.stairsOnThisFloor = GameObject.FindGameObjectWithTag("Stairs");
 			GameManager.Instance.floorWasCleared = dung.wasCleared;
 			GameManager.Instance.HealButton.SetActive(dung.healingAvailable);
 			if ((bool)GenerationManager.Instance.GEN.stairsOnThisFloor)
@@ -523,7 +523,7 @@ public class DungeonSaving : MonoBehaviour
 			{
 				DO.Add(new DungObject(savingObject.transform, savingObject.path)
 				{
-					activeAltar = !savingObject.GetComponent<UO_Torch>().active
+					activeAltar = savingObject.GetComponent<UO_Torch>().active
 				});
 			}
 			else
@@ -1063,6 +1063,7 @@ public class DungeonSaving : MonoBehaviour
 		{
 			if (effs == null || effs.Length == 0)
 			{
+				((SO_ItemEquip)item).ChangeQuality(quality, false);
 				return (SO_ItemEquip)item;
 			}
 			if (item is SO_ItemWeapon)
