@@ -50,7 +50,8 @@ public class QuestList : MonoBehaviour
     {
       if (FileBasedPrefs.GetInt(item.questID, 0) > 0)
       {
-        item.conditionValue = FileBasedPrefs.GetInt(item.questID, 0);
+        if (item.daily)
+          item.conditionValue = FileBasedPrefs.GetInt(item.questID, 0);
         main.Add(item);
       }
     }
