@@ -107,9 +107,9 @@ public class QuestManager : MonoBehaviour
           quest.conditionString = mobClasses[index].ToString();
         }
 
-        if (mobsNames[index].mobPriority == Mob.MobPriority.elite)
+        if (quest.QType == QuestTypes.KILLING_MONSTERS && mobsNames[index].mobPriority == Mob.MobPriority.elite)
           quest.conditionValue = countsEnumKills3[Random.Range(0, countsEnumKills3.Length)];
-        else if (mobsNames[index].normalLvl >= 10)
+        else if (quest.QType == QuestTypes.KILLING_MONSTERS && mobsNames[index].normalLvl >= 10)
           quest.conditionValue = countsEnumKills2[Random.Range(0, countsEnumKills2.Length)];
         else
           quest.conditionValue = countsEnumKills1[Random.Range(0, countsEnumKills1.Length)];
