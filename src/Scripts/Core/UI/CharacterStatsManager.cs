@@ -242,9 +242,9 @@ public class CharacterStatsManager : MonoBehaviour
         txt_resPertValue.text = (character.PertificationMax + realLvl / 3 + character.buff_stoneResist + character.Att_Strength * (character.charClass == CharacterClasses.BERSERKER ? 1.5f : 1f)).ToString();
 
         int _speedBonus = 0;
-        if ((character.eff_speedOutOfBattle && !GameManager.Instance.InBattle(character))
+        if (GameManager.Instance && ((character.eff_speedOutOfBattle && !GameManager.Instance.InBattle(character))
         ||
-        (character.eff_speedInBattle && GameManager.Instance.InBattle(character)))
+        (character.eff_speedInBattle && GameManager.Instance.InBattle(character))))
             _speedBonus = 15;
 
         txt_speedMove.text = ((character.ctrl.speed_move + character.ctrl.speed_move * (character.Body ? character.Body.Speed : 0f) / 100f) * character.ctrl.speed_mod * character.ctrl.speed_modSlowly / (character.ctrl.speed_move) * 100f + character.Att_Agility * (character.charClass == CharacterClasses.ARCHER || character.charClass == CharacterClasses.HUNTER ? 0.7f : 0.5f) + _speedBonus).ToString("F1") + "%";
