@@ -349,7 +349,7 @@ public class BossAI_M_Butcher : BossAI
 
     public void RotateLegs(Vector2 movementDirection)
     {
-        Vector2 dir = ((Vector2)myTransform.position - movementDirection).normalized;
+        Vector2 dir = (-movementDirection).normalized;
         float angle = Mathf.Atan2(dir.x, -dir.y) * Mathf.Rad2Deg;
 
         legsRoot.rotation = Quaternion.Slerp(legsRoot.rotation,
