@@ -301,7 +301,7 @@ public class  Generation : MonoBehaviour {
 		floor.SetPositionsArray(positions);
 
 		GameManager.Instance.curDungLvl = DungeonNetworkManager.Instance.state.FloorDeep;
-		PlayerPrefs.GetInt("curDeep", GameManager.Instance.curDungLvl);
+		PlayerPrefs.SetInt("curDeep", GameManager.Instance.curDungLvl);
 	}	
 	public void SetFloorFromServer(byte[] bytes) {
 		Debug.Log("Generate : GET SetFloorFromServer");
@@ -310,7 +310,7 @@ public class  Generation : MonoBehaviour {
 		floor.SetBoolMap(boolMap);
 		
 		GameManager.Instance.curDungLvl = DungeonNetworkManager.Instance.state.FloorDeep;
-		PlayerPrefs.GetInt("curDeep", GameManager.Instance.curDungLvl);
+		PlayerPrefs.SetInt("curDeep", GameManager.Instance.curDungLvl);
 	}
 
 	public IEnumerator WaitWhileFloorGenerate(bool waitFloor) {
@@ -335,10 +335,10 @@ public class  Generation : MonoBehaviour {
 				if(GameManager.Instance.WG == null) {
 					GameManager.Instance.WG = GameManager.Instance.GetComponent<WorldGrid>();
 				}
-				GameManager.Instance.WG.InitGrid(sizeX, sizeY);
-
 				sizeX = floor.GetWidth();
 				sizeY = floor.GetHeight();
+
+				GameManager.Instance.WG.InitGrid(sizeX, sizeY);
 
 				floor.NormalizeMap();
 				BuildFloor(floor);
@@ -2428,8 +2428,8 @@ public class  Generation : MonoBehaviour {
                     Vector3 r;
                     GameObject go = Instantiate(GetShadowPrefab(xx,yy, false, out r), new Vector2(xx,yy), Quaternion.Euler(r), transform);
 					shadowsList.Add(new Vector2Int(xx, yy));
-                    if (storeDestrData && destroyableWallsCache != null && !destroyableWallsCache.ContainsKey(new Vector2Int(x, y)))
-                        destroyableWallsCache.Add(new Vector2Int(x, y), go);
+                    if (storeDestrData && destroyableWallsCache != null && !destroyableWallsCache.ContainsKey(new Vector2Int(xx, yy)))
+                        destroyableWallsCache.Add(new Vector2Int(xx, yy), go);
 				}
 			}
 		}
