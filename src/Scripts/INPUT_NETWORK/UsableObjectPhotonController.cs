@@ -25,7 +25,7 @@ public class UsableObjectPhotonController : EntityEventListener<IUsableObjectSta
                             if (BoltNetwork.IsServer)
                             {
                                 string[] sPath = GetComponent<SavingObject>().path.Split('/');
-                                BoltNetwork.Instantiate(Resources.Load<GameObject>(sPath[sPath.Length - 1]), transform.position, transform.rotation);
+                                BoltNetwork.Instantiate(Resources.Load<GameObject>(GetComponent<SavingObject>().path) ?? Resources.Load<GameObject>(sPath[sPath.Length - 1]), transform.position, transform.rotation);
                             }
                             Destroy(gameObject);
                             return;
