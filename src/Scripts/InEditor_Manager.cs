@@ -1093,6 +1093,8 @@ public class InEditor_Manager : MonoBehaviour
         {
             wallsTempList.Clear();
             DestroyChildsAfter(shadowsParent, 0);
+            if (shadowsDictionary != null)
+                shadowsDictionary.Clear();
         }
 
         UpdateMobsShadows();
@@ -1199,14 +1201,14 @@ public class InEditor_Manager : MonoBehaviour
             }
             else
             {
-                allHits = Physics2D.OverlapBoxAll(position, (hits[i] as BoxCollider2D).size - Vector2.one * 0.1f, 0, 35652864);
+                allHits = Physics2D.OverlapBoxAll(position, (hits[i] is BoxCollider2D ? (hits[i] as BoxCollider2D).size : (Vector2)hits[i].bounds.size) - Vector2.one * 0.1f, 0, 35652864);
             }
 
             if (allHits != null && allHits.Length != 0)
             {
                 for (int j = 0; j < allHits.Length; j++)
                 {
-                    if (allHits[j].gameObject != go)
+                    if (!allHits[j].transform.IsChildOf(go.transform))
                     {
                         PR_Editor.Log("Colls: " + allHits[j].gameObject.name);
                         return true;
