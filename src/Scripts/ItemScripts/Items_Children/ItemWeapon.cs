@@ -27,6 +27,9 @@ public class ItemWeapon : ItemEquip {
         set
         {
             _damage = (int)value;
+            float shift = value - (_damageMin + _damageMax) / 2f;
+            _damageMin += shift;
+            _damageMax += shift;
         }
     }
     public int CriticalChance
