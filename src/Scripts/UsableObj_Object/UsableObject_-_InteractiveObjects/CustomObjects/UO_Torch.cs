@@ -49,9 +49,12 @@ public class UO_Torch : IUO
         this.active = active;
         activeTorch.SetActive(active);
 
-        torchDrop = torchItem.CreateNetworkDrop();
-        GameManager.Instance.allItems.Add(torchDrop.GetComponent<ItemDrop>());
-        torchDrop.SetActive(false);
+        if (!torchDrop)
+        {
+            torchDrop = torchItem.CreateNetworkDrop();
+            GameManager.Instance.allItems.Add(torchDrop.GetComponent<ItemDrop>());
+            torchDrop.SetActive(false);
+        }
     }
     public void OnUseDisable()
     {
