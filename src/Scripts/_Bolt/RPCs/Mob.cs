@@ -250,22 +250,22 @@ public class Mob : Creature
                     {
                         float _rand = Random.value;
                         int finalCoins = 1;
-                        if (_rand < mobPrice / 600)
+                        if (_rand < mobPrice / 600f)
                         {
                             finalCoins = Random.Range(25, 34);
                             currCost_ += finalCoins * 15;
                         }
-                        else if (_rand < mobPrice / 400)
+                        else if (_rand < mobPrice / 400f)
                         {
                             finalCoins = Random.Range(15, 25);
                             currCost_ += finalCoins * 20;
                         }
-                        else if (_rand < mobPrice / 240)
+                        else if (_rand < mobPrice / 240f)
                         {
                             finalCoins = Random.Range(8, 15);
                             currCost_ += finalCoins * 18;
                         }
-                        else if (_rand < mobPrice / 115)
+                        else if (_rand < mobPrice / 115f)
                         {
                             finalCoins = Random.Range(5, 8);
                             currCost_ += finalCoins * 10;
