@@ -38,7 +38,11 @@ public class RandomChest : MonoBehaviour
             {
                 objects.RemoveAt(i);
                 if (objectInChilds && transform.childCount >= i)
-                    Destroy(transform.GetChild(i).gameObject);
+                {
+                    var removed = transform.GetChild(i);
+                    removed.SetParent(null);
+                    Destroy(removed.gameObject);
+                }
             }
             else
             if(objectInChilds)
