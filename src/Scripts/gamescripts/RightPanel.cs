@@ -30,7 +30,7 @@ public class RightPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
 			panelPress = UJ.run;
 		}
-		else if ((GameManager.Instance && GameManager.Instance.inputType == GameManager.InputTypes.TOUCHSMART) || GameManager.Instance.inputType == GameManager.InputTypes.ARROWS)
+		else if (GameManager.Instance && (GameManager.Instance.inputType == GameManager.InputTypes.TOUCHSMART || GameManager.Instance.inputType == GameManager.InputTypes.ARROWS))
         {
             if(!image.enabled)
                 image.enabled = true;
