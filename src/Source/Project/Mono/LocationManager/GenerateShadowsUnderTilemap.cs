@@ -18,7 +18,7 @@ public class GenerateShadowsUnderTilemap : MonoBehaviour
             Vector3 place = tilemap.CellToWorld(localPlace);
             if (tilemap.HasTile(localPlace))
             {
-                Instantiate(shadowPrefab, place - transform.position, Quaternion.identity, transform);
+                Instantiate(shadowPrefab, place, Quaternion.identity, transform);
             }
         }
     }
