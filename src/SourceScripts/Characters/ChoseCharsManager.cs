@@ -148,7 +148,8 @@ public class ChoseCharsManager : MonoBehaviour
 
 	void Update()
 	{
-		if (ItemsShopManager.Instance.BuyWarning.activeInHierarchy || ItemsShopManager.Instance.BuyGoldWarning.activeInHierarchy || ItemsShopManager.Instance.BuyGoldByGemsWarning.activeInHierarchy)
+		bool warningOpen = ItemsShopManager.Instance.BuyWarning.activeInHierarchy || ItemsShopManager.Instance.BuyGoldWarning.activeInHierarchy || ItemsShopManager.Instance.BuyGoldByGemsWarning.activeInHierarchy;
+		if (warningOpen)
 		{
 			if (Input.GetKeyUp(KeyCode.Escape) || KeyBinding.GetButtonUp_B())
 				FindObjectOfType<ItemsShopManager>().CloseWarning();
@@ -183,7 +184,7 @@ public class ChoseCharsManager : MonoBehaviour
 		{
 			LoadNext();
 		}
-		if (skillIndex >= 0)
+		if (skillIndex >= 0 && !warningOpen)
 		{
 			if (KeyBinding.GetButtonUp_X())
 				BuySkillButton();
@@ -756,8 +757,7 @@ public class ChoseCharsManager : MonoBehaviour
 		atr_buttons[0].transform.GetChild(0).GetComponentInChildren<Text>().text = a < 50 ? (a + 1).ToString() : "";
 		atr_buttons[0].interactable = FileBasedPrefs.GetInt("curPoints" + classIndex, 0) >= (a + 1) && a < ((FileBasedPrefs.GetInt("bld_attributes", 0) + 1) * 10);
 		atr_buttons[0].transform.GetChild(1).GetComponentInChildren<Text>().text = atr_buttons[0].interactable ? "+" : ""; //INFO GameObject
-		if (a >= 50)
-			atr_buttons[0].gameObject.SetActive(false);
+		atr_buttons[0].gameObject.SetActive(a < 50);
 		//UI
 		atr_Values[0].text = a.ToString();
 		atr_Sliders[0].value = a;
@@ -778,8 +778,7 @@ public class ChoseCharsManager : MonoBehaviour
 		atr_buttons[1].interactable = FileBasedPrefs.GetInt("curPoints" + classIndex, 0) >= (s + 1) && s < ((FileBasedPrefs.GetInt("bld_attributes", 0) + 1) * 10);
 		atr_buttons[1].transform.GetChild(1).GetComponentInChildren<Text>().text = atr_buttons[1].interactable ? "+" : "";
 		//Check if maxed
-		if (s >= 50)
-			atr_buttons[1].gameObject.SetActive(false);
+		atr_buttons[1].gameObject.SetActive(s < 50);
 		//UI
 		atr_Values[1].text = s.ToString();
 		atr_Sliders[1].value = s;
@@ -799,8 +798,7 @@ public class ChoseCharsManager : MonoBehaviour
 		atr_buttons[2].interactable = FileBasedPrefs.GetInt("curPoints" + classIndex, 0) >= (agi + 1) && agi < ((FileBasedPrefs.GetInt("bld_attributes", 0) + 1) * 10);
 		atr_buttons[2].transform.GetChild(1).GetComponentInChildren<Text>().text = atr_buttons[2].interactable ? "+" : ""; //INFO GameObject
 		//Check if maxed
-		if (agi >= 50)
-			atr_buttons[2].gameObject.SetActive(false);
+		atr_buttons[2].gameObject.SetActive(agi < 50);
 		//UI
 		atr_Values[2].text = agi.ToString();
 		atr_Sliders[2].value = agi;
@@ -820,8 +818,7 @@ public class ChoseCharsManager : MonoBehaviour
 		atr_buttons[3].interactable = FileBasedPrefs.GetInt("curPoints" + classIndex, 0) >= (i + 1) && i < ((FileBasedPrefs.GetInt("bld_attributes", 0) + 1) * 10);
 		atr_buttons[3].transform.GetChild(1).GetComponentInChildren<Text>().text = atr_buttons[3].interactable ? "+" : ""; //INFO GameObject
 		//Check if maxed
-		if (i >= 50)
-			atr_buttons[3].gameObject.SetActive(false);
+		atr_buttons[3].gameObject.SetActive(i < 50);
 		//UI
 		atr_Values[3].text = i.ToString();
 		atr_Sliders[3].value = i;
@@ -1091,6 +1088,8 @@ public class ChoseCharsManager : MonoBehaviour
 
 	public void BuySkillButton()
 	{
+		if (!BuyButton.gameObject.activeSelf)
+			return;
 		//Change skill lvl
 		if (curPoints[classIndex] >= skillsDB[classIndex][skillIndex].lvl + 1)
 		{	
