@@ -6,7 +6,7 @@ public class RemoveEventTrigger_ByPlatform : MonoBehaviour
     {
         if (SettingsManager.Instance 
             && SettingsManager.Instance.input_type != GameManager.InputTypes.GAMEPAD 
-            || PlayerPrefs.GetInt("input") != 2)
+            || (!SettingsManager.Instance && PlayerPrefs.GetInt("input") != 2))
         {
             if (GetComponent<UnityEngine.EventSystems.EventTrigger>())
             {
