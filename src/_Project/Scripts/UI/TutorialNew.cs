@@ -119,7 +119,7 @@ public class TutorialNew : MonoBehaviour {
 		position.x *= Screen.currentResolution.width;
 		position.y *= Screen.currentResolution.height;
 		Hand.GetComponent<RectTransform> ().localPosition = position;
-		Hand.GetComponent<RectTransform> ().Rotate (angle);
+		Hand.GetComponent<RectTransform> ().localEulerAngles = angle;
 	}
 
 	System.Collections.IEnumerator ChangeTextCoroutine () {
