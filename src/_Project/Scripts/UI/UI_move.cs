@@ -15,8 +15,8 @@ public class UI_move : MonoBehaviour, IDragHandler {
         Vector2Int baseRes = new Vector2Int(Screen.currentResolution.width, Screen.currentResolution.height);
         Vector2Int src = new Vector2Int(PlayerPrefs.GetInt("set_resX", baseRes.x), PlayerPrefs.GetInt("set_resY", baseRes.y));
 
-        GetComponent<RectTransform>().position = new Vector2(Mathf.Clamp(src.x * PlayerPrefs.GetFloat(id + "_x", src.x * defaultPosition.x) / 1280, clampPositionMin.x * baseRes.x / 1280, clampPositionMax.x * baseRes.x / 1280),
-            Mathf.Clamp(src.y * PlayerPrefs.GetFloat(id + "_y", src.y * defaultPosition.y) / 800, clampPositionMin.y * baseRes.y / 800, clampPositionMax.y * baseRes.y / 800));
+        GetComponent<RectTransform>().position = new Vector2(Mathf.Clamp(src.x * PlayerPrefs.GetFloat(id + "_x", defaultPosition.x) / 1280, clampPositionMin.x * baseRes.x / 1280, clampPositionMax.x * baseRes.x / 1280),
+            Mathf.Clamp(src.y * PlayerPrefs.GetFloat(id + "_y", defaultPosition.y) / 800, clampPositionMin.y * baseRes.y / 800, clampPositionMax.y * baseRes.y / 800));
         }
 
     public void Reset()
