@@ -184,7 +184,7 @@ public partial class Controller : MonoBehaviour
                         SFXController.Instance, heavyArrowSound, this,
                         null);
                     sarrow.debuff = ScriptableObject.CreateInstance<Debuff>();
-                    sarrow.debuff.CopyEffect(sarrow.debuff);
+                    sarrow.debuff.CopyEffect(arrowGoSlowly.GetComponent<ArrowController>().debuff);
                     sarrow.debuffChance += huntStrAtck3;
                     sarrow.debuff.value -= huntStrAtck3 * 0.01f;
 
