@@ -162,7 +162,12 @@ public class DialogueSystem : MonoBehaviour
 		}
 		if (target.Nodes != null && target.Nodes.Length != 0)
 		{
-			NextDialogueNode(target.Nodes[target.dialogueIndex], target);
+			DialogueNode firstNode = target.Nodes[target.dialogueIndex];
+			NextDialogueNode(firstNode, target);
+			if (firstNode == null || firstNode.answersList.Count == 0)
+			{
+				return;
+			}
 		}
 		show = true;
 		anim.SetBool("show", show);
