@@ -10,7 +10,7 @@ public class PlatformTool : MonoBehaviour
 
 	private void OnEnable()
 	{
-		if (!Windows)
+		if (Application.platform == RuntimePlatform.Android ? !Android : (Application.platform == RuntimePlatform.IPhonePlayer ? !iOS : !Windows))
 		{
 			base.gameObject.SetActive(value: false);
 		}
