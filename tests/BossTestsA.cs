@@ -1,4 +1,4 @@
-// Bosses of the first half (job G8): the Ghost, Paladin and Slime of the boss floors and the Butcher of his arena: fight, phases, death and reward.
+// Bosses of the first half: the Ghost, Paladin and Slime of the boss floors and the Butcher of his arena: fight, phases, death and reward.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Bosses, second half (job G8): Pumpkin Head of the Jack miniboss arenas, and the hero bosses of the generated floors.
+// Bosses, second half: Pumpkin Head of the Jack miniboss arenas, and the hero bosses of the generated floors.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Tilemaps;

@@ -1,4 +1,4 @@
-// Jobs C and D: the characters scene (ChoseCharsManager) and the camp (BaseManager) through play's builders.
+// The characters scene (ChoseCharsManager) and the camp (BaseManager) through play's builders.
 using System;
 using System.IO;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The classes' speed, strength and special attacks and their skill variants, through mouse keys on the ambush floor (job G3).
+// The classes' speed, strength and special attacks and their skill variants, through mouse keys on the ambush floor.
 using System.Linq;
 using UnityEngine;
 using Xunit;

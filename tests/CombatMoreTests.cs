@@ -1,4 +1,4 @@
-// Combat beyond the melee basics: consumables and effects, rewards and death, mobs, bosses, barrels, traps, terrain and doors (jobs G4-G11).
+// Combat beyond the melee basics: consumables and effects, rewards and death, mobs, bosses, barrels, traps, terrain and doors.
 using System.Linq;
 using UnityEngine;
 using Xunit;

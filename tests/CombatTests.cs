@@ -1,4 +1,4 @@
-// Combat on a floor: moving, running, rolling, attacks, mob death and rewards (jobs G).
+// Combat on a floor: moving, running, rolling, attacks, mob death and rewards.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Dungeon floors: generation and stairs (jobs F).
+// Dungeon floors: generation and stairs.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Tilemaps;

@@ -1,4 +1,4 @@
-// Jobs M1-M3: the map editor's scene (MapEditor) driven by clicks, the mouse and keys, then its map played in CUSTOM_MAP.
+// The map editor's scene (MapEditor) driven by clicks, the mouse and keys, then its map played in CUSTOM_MAP.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -53,7 +53,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void M1_NewMapHasItsBorderAndTilesPaintOnlyInside()
+    public void NewMapHasItsBorderAndTilesPaintOnlyInside()
     {
         NewMapWithFloor();
         Commands.Click("Brush_1");
@@ -71,7 +71,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void M1_ObjectOrCreatureOnAnOccupiedCellIsRefused()
+    public void ObjectOrCreatureOnAnOccupiedCellIsRefused()
     {
         NewMapWithFloor();
         Pick("Tab_Objects", 1);
@@ -86,7 +86,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void M1_SelectedObjectMovesByItsGizmoAndTurnsByR()
+    public void SelectedObjectMovesByItsGizmoAndTurnsByR()
     {
         NewMapWithFloor();
         Pick("Tab_Objects", 1);
@@ -107,7 +107,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void M1_ViewTogglesHideGridAndShadowsAndDimTheLight()
+    public void ViewTogglesHideGridAndShadowsAndDimTheLight()
     {
         NewMapWithFloor();
         Commands.Click("Btn_Grid");
@@ -120,7 +120,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void M2_SaveRefusesAShortNameThenTheSavedMapLoadsBack()
+    public void SaveRefusesAShortNameThenTheSavedMapLoadsBack()
     {
         NewMapWithFloor();
         Pick("Tab_Objects", 1);
@@ -145,7 +145,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void M2_AutosavedBackupComesBackWhenTheEditorOpens()
+    public void AutosavedBackupComesBackWhenTheEditorOpens()
     {
         NewMapWithFloor();
         Pick("Tab_Objects");
@@ -161,7 +161,7 @@ public class EditorTests
     }
 
     [Fact]
-    public void M3_PlayPutsTheCharacterAtTheSpawnPointAndThePlacedRatFights()
+    public void PlayPutsTheCharacterAtTheSpawnPointAndThePlacedRatFights()
     {
         NewMapWithFloor();
         Pick("Tab_Objects");

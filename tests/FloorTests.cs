@@ -1,4 +1,4 @@
-// Dungeon floors, the rest of jobs F: bad generation, palace, props, re-skinned tilemaps, walls, stairs of hand-made scenes, gates, minimap.
+// Dungeon floors beyond generation and stairs: bad generation, palace, props, re-skinned tilemaps, walls, stairs of hand-made scenes, gates, minimap.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs L1-L3: the bestiary, the tutorial and the interface pieces, run from the start through the game's own scripts.
+// The bestiary, the tutorial and the interface pieces, run from the start through the game's own scripts.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

@@ -1,4 +1,4 @@
-// Section H: drops, rarity and recipe rolls, the inventory, the home chest and the trader, through play's scenes and assets.
+// Drops, rarity and recipe rolls, the inventory, the home chest and the trader, through play's scenes and assets.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

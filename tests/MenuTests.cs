@@ -1,4 +1,4 @@
-// Jobs A1-A4: the first start, new game, the local save and scene travel, from mainMenu through MainMenuManager, Fading and LoadingManager.
+// The first start, new game, the local save and scene travel, from mainMenu through MainMenuManager, Fading and LoadingManager.
 using UnityEngine;
 using Xunit;
 

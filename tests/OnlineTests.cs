@@ -1,4 +1,4 @@
-// Jobs N and O: the Bolt lobby over the loopback, the PlayFab sign-in and cloud save, leaderboards, analytics, screenshots.
+// The Bolt lobby over the loopback, the PlayFab sign-in and cloud save, leaderboards, analytics, screenshots.
 using System.IO;
 using System.Linq;
 using Bolt.Matchmaking;
@@ -74,7 +74,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void N1_LobbyListsRooms_OtherVersionCannotJoin_FullRoomHidesJoin()
+    public void LobbyListsRooms_OtherVersionCannotJoin_FullRoomHidesJoin()
     {
         OpenWorld(Account);
         Room("Knights", "1.28");
@@ -95,7 +95,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void N2_HostRoom_ShortTitleRefused_AloneCannotStart_LeaveClosesRoom()
+    public void HostRoom_ShortTitleRefused_AloneCannotStart_LeaveClosesRoom()
     {
         OpenWorld(Account);
         OpenLobby();
@@ -120,7 +120,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void N2_JoinWithPassword_WrongOneRefused_KickedByTheHost()
+    public void JoinWithPassword_WrongOneRefused_KickedByTheHost()
     {
         OpenWorld(Account);
         UdpSession room = Room("Secret room", "1.28", 1, "letmein");
@@ -149,7 +149,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void N2_Nickname_TooShortRefused_NewOneSaved()
+    public void Nickname_TooShortRefused_NewOneSaved()
     {
         OpenWorld(Account);
         OpenLobby();
@@ -175,7 +175,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void N2_N3_Host_RemoteClientReadyStarts_Kick_FloorStreamed_HitsSharesDoorDropAndStairsThroughEvents()
+    public void Host_RemoteClientReadyStarts_Kick_FloorStreamed_HitsSharesDoorDropAndStairsThroughEvents()
     {
         HostRoom();
         BoltConnection friend = BoltNetwork.AddRemoteClient();
@@ -264,7 +264,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void N3_JoinedClient_BuildsTheFloorTheHostStreams()
+    public void JoinedClient_BuildsTheFloorTheHostStreams()
     {
         OpenWorld(Account);
         Room("Knights", "1.28");
@@ -292,7 +292,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void O1_SignIn_Register_Login_CloudSaveAndLoad()
+    public void SignIn_Register_Login_CloudSaveAndLoad()
     {
         OpenWorld();
         Click("OnlineButton");
@@ -343,7 +343,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void O2_Leaderboard_ShowsScoresAroundUserAndRank_UnmappedIdDoesNothing()
+    public void Leaderboard_ShowsScoresAroundUserAndRank_UnmappedIdDoesNothing()
     {
         World.Start("world");
         Host.Build(() => OnlineKit.Leaderboards(null));
@@ -363,7 +363,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void O3_AnalyticsEvents_ScreenshotOnF2()
+    public void AnalyticsEvents_ScreenshotOnF2()
     {
         World.Start("world");
         GameObject services = null;

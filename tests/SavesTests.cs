@@ -1,4 +1,4 @@
-// Jobs K: the local backup, the dungeon floor save and resume through a gate, objects kept across side trips, the save editor.
+// The local backup, the dungeon floor save and resume through a gate, objects kept across side trips, the save editor.
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs B1-B8: the settings screen (SettingsManager, SoundManager, KeyBinding_UI, KeyContainer, ActiveIfGamepad) opened from mainMenu, and from a floor's pause screen.
+// The settings screen (SettingsManager, SoundManager, KeyBinding_UI, KeyContainer, ActiveIfGamepad) opened from mainMenu, and from a floor's pause screen.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

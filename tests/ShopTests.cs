@@ -1,4 +1,4 @@
-// Job H6: the hub shop (ItemsShopManager) of the scene `characters`, through play's builders and clicks.
+// The hub shop (ItemsShopManager) of the scene `characters`, through play's builders and clicks.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

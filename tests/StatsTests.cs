@@ -1,4 +1,4 @@
-// Section I: the stats sheet, skill upgrades, pet upgrades and the companion HUD, mercenaries, the class choice after the tutorial.
+// The stats sheet, skill upgrades, pet upgrades and the companion HUD, mercenaries, the class choice after the tutorial.
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

@@ -1,4 +1,4 @@
-// Job G11 remainder: the healing spring and plasma blood (HealthRegen, ManaRegen), the roll's lock (LockMove), windows closing with their animation (DisableOnExit).
+// The healing spring and plasma blood (HealthRegen, ManaRegen), the roll's lock (LockMove), windows closing with their animation (DisableOnExit).
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Job J: usable objects (UsableObject, IUO, UO_*) and NPC dialogue in the side room _treasury1, as play reaches it.
+// Usable objects (UsableObject, IUO, UO_*) and NPC dialogue in the side room _treasury1, as play reaches it.
 using System.Linq;
 using UnityEngine;
 using Xunit;

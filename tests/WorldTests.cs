@@ -1,4 +1,4 @@
-// Jobs E1–E5: the world map (tabs, locations, daily quests), quest progress and the quest journal, through play's builders.
+// The world map (tabs, locations, daily quests), quest progress and the quest journal, through play's builders.
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -34,7 +34,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void E1_TabsSwitchScreens_StartFloorsLockedBehindUltimate()
+    public void TabsSwitchScreens_StartFloorsLockedBehindUltimate()
     {
         World.Start("world", d => Prefs("MayhemEndless", 60));
         World.Frames(2);
@@ -53,7 +53,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void E2_OpenedLocationStarts_ClosedOneRefused_BestDepthShown()
+    public void OpenedLocationStarts_ClosedOneRefused_BestDepthShown()
     {
         World.Start("world", d => Prefs("catacombs", 1, "catacombsBoss", 4, "MayhemEndless", 12));
         World.Frames(2);
@@ -71,7 +71,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void E3_DailyQuestList_ShowsOnlyUnfinished()
+    public void DailyQuestList_ShowsOnlyUnfinished()
     {
         World.Start("world", d => { DailyQuests(d); Prefs("bld_bestiary", 2, "besty_count_rat", 5); });
         World.Frames(2);
@@ -94,7 +94,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void E4_AskedItemCountsUp_CompletionShowsMessageAndGivesXp()
+    public void AskedItemCountsUp_CompletionShowsMessageAndGivesXp()
     {
         Floor("0~rat*2~torch");
         GameManager gm = GameManager.Instance;
@@ -119,7 +119,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void E4_KillingAskedMobCountsUp()
+    public void KillingAskedMobCountsUp()
     {
         Floor("");
         Mob mob = GameManager.Instance.mobsGo[0].GetComponent<Mob>();
@@ -132,7 +132,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void E5_Journal_SelectFollowUnfollow()
+    public void Journal_SelectFollowUnfollow()
     {
         QuestManagerUI journal = Floor("0~rat*2~torch");
         Assert.Equal(2, journal.RadiantQuestsContainer.childCount);

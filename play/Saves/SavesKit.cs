@@ -1,4 +1,4 @@
-// Saving parts (jobs K): floor saving and the gate to the treasury, the treasury's kept chest, a progress-gated object, the save editor scene.
+// Saving parts: floor saving and the gate to the treasury, the treasury's kept chest, a progress-gated object, the save editor scene.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
