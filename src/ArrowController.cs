@@ -91,11 +91,11 @@ public class ArrowController : MonoBehaviour
 
 	private void Awake()
 	{
-		if ((bool)base.GetComponent<BoltEntity>())
+		if (base.GetComponent<BoltEntity>())
 		{
 			BoltEntity = base.GetComponent<BoltEntity>();
 		}
-		else if ((bool)base.transform.parent && (bool)base.transform.parent.GetComponent<BoltEntity>())
+		else if (base.transform.parent && base.transform.parent.GetComponent<BoltEntity>())
 		{
 			BoltEntity = base.transform.parent.GetComponent<BoltEntity>();
 		}
@@ -104,7 +104,7 @@ public class ArrowController : MonoBehaviour
 
 	private void Update()
 	{
-		if (BoltNetwork.IsConnected && (bool)BoltEntity && !BoltEntity.IsAttached)
+		if (BoltNetwork.IsConnected && BoltEntity && !BoltEntity.IsAttached)
 		{
 			GetComponent<Rigidbody2D>().velocity = Vector2.right / 3f;
 		}
@@ -149,7 +149,7 @@ public class ArrowController : MonoBehaviour
 		{
 			this.effects.AddRange(effects.ToArray());
 		}
-		if ((bool)base.GetComponentInChildren<RangeTrigger>())
+		if (base.GetComponentInChildren<RangeTrigger>())
 		{
 			base.GetComponentInChildren<RangeTrigger>().faction = parent;
 		}
@@ -158,7 +158,7 @@ public class ArrowController : MonoBehaviour
 
 	public void InitRPC(Vector2 direction, c.Factions parent)
 	{
-		if ((bool)SFXController.Instance)
+		if (SFXController.Instance)
 		{
 			if (StartSoundAlt.Length != 0 && UnityEngine.Random.value < 0.5f)
 			{
@@ -177,7 +177,7 @@ public class ArrowController : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		if ((UnityEngine.Object)findTargetTrigger != (UnityEngine.Object)null && findTargetTrigger.targetsList.Count > 0 && (UnityEngine.Object)findTargetTrigger.targetsList[0] != (UnityEngine.Object)null && !once)
+		if (findTargetTrigger != null && findTargetTrigger.targetsList.Count > 0 && findTargetTrigger.targetsList[0] != null && !once)
 		{
 			once = true;
 			speedMod *= 1.3f;
@@ -194,16 +194,16 @@ public class ArrowController : MonoBehaviour
 			float z = Mathf.Atan2(dir.y, dir.x) * 57.29578f;
 			base.transform.rotation = Quaternion.AngleAxis(z, Vector3.forward);
 		}
-		if (returnToFather && (bool)par)
+		if (returnToFather && par)
 		{
 			if ((par.transform.position - base.transform.position).sqrMagnitude < 0.45f)
 			{
 				par.GetComponent<Controller>().ShieldThrowGet();
-				if ((bool)base.gameObject)
+				if (base.gameObject)
 				{
 					DestroyDelay(30f);
 					base.gameObject.SetActive(false);
-					if (BoltNetwork.IsConnected && (bool)GetComponent<ArrowPhotonController>())
+					if (BoltNetwork.IsConnected && GetComponent<ArrowPhotonController>())
 					{
 						GetComponent<ArrowPhotonController>().ChangeEnableState(false);
 					}
@@ -218,7 +218,7 @@ public class ArrowController : MonoBehaviour
 
 	public void EnterWallRPC()
 	{
-		if ((bool)SFXController.Instance)
+		if (SFXController.Instance)
 		{
 			if (HitWallSoundAlt.Length != 0 && UnityEngine.Random.value < 0.5f)
 			{
@@ -229,7 +229,7 @@ public class ArrowController : MonoBehaviour
 				SFXController.Instance.PlaySFX(HitWallSound);
 			}
 		}
-		if ((bool)wallParticles && SettingsManager.Instance.vid_otherEffects.isOn)
+		if (wallParticles && SettingsManager.Instance.vid_otherEffects.isOn)
 		{
 			UnityEngine.Object.Destroy(UnityEngine.Object.Instantiate(wallParticles, base.transform.position, base.transform.rotation), 1f);
 		}
@@ -243,7 +243,7 @@ public class ArrowController : MonoBehaviour
 			Collider2D[] array2 = array;
 			foreach (Collider2D collider2D in array2)
 			{
-				if ((UnityEngine.Object)collider2D.GetComponent<Creature>() != (UnityEngine.Object)null && collider2D.GetComponent<Creature>().faction != parent && !collider2D.GetComponent<Controller>().ObstacleToTarget(base.transform.position))
+				if (collider2D.GetComponent<Creature>() != null && collider2D.GetComponent<Creature>().faction != parent && !collider2D.GetComponent<Controller>().ObstacleToTarget(base.transform.position))
 				{
 					if (explOnDestr)
 					{
@@ -256,9 +256,9 @@ public class ArrowController : MonoBehaviour
 					}
 				}
 			}
-			if ((UnityEngine.Object)transform != (UnityEngine.Object)null && maxTargets > 0 || returnToFather)
+			if (transform != null && maxTargets > 0 || returnToFather)
 			{
-				Init(((UnityEngine.Object)transform != (UnityEngine.Object)null && maxTargets > 0) ? ((transform.position - base.transform.position).normalized * 3f) : Vector3.zero, parent, dmg * 0.8f, stunMod, (bool)transform ? maxTargets : 0, criticalChance, criticalMod, explRadius, (bool)transform ? maxNeighbours : 0, null, strAttack, source);
+				Init((transform != null && maxTargets > 0) ? ((transform.position - base.transform.position).normalized * 3f) : Vector3.zero, parent, dmg * 0.8f, stunMod, transform ? maxTargets : 0, criticalChance, criticalMod, explRadius, transform ? maxNeighbours : 0, null, strAttack, source);
 				return;
 			}
 			DestroyDelay(0f);
@@ -271,7 +271,7 @@ public class ArrowController : MonoBehaviour
 
 	private void DestroyDelay(float delay)
 	{
-		if (BoltNetwork.IsConnected && (bool)BoltEntity && BoltEntity.IsAttached)
+		if (BoltNetwork.IsConnected && BoltEntity && BoltEntity.IsAttached)
 		{
 			if (delay > 0f)
 			{
@@ -294,7 +294,7 @@ public class ArrowController : MonoBehaviour
 
 	public void DetachBoltTransform()
 	{
-		if ((UnityEngine.Object)base.gameObject != (UnityEngine.Object)null && BoltEntity.IsAttached)
+		if (base.gameObject != null && BoltEntity.IsAttached)
 		{
 			GetComponent<ArrowPhotonController>().state.SetTransforms(GetComponent<ArrowPhotonController>().state.ArrowTransform, null);
 		}
@@ -307,7 +307,7 @@ public class ArrowController : MonoBehaviour
 		{
 			return;
 		}
-		if ((bool)SFXController.Instance)
+		if (SFXController.Instance)
 		{
 			if (HitSoundAlt.Length != 0 && UnityEngine.Random.value < 0.5f)
 			{
@@ -331,7 +331,7 @@ public class ArrowController : MonoBehaviour
 		{
 			component.ctrl.PushMeFromPoint(base.transform.position, addPushOnHit);
 		}
-		if ((bool)debuff && UnityEngine.Random.value < debuffChance / 100f)
+		if (debuff && UnityEngine.Random.value < debuffChance / 100f)
 		{
 			component.AddEffect(debuff);
 		}
@@ -360,11 +360,11 @@ public class ArrowController : MonoBehaviour
 			Collider2D[] array2 = array;
 			foreach (Collider2D collider2D in array2)
 			{
-				if ((UnityEngine.Object)collider2D.GetComponent<Creature>() != (UnityEngine.Object)null && collider2D.GetComponent<Creature>().faction != parent && (UnityEngine.Object)collider2D != (UnityEngine.Object)coll.GetComponent<Collider2D>() && !collider2D.GetComponent<Controller>().ObstacleToTarget(base.transform.position))
+				if (collider2D.GetComponent<Creature>() != null && collider2D.GetComponent<Creature>().faction != parent && collider2D != coll.GetComponent<Collider2D>() && !collider2D.GetComponent<Controller>().ObstacleToTarget(base.transform.position))
 				{
 					if (explOnDestr)
 					{
-						if (useDoubleDamage && (UnityEngine.Object)collider2D.GetComponent<Mob>() != (UnityEngine.Object)null && doubleDamage == ((Mob)collider2D.GetComponent<Creature>()).mobClass)
+						if (useDoubleDamage && collider2D.GetComponent<Mob>() != null && doubleDamage == ((Mob)collider2D.GetComponent<Creature>()).mobClass)
 						{
 							collider2D.GetComponent<Creature>().SetDamage(dmg * 0.75f, 1f, false, source, false, false, this);
 						}
@@ -380,11 +380,11 @@ public class ArrowController : MonoBehaviour
 					}
 				}
 			}
-			if (findNeighbours && (UnityEngine.Object)transform != (UnityEngine.Object)null && maxNeighbours > 0)
+			if (findNeighbours && transform != null && maxNeighbours > 0)
 			{
 				Init((transform.position - base.transform.position).normalized, parent, dmg * 0.8f, stunMod, maxTargets, criticalChance, criticalMod, explRadius, maxNeighbours, null, strAttack, source);
 			}
-			else if (maxTargets <= 0 || (findNeighbours && maxNeighbours <= 0) || (findNeighbours && (UnityEngine.Object)transform == (UnityEngine.Object)null))
+			else if (maxTargets <= 0 || (findNeighbours && maxNeighbours <= 0) || (findNeighbours && transform == null))
 			{
 				if (returnToFather)
 				{
@@ -402,7 +402,7 @@ public class ArrowController : MonoBehaviour
 			{
 				Init(Vector3.zero, parent, dmg * 0.8f, stunMod, 0, criticalChance, criticalMod, explRadius, 0, null, strAttack, source);
 			}
-			else if ((UnityEngine.Object)coll.GetComponent<BossAI>() == (UnityEngine.Object)null || !coll.GetComponent<BossAI>().NotGetArrows)
+			else if (coll.GetComponent<BossAI>() == null || !coll.GetComponent<BossAI>().NotGetArrows)
 			{
 				UnityEngine.Object.Destroy(GetComponent<Rigidbody2D>(), 0.003f);
 				UnityEngine.Object.Destroy(GetComponent<Collider2D>(), 0.003f);
@@ -427,7 +427,7 @@ public class ArrowController : MonoBehaviour
 
 	public void EnterContainerRPC(GameObject coll)
 	{
-		if ((bool)SFXController.Instance)
+		if (SFXController.Instance)
 		{
 			if (HitContainterSoundAlt.Length != 0 && UnityEngine.Random.value < 0.5f)
 			{
@@ -449,7 +449,7 @@ public class ArrowController : MonoBehaviour
 			Collider2D[] array2 = array;
 			foreach (Collider2D collider2D in array2)
 			{
-				if ((UnityEngine.Object)collider2D != (UnityEngine.Object)coll && (UnityEngine.Object)collider2D.GetComponent<Creature>() != (UnityEngine.Object)null && collider2D.GetComponent<Creature>().faction != parent && !collider2D.GetComponent<Controller>().ObstacleToTarget(base.transform.position))
+				if (collider2D != coll && collider2D.GetComponent<Creature>() != null && collider2D.GetComponent<Creature>().faction != parent && !collider2D.GetComponent<Controller>().ObstacleToTarget(base.transform.position))
 				{
 					if (explOnDestr)
 					{
@@ -462,13 +462,13 @@ public class ArrowController : MonoBehaviour
 					}
 				}
 			}
-			if ((UnityEngine.Object)transform != (UnityEngine.Object)null && maxNeighbours > 0)
+			if (transform != null && maxNeighbours > 0)
 			{
 				Init((transform.position - base.transform.position).normalized * 1.5f, parent, dmg * 0.8f, stunMod, maxTargets, criticalChance, criticalMod, explRadius, maxNeighbours, null, strAttack, source);
 			}
 			else if (returnToFather)
 			{
-				Init(Vector3.zero, parent, dmg * 0.8f, stunMod, (bool)transform ? maxTargets : 0, criticalChance, criticalMod, explRadius, (bool)transform ? maxNeighbours : 0, null, strAttack, source);
+				Init(Vector3.zero, parent, dmg * 0.8f, stunMod, transform ? maxTargets : 0, criticalChance, criticalMod, explRadius, transform ? maxNeighbours : 0, null, strAttack, source);
 			}
 			else
 			{
@@ -477,7 +477,7 @@ public class ArrowController : MonoBehaviour
 		}
 		else
 		{
-			if ((UnityEngine.Object)coll.transform != (UnityEngine.Object)null)
+			if (coll.transform != null)
 			{
 				rigid.simulated = false;
 				UnityEngine.Object.Destroy(GetComponent<Collider2D>());
@@ -496,7 +496,7 @@ public class ArrowController : MonoBehaviour
 	{
 		if (!inited)
 		{
-			if (((1 << coll.gameObject.layer) & (int)obstacles) != 0 && (bool)wallParticles && SettingsManager.Instance.vid_otherEffects.isOn)
+			if (((1 << coll.gameObject.layer) & (int)obstacles) != 0 && wallParticles && SettingsManager.Instance.vid_otherEffects.isOn)
 			{
 				UnityEngine.Object.Destroy(UnityEngine.Object.Instantiate(wallParticles, base.transform.position, base.transform.rotation), 1f);
 			}
@@ -518,7 +518,7 @@ public class ArrowController : MonoBehaviour
 		{
 			EnterContainerRPC(coll.gameObject);
 		}
-		else if ((bool)coll.GetComponent<ActivateOnAttack>() && (bool)source && source is Controller)
+		else if (coll.GetComponent<ActivateOnAttack>() && source && source is Controller)
 		{
 			coll.GetComponent<ActivateOnAttack>().SetDamage(((Controller)source)._creature);
 		}
@@ -526,7 +526,7 @@ public class ArrowController : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		if ((bool)explParticles && !returnToFather)
+		if (explParticles && !returnToFather)
 		{
 			UnityEngine.Object.Destroy(UnityEngine.Object.Instantiate(explParticles, base.transform.position, base.transform.rotation), 1f);
 		}

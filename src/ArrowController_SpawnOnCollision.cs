@@ -13,12 +13,12 @@ public class ArrowController_SpawnOnCollision : ArrowController
 
 	private void OnTriggerEnter2D(Collider2D collision)
 	{
-		if (!done && spawnObjectOnEnterWall && ((collision.CompareTag("Wall") && !collision.GetComponent<Creature>()) || (bool)collision.GetComponent<Container>()))
+		if (!done && spawnObjectOnEnterWall && ((collision.CompareTag("Wall") && !collision.GetComponent<Creature>()) || collision.GetComponent<Container>()))
 		{
 			GameObject gameObject = Object.Instantiate(SpawnedObject, base.transform.position - base.transform.right * 0.5f, Quaternion.Euler(0f, 0f, base.transform.rotation.eulerAngles.z + rotationMod));
 			if (gameObject.TryGetComponent<Mob>(out Mob component))
 			{
-				if ((bool)component.cachedBloodParticle)
+				if (component.cachedBloodParticle)
 				{
 					component.cachedBloodParticle.transform.position = base.transform.position;
 					component.cachedBloodParticle.SetActive(value: true);

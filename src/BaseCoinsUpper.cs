@@ -48,7 +48,7 @@ public class BaseCoinsUpper : MonoBehaviour
 		{
 			PopupTextManager.Instance.CreatePopupText(rect.position, "+" + value, Color.green, Random.Range(0.8f, 1.2f));
 		}
-		if ((bool)SFXController.Instance && goldSpawn.Length != 0)
+		if (SFXController.Instance && goldSpawn.Length != 0)
 		{
 			SFXController.Instance.PlaySFX(goldSpawn[Random.Range(0, goldSpawn.Length)]);
 		}
@@ -87,7 +87,7 @@ public class BaseCoinsUpper : MonoBehaviour
 			}
 			BaseManager.Instance.UpdateMoneyText();
 			anim.SetTrigger("Up");
-			if ((bool)SFXController.Instance)
+			if (SFXController.Instance)
 			{
 				SFXController.Instance.PlaySFX(goldSFX);
 			}

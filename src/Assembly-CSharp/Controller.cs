@@ -270,7 +270,7 @@ public partial class Controller : MonoBehaviour
 		{
 			SetTarget(Vector2.zero);
 		}
-		if (rotate && (bool)target)
+		if (rotate && target)
 		{
 			direction = (target.position - myTransform.position).normalized;
 			myTransform.rotation = Quaternion.AngleAxis(Mathf.Atan2(direction.y, direction.x) * 57.29578f, Vector3.forward);
@@ -279,7 +279,7 @@ public partial class Controller : MonoBehaviour
 
 	public void UpdTarget(Vector2 offset = default)
 	{
-		if ((bool)playerTarget && this is PlayerController && ((PlayerController)this).lockTarget)
+		if (playerTarget && this is PlayerController && ((PlayerController)this).lockTarget)
 		{
 			if (playerTarget is Mob)
 			{
@@ -305,13 +305,13 @@ public partial class Controller : MonoBehaviour
 		Collider2D[] array = colls;
 		foreach (Collider2D collider2D in array)
 		{
-			if ((bool)collider2D.GetComponent<Creature>() && collider2D.GetComponent<Creature>().lockAsTarget && collider2D.GetComponent<Creature>().faction != _creature.faction && (myTransform.position + new Vector3(offset.x, offset.y, 0f) - collider2D.transform.position).sqrMagnitude < minRange && !ObstacleToTarget(collider2D.transform.position, true))
+			if (collider2D.GetComponent<Creature>() && collider2D.GetComponent<Creature>().lockAsTarget && collider2D.GetComponent<Creature>().faction != _creature.faction && (myTransform.position + new Vector3(offset.x, offset.y, 0f) - collider2D.transform.position).sqrMagnitude < minRange && !ObstacleToTarget(collider2D.transform.position, true))
 			{
 				minRange = (myTransform.position + new Vector3(offset.x, offset.y, 0f) - collider2D.transform.position).sqrMagnitude;
 				target = collider2D.transform;
 			}
 		}
-		if ((bool)playerTarget && playerTarget is Mob)
+		if (playerTarget && playerTarget is Mob)
 		{
 			((Mob)playerTarget).UpdateTargetProperties(false, false);
 		}
@@ -362,7 +362,7 @@ public partial class Controller : MonoBehaviour
 		if (_creature.BoltConfirm)
 		{
 			staing = mod;
-			if (this is AIController && (bool)(this as AIController)._ai)
+			if (this is AIController && (this as AIController)._ai)
 			{
 				(this as AIController)._ai.canMove = mod > 0f;
 			}
@@ -394,11 +394,11 @@ public partial class Controller : MonoBehaviour
 		{
 			return;
 		}
-		if ((bool)collision.gameObject.GetComponent<Creature>() && collision.gameObject.GetComponent<Creature>().faction != _creature.faction)
+		if (collision.gameObject.GetComponent<Creature>() && collision.gameObject.GetComponent<Creature>().faction != _creature.faction)
 		{
 			collision.gameObject.GetComponent<Creature>().ctrl.PushMeFromPoint(myTransform.position, 0.5f);
 		}
-		else if ((bool)collision.gameObject.GetComponent<Container>() && !collision.gameObject.GetComponent<Container>().hide && collision.gameObject.GetComponent<Container>().canBeDestroyedByTrap)
+		else if (collision.gameObject.GetComponent<Container>() && !collision.gameObject.GetComponent<Container>().hide && collision.gameObject.GetComponent<Container>().canBeDestroyedByTrap)
 		{
 			collision.gameObject.GetComponent<Container>().SetDamage(1f, false, false, _creature.BoltEntityCreature?.entity);
 		}

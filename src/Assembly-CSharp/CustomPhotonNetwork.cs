@@ -5,9 +5,9 @@ public static class CustomPhotonNetwork
 	public static GameObject Instantiate(string path, Vector3 position, Quaternion rotation)
 	{
 		GameObject gameObject = Resources.Load(path) as GameObject;
-		if ((bool)gameObject)
+		if (gameObject)
 		{
-			if (BoltNetwork.IsConnected && (bool)gameObject.GetComponent<BoltEntity>())
+			if (BoltNetwork.IsConnected && gameObject.GetComponent<BoltEntity>())
 			{
 				return (GameObject)BoltNetwork.Instantiate(gameObject, position, rotation);
 			}
@@ -18,9 +18,9 @@ public static class CustomPhotonNetwork
 
 	public static GameObject Instantiate(GameObject go, Vector3 position, Quaternion rotation)
 	{
-		if ((bool)go)
+		if (go)
 		{
-			if (BoltNetwork.IsConnected && (bool)go.GetComponent<BoltEntity>())
+			if (BoltNetwork.IsConnected && go.GetComponent<BoltEntity>())
 			{
 				return (GameObject)BoltNetwork.Instantiate(go, position, rotation);
 			}
@@ -31,7 +31,7 @@ public static class CustomPhotonNetwork
 
 	public static void DisableReaction(BoltEntity entity)
 	{
-		if ((bool)entity && BoltNetwork.IsConnected && entity.IsAttached && !entity.IsOwner)
+		if (entity && BoltNetwork.IsConnected && entity.IsAttached && !entity.IsOwner)
 		{
 			SpriteRenderer[] componentsInChildren = entity.GetComponentsInChildren<SpriteRenderer>();
 			foreach (SpriteRenderer spriteRenderer in componentsInChildren)

@@ -36,7 +36,7 @@ public class LocationsClass : MonoBehaviour
 			pricePercents = 0;
 		}
 		iconImage.color = new Color(0.8f, 0.8f, 0.8f, 0.8f);
-		if ((bool)iconImage && (bool)icon)
+		if (iconImage && icon)
 		{
 			iconImage.sprite = icon;
 		}
@@ -68,7 +68,7 @@ public class LocationsClass : MonoBehaviour
 		}
 		if (OnlyUltimate && FileBasedPrefs.GetInt("Ultimate", 0) == 0)
 		{
-			if ((bool)myText)
+			if (myText)
 			{
 				myText.text = "";
 			}

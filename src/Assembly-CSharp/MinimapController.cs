@@ -28,7 +28,7 @@ public class MinimapController : MonoBehaviour
 		currentFov = FileBasedPrefs.GetFloat("currentFov", 10f);
 		_ffc = GetComponent<FollowForCharacter>();
 		UpdateMapBorder();
-		if ((bool)GenM.GEN && GenM.GEN.sizeX != 0)
+		if (GenM.GEN && GenM.GEN.sizeX != 0)
 		{
 			yield break;
 		}
@@ -51,12 +51,12 @@ public class MinimapController : MonoBehaviour
 		}
 		cam.orthographicSize = currentFov;
 		FileBasedPrefs.SetFloat("currentFov", currentFov);
-		if ((bool)_ffc)
+		if (_ffc)
 		{
 			_ffc.useBorder = true;
 			_ffc.minBorder.x = cam.orthographicSize - 2f;
 			_ffc.minBorder.y = cam.orthographicSize - 2f;
-			if ((bool)GenM && (bool)GenM.GEN)
+			if (GenM && GenM.GEN)
 			{
 				_ffc.maxBorder.x = (float)GenM.GEN.sizeX - cam.orthographicSize;
 				_ffc.maxBorder.y = (float)GenM.GEN.sizeY - cam.orthographicSize;
@@ -70,7 +70,7 @@ public class MinimapController : MonoBehaviour
 
 	public void EnableFollow(bool b)
 	{
-		if ((bool)_ffc)
+		if (_ffc)
 		{
 			_ffc.stop = !b;
 		}
@@ -96,7 +96,7 @@ public class MinimapController : MonoBehaviour
 
 	public void SetFov()
 	{
-		if ((bool)GenM && (bool)GenM.GEN)
+		if (GenM && GenM.GEN)
 		{
 			currentFov = GenM.GEN.sizeX / 2;
 			base.transform.root.position = new Vector3((float)(GenM.GEN.sizeX / 2), (float)(GenM.GEN.sizeY / 2), -10f);

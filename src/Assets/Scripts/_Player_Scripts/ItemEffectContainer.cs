@@ -16,7 +16,7 @@ public class ItemEffectContainer : MonoBehaviour
 
         if (Title)
         {
-            Title.text = ((bool)(FileBasedPrefs.GetInt("lang") == 0) ? effect.Title_EN : effect.Title_RU) + TitleMod; ;
+            Title.text = ((FileBasedPrefs.GetInt("lang") == 0) ? effect.Title_EN : effect.Title_RU) + TitleMod; ;
         }
         if (a)
         {
@@ -27,7 +27,7 @@ public class ItemEffectContainer : MonoBehaviour
 
             if (Description)
             {
-                Description.text = string.Format((bool)(FileBasedPrefs.GetInt("lang") == 0) ? effect.Descr_EN : effect.Descr_RU, ((ItemEffectArtifact)effect).value);
+                Description.text = string.Format((FileBasedPrefs.GetInt("lang") == 0) ? effect.Descr_EN : effect.Descr_RU, ((ItemEffectArtifact)effect).value);
             }
 
         }
@@ -38,7 +38,7 @@ public class ItemEffectContainer : MonoBehaviour
 
         if (Title)
         {
-            Title.text = (bool)(FileBasedPrefs.GetInt("lang") == 0) ? effect.Title_EN : effect.Title_RU;
+            Title.text = (FileBasedPrefs.GetInt("lang") == 0) ? effect.Title_EN : effect.Title_RU;
         }
         if(Icon && showTooltip)
         {
@@ -58,8 +58,8 @@ public class ItemEffectContainer : MonoBehaviour
 
             if (Description)
             {
-                Description.text = string.Format(((bool)(FileBasedPrefs.GetInt("lang") == 0) ? effect.effectBuff.Custom_DescrEN : effect.effectBuff.Custom_DescrRU) + ((multipleEffect || effect.effectBuff == null) ? "" : "\n<color=GREY><size=16>" +
-                    ((bool)(FileBasedPrefs.GetInt("lang") == 0) ? "Multiple item effects do not stack" : "Эффекты от нескольких предметов не суммируются") + "</size></color>"), effect.effectBuff.value);
+                Description.text = string.Format(((FileBasedPrefs.GetInt("lang") == 0) ? effect.effectBuff.Custom_DescrEN : effect.effectBuff.Custom_DescrRU) + ((multipleEffect || effect.effectBuff == null) ? "" : "\n<color=GREY><size=16>" +
+                    ((FileBasedPrefs.GetInt("lang") == 0) ? "Multiple item effects do not stack" : "Эффекты от нескольких предметов не суммируются") + "</size></color>"), effect.effectBuff.value);
             }
         }
         else
@@ -71,8 +71,8 @@ public class ItemEffectContainer : MonoBehaviour
 
             if (Description)
             {
-                Description.text = string.Format(((bool)(FileBasedPrefs.GetInt("lang") == 0) ? effect.Descr_EN : effect.Descr_RU) + ((multipleEffect || effect.effectBuff == null) ? "" : "\n<color=GREY><size=16>" +
-                    ((bool)(FileBasedPrefs.GetInt("lang") == 0) ? "Multiple item effects do not stack" : "Эффекты от нескольких предметов не суммируются") + "</size></color>"),
+                Description.text = string.Format(((FileBasedPrefs.GetInt("lang") == 0) ? effect.Descr_EN : effect.Descr_RU) + ((multipleEffect || effect.effectBuff == null) ? "" : "\n<color=GREY><size=16>" +
+                    ((FileBasedPrefs.GetInt("lang") == 0) ? "Multiple item effects do not stack" : "Эффекты от нескольких предметов не суммируются") + "</size></color>"),
                     (effect is ItemEffectArtifact)? ((ItemEffectArtifact)effect).value : 0);
             }
         }
@@ -89,12 +89,12 @@ public class ItemEffectContainer : MonoBehaviour
 
         if (Title)
         {
-            Title.text = (bool)(FileBasedPrefs.GetInt("lang") == 0) ? effect.Title_EN : effect.Title_RU;
+            Title.text = (FileBasedPrefs.GetInt("lang") == 0) ? effect.Title_EN : effect.Title_RU;
         }
 
         if (Description)
         {
-            Description.text = (bool)(FileBasedPrefs.GetInt("lang") == 0) ? effect.Descr_EN : effect.Descr_RU;
+            Description.text = (FileBasedPrefs.GetInt("lang") == 0) ? effect.Descr_EN : effect.Descr_RU;
         }
     }
 
@@ -107,12 +107,12 @@ public class ItemEffectContainer : MonoBehaviour
 
         if (Title)
         {
-            Title.text = (bool)(FileBasedPrefs.GetInt("lang") == 0) ? effect.Custom_TitleEN : effect.Custom_TitleRU;
+            Title.text = (FileBasedPrefs.GetInt("lang") == 0) ? effect.Custom_TitleEN : effect.Custom_TitleRU;
         }
 
         if (Description)
         {
-            Description.text = string.Format((bool)(FileBasedPrefs.GetInt("lang") == 0) ? effect.Custom_DescrEN : effect.Custom_DescrRU, effect.value);
+            Description.text = string.Format((FileBasedPrefs.GetInt("lang") == 0) ? effect.Custom_DescrEN : effect.Custom_DescrRU, effect.value);
         }
     }
 
@@ -125,12 +125,12 @@ public class ItemEffectContainer : MonoBehaviour
 
         if (Title)
         {
-            Title.text = (bool)(FileBasedPrefs.GetInt("lang") == 0) ? effect.Custom_TitleEN : effect.Custom_TitleRU;
+            Title.text = (FileBasedPrefs.GetInt("lang") == 0) ? effect.Custom_TitleEN : effect.Custom_TitleRU;
         }
 
         if (Description)
         {
-            Description.text = string.Format((bool)(FileBasedPrefs.GetInt("lang") == 0) ? effect.Custom_DescrEN : effect.Custom_DescrRU, effect.value);
+            Description.text = string.Format((FileBasedPrefs.GetInt("lang") == 0) ? effect.Custom_DescrEN : effect.Custom_DescrRU, effect.value);
         }
     }
 }

@@ -299,11 +299,11 @@ public class DungeonSaving : MonoBehaviour
 				else if (!item.activeAltar)
 				{
 					GameObject inactiveObject = Instantiate(ResourcesLoad(item.path), item.position, item.rotation);
-					if ((bool)inactiveObject.GetComponent<UO_Altar>())
+					if (inactiveObject.GetComponent<UO_Altar>())
 					{
 						inactiveObject.GetComponent<UO_Altar>().DisableIUO();
 					}
-					else if ((bool)inactiveObject.GetComponent<UO_Torch>())
+					else if (inactiveObject.GetComponent<UO_Torch>())
 					{
 						inactiveObject.GetComponent<UO_Torch>().manualLoaded = true;
 						inactiveObject.GetComponent<UO_Torch>().Initialize(item.activeAltar);
@@ -312,11 +312,11 @@ public class DungeonSaving : MonoBehaviour
 				else
 				{
 					GameObject loadedObject = Instantiate(ResourcesLoad(item.path), item.position, item.rotation);
-					if ((bool)loadedObject.GetComponent<ItemDrop>())
+					if (loadedObject.GetComponent<ItemDrop>())
 					{
 						loadedObject.GetComponent<ItemDrop>().wasLoaded = true;
 					}
-					else if ((bool)loadedObject.GetComponent<UO_Torch>())
+					else if (loadedObject.GetComponent<UO_Torch>())
 					{
 						loadedObject.GetComponent<UO_Torch>().manualLoaded = true;
 						loadedObject.GetComponent<UO_Torch>().Initialize(item.activeAltar);
@@ -353,12 +353,12 @@ public class DungeonSaving : MonoBehaviour
 				Debug.Log("ERROR: loading of drop - " + ex);
 			}
 		}
-		if ((bool)GameManager.Instance)
+		if (GameManager.Instance)
 		{
 			GenerationManager.Instance.GEN.stairsOnThisFloor = GameObject.FindGameObjectWithTag("Stairs");
 			GameManager.Instance.floorWasCleared = dung.wasCleared;
 			GameManager.Instance.HealButton.SetActive(dung.healingAvailable);
-			if ((bool)GenerationManager.Instance.GEN.stairsOnThisFloor)
+			if (GenerationManager.Instance.GEN.stairsOnThisFloor)
 			{
 				GameManager.Instance.PortalButton.SetActive(dung.teleportAvailable);
 				if (dung.wasCleared)
@@ -411,7 +411,7 @@ public class DungeonSaving : MonoBehaviour
 		{
 			foreach (DungItem v in inv)
 			{
-				if ((bool)ResourcesLoad_Item(v.path))
+				if (ResourcesLoad_Item(v.path))
 				{
 					for (int n = v.count; n >= 1; n--)
 					{
@@ -482,7 +482,7 @@ public class DungeonSaving : MonoBehaviour
 		dung.petAlive = GM.Player_Mine().ctrl.HasOwnPet();
 		dung.fullSaving = true;
 		dung.staticLocation = true;
-		if ((bool)GameManager.Instance)
+		if (GameManager.Instance)
 		{
 			dung.wasCleared = GameManager.Instance.floorWasCleared;
 			dung.healingAvailable = GameManager.Instance.HealButton.activeInHierarchy;
@@ -504,22 +504,22 @@ public class DungeonSaving : MonoBehaviour
 			{
 				continue;
 			}
-			if ((bool)savingObject.GetComponent<Creature>())
+			if (savingObject.GetComponent<Creature>())
 			{
 				DO_mob.Add(new DungMob(savingObject.transform, savingObject.path, savingObject.GetComponent<Creature>().lvl, savingObject.GetComponent<Creature>().HP_cur, savingObject.GetComponent<MercenaryController>()));
 			}
-			else if ((bool)savingObject.GetComponent<ItemDrop>() && (bool)savingObject.GetComponent<ItemDrop>().item)
+			else if (savingObject.GetComponent<ItemDrop>() && savingObject.GetComponent<ItemDrop>().item)
 			{
 				DO.Add(new DungObject(savingObject.transform, new DungItem(savingObject.GetComponent<ItemDrop>().item.savingObjectPath, savingObject.GetComponent<ItemDrop>().item is SO_ItemUsable ? ((SO_ItemUsable)savingObject.GetComponent<ItemDrop>().item).count : 1, GetEffects(savingObject.GetComponent<ItemDrop>().item), savingObject.GetComponent<ItemDrop>().item is SO_ItemEquip ? ((int)((SO_ItemEquip)savingObject.GetComponent<ItemDrop>().item).Quality) : 0)));
 			}
-			else if ((bool)savingObject.GetComponent<UO_Altar>())
+			else if (savingObject.GetComponent<UO_Altar>())
 			{
 				DO.Add(new DungObject(savingObject.transform, savingObject.path)
 				{
 					activeAltar = !savingObject.GetComponent<UO_Altar>().used
 				});
 			}
-			else if ((bool)savingObject.GetComponent<UO_Torch>())
+			else if (savingObject.GetComponent<UO_Torch>())
 			{
 				DO.Add(new DungObject(savingObject.transform, savingObject.path)
 				{
@@ -529,7 +529,7 @@ public class DungeonSaving : MonoBehaviour
 			else
 			{
 				DungObject dungObject = new DungObject(savingObject.transform, savingObject.path);
-				if ((bool)GenerationManager.Instance && (bool)GenerationManager.Instance.GEN && GenerationManager.Instance.GEN.HasObjectsOnWallCache)
+				if (GenerationManager.Instance && GenerationManager.Instance.GEN && GenerationManager.Instance.GEN.HasObjectsOnWallCache)
 				{
 					Vector2 position = savingObject.transform.position;
 					Quaternion quaternion = savingObject.transform.rotation;
@@ -569,7 +569,7 @@ public class DungeonSaving : MonoBehaviour
 			}
 		}
 		DungItem head;
-		if ((bool)GM.Player_Mine().Head)
+		if (GM.Player_Mine().Head)
 		{
 			head = new DungItem(GM.Player_Mine().Head.savingObjectPath, 1, GetEffects(GM.Player_Mine().Head), (int)GM.Player_Mine().Head.Quality);
 		}
@@ -579,7 +579,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.head = head;
 		DungItem body;
-		if ((bool)GM.Player_Mine().Body)
+		if (GM.Player_Mine().Body)
 		{
 			string savingObjectPath = GM.Player_Mine().Body.savingObjectPath;
 			Qualities quality = GM.Player_Mine().Body.Quality;
@@ -592,7 +592,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.body = body;
 		DungItem weapon;
-		if ((bool)GM.Player_Mine().Weapon)
+		if (GM.Player_Mine().Weapon)
 		{
 			weapon = new DungItem(GM.Player_Mine().Weapon.savingObjectPath, 1, GetEffects(GM.Player_Mine().Weapon), (int)GM.Player_Mine().Weapon.Quality);
 		}
@@ -602,7 +602,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.weapon = weapon;
 		DungItem shieldWeapon;
-		if ((bool)GM.Player_Mine().ShieldWeapon)
+		if (GM.Player_Mine().ShieldWeapon)
 		{
 			shieldWeapon = new DungItem(GM.Player_Mine().ShieldWeapon.savingObjectPath, 1, GetEffects(GM.Player_Mine().ShieldWeapon), (int)GM.Player_Mine().ShieldWeapon.Quality);
 		}
@@ -612,7 +612,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.shieldWeapon = shieldWeapon;
 		DungItem shield;
-		if ((bool)GM.Player_Mine().Shield)
+		if (GM.Player_Mine().Shield)
 		{
 			shield = new DungItem(GM.Player_Mine().Shield.savingObjectPath, 1, GetEffects(GM.Player_Mine().Shield), (int)GM.Player_Mine().Shield.Quality);
 		}
@@ -622,7 +622,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.shield = shield;
 		DungItem art;
-		if ((bool)GM.Player_Mine().Art1)
+		if (GM.Player_Mine().Art1)
 		{
 			art = new DungItem(GM.Player_Mine().Art1.savingObjectPath, 1, null);
 		}
@@ -632,7 +632,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.art1 = art;
 		DungItem art2;
-		if ((bool)GM.Player_Mine().Art2)
+		if (GM.Player_Mine().Art2)
 		{
 			art2 = new DungItem(GM.Player_Mine().Art2.savingObjectPath, 1, null);
 		}
@@ -642,7 +642,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.art2 = art2;
 		DungItem art3;
-		if ((bool)GM.Player_Mine().Art3)
+		if (GM.Player_Mine().Art3)
 		{
 			art3 = new DungItem(GM.Player_Mine().Art3.savingObjectPath, 1, null);
 		}
@@ -702,7 +702,7 @@ public class DungeonSaving : MonoBehaviour
 		dung.petAlive = GM.Player_Mine().ctrl.HasOwnPet();
 		dung.fullSaving = !doClearOnly;
 		dung.staticLocation = LobbyManager.CheckStaticLocation();
-		if ((bool)GameManager.Instance)
+		if (GameManager.Instance)
 		{
 			dung.wasCleared = GameManager.Instance.floorWasCleared;
 			dung.healingAvailable = GameManager.Instance.HealButton.activeInHierarchy;
@@ -712,7 +712,7 @@ public class DungeonSaving : MonoBehaviour
 		dung.deep = GM.Player_Mine().ctrl.GetClearedFloorsCount();
 		dung.score = GM.Player_Mine().ctrl.GetScore();
 		dung.killedMobs = GM.Player_Mine().killedMobs;
-		if ((bool)Gen)
+		if (Gen)
 		{
 			dung.floor = new List<Vector2Int>();
 			dung.floorSize.x = Gen.GEN.sizeX;
@@ -740,22 +740,22 @@ public class DungeonSaving : MonoBehaviour
 			{
 				continue;
 			}
-			if ((bool)savingObject.GetComponent<Creature>())
+			if (savingObject.GetComponent<Creature>())
 			{
 				DO_mob.Add(new DungMob(savingObject.transform, savingObject.path, savingObject.GetComponent<Creature>().lvl, savingObject.GetComponent<Creature>().HP_cur, savingObject.GetComponent<MercenaryController>()));
 			}
-			else if ((bool)savingObject.GetComponent<ItemDrop>() && (bool)savingObject.GetComponent<ItemDrop>().item)
+			else if (savingObject.GetComponent<ItemDrop>() && savingObject.GetComponent<ItemDrop>().item)
 			{
 				DO.Add(new DungObject(savingObject.transform, new DungItem(savingObject.GetComponent<ItemDrop>().item.savingObjectPath, savingObject.GetComponent<ItemDrop>().item is SO_ItemUsable ? ((SO_ItemUsable)savingObject.GetComponent<ItemDrop>().item).count : 1, GetEffects(savingObject.GetComponent<ItemDrop>().item), savingObject.GetComponent<ItemDrop>().item is SO_ItemEquip ? ((int)((SO_ItemEquip)savingObject.GetComponent<ItemDrop>().item).Quality) : 0)));
 			}
-			else if ((bool)savingObject.GetComponent<UO_Altar>())
+			else if (savingObject.GetComponent<UO_Altar>())
 			{
 				DO.Add(new DungObject(savingObject.transform, savingObject.path)
 				{
 					activeAltar = !savingObject.GetComponent<UO_Altar>().used
 				});
 			}
-			else if ((bool)savingObject.GetComponent<UO_Torch>())
+			else if (savingObject.GetComponent<UO_Torch>())
 			{
 				DO.Add(new DungObject(savingObject.transform, savingObject.path)
 				{
@@ -765,7 +765,7 @@ public class DungeonSaving : MonoBehaviour
 			else
 			{
 				DungObject dungObject = new DungObject(savingObject.transform, savingObject.path);
-				if ((bool)GenerationManager.Instance && (bool)GenerationManager.Instance.GEN && GenerationManager.Instance.GEN.HasObjectsOnWallCache)
+				if (GenerationManager.Instance && GenerationManager.Instance.GEN && GenerationManager.Instance.GEN.HasObjectsOnWallCache)
 				{
 					Vector2 position = savingObject.transform.position;
 					Quaternion quaternion = savingObject.transform.rotation;
@@ -805,7 +805,7 @@ public class DungeonSaving : MonoBehaviour
 			}
 		}
 		DungItem head;
-		if ((bool)GM.Player_Mine().Head)
+		if (GM.Player_Mine().Head)
 		{
 			head = new DungItem(GM.Player_Mine().Head.savingObjectPath, 1, GetEffects(GM.Player_Mine().Head), (int)GM.Player_Mine().Head.Quality);
 		}
@@ -815,7 +815,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.head = head;
 		DungItem body;
-		if ((bool)GM.Player_Mine().Body)
+		if (GM.Player_Mine().Body)
 		{
 			string savingObjectPath = GM.Player_Mine().Body.savingObjectPath;
 			Qualities quality = GM.Player_Mine().Body.Quality;
@@ -828,7 +828,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.body = body;
 		DungItem weapon;
-		if ((bool)GM.Player_Mine().Weapon)
+		if (GM.Player_Mine().Weapon)
 		{
 			weapon = new DungItem(GM.Player_Mine().Weapon.savingObjectPath, 1, GetEffects(GM.Player_Mine().Weapon), (int)GM.Player_Mine().Weapon.Quality);
 		}
@@ -838,7 +838,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.weapon = weapon;
 		DungItem shieldWeapon;
-		if ((bool)GM.Player_Mine().ShieldWeapon)
+		if (GM.Player_Mine().ShieldWeapon)
 		{
 			shieldWeapon = new DungItem(GM.Player_Mine().ShieldWeapon.savingObjectPath, 1, GetEffects(GM.Player_Mine().ShieldWeapon), (int)GM.Player_Mine().ShieldWeapon.Quality);
 		}
@@ -848,7 +848,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.shieldWeapon = shieldWeapon;
 		DungItem shield;
-		if ((bool)GM.Player_Mine().Shield)
+		if (GM.Player_Mine().Shield)
 		{
 			shield = new DungItem(GM.Player_Mine().Shield.savingObjectPath, 1, GetEffects(GM.Player_Mine().Shield), (int)GM.Player_Mine().Shield.Quality);
 		}
@@ -858,7 +858,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.shield = shield;
 		DungItem art;
-		if ((bool)GM.Player_Mine().Art1)
+		if (GM.Player_Mine().Art1)
 		{
 			art = new DungItem(GM.Player_Mine().Art1.savingObjectPath, 1, null);
 		}
@@ -868,7 +868,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.art1 = art;
 		DungItem art2;
-		if ((bool)GM.Player_Mine().Art2)
+		if (GM.Player_Mine().Art2)
 		{
 			art2 = new DungItem(GM.Player_Mine().Art2.savingObjectPath, 1, null);
 		}
@@ -878,7 +878,7 @@ public class DungeonSaving : MonoBehaviour
 		}
 		dung.art2 = art2;
 		DungItem art3;
-		if ((bool)GM.Player_Mine().Art3)
+		if (GM.Player_Mine().Art3)
 		{
 			art3 = new DungItem(GM.Player_Mine().Art3.savingObjectPath, 1, null);
 		}

@@ -54,7 +54,7 @@ public class DialogueSystem : MonoBehaviour
 				FileBasedPrefs.DeleteKey(key);
 			}
 		}
-		if ((bool)Camera.main)
+		if (Camera.main)
 		{
 			CC = Camera.main.GetComponent<CameraController>();
 		}
@@ -137,7 +137,7 @@ public class DialogueSystem : MonoBehaviour
 
 	public void FixedUpdate()
 	{
-		if (show && (bool)target && (player.position - target.transform.position).sqrMagnitude > 4f)
+		if (show && target && (player.position - target.transform.position).sqrMagnitude > 4f)
 		{
 			CloseDialog();
 		}
@@ -150,7 +150,7 @@ public class DialogueSystem : MonoBehaviour
 		Collider2D[] array2 = array;
 		foreach (Collider2D collider2D in array2)
 		{
-			if ((bool)collider2D.GetComponent<NPC>() && (player.position - collider2D.transform.position).sqrMagnitude < num)
+			if (collider2D.GetComponent<NPC>() && (player.position - collider2D.transform.position).sqrMagnitude < num)
 			{
 				target = collider2D.GetComponent<NPC>();
 				num = (player.position - collider2D.transform.position).sqrMagnitude;

@@ -38,13 +38,13 @@ public class NPC : Creature
 
 	public override void Death()
 	{
-		if ((bool)GameManager.Instance.Player_Mine() && GameManager.Instance.Player_Mine().GetComponent<PlayerController>().playerTarget == this)
+		if (GameManager.Instance.Player_Mine() && GameManager.Instance.Player_Mine().GetComponent<PlayerController>().playerTarget == this)
 		{
 			GameManager.Instance.Player_Mine().GetComponent<PlayerController>().playerTarget = null;
 		}
 		foreach (Character player in GameManager.Instance.playerList)
 		{
-			if ((bool)player && player.ctrl.playerTarget == this)
+			if (player && player.ctrl.playerTarget == this)
 			{
 				player.ctrl.playerTarget = null;
 				if (player == GameManager.Instance.Player_Mine() && (SettingsManager.Instance.main_autoTarget.isOn || GameManager.Instance.Player_Mine().GetComponent<PlayerController>().lockTarget))

@@ -101,19 +101,19 @@ public class PassiveSkillsUI : MonoBehaviour
 				FileBasedPrefs.SetInt("bld_arch", 1);
 			}
 			FileBasedPrefs.SetInt("curChar", 1);
-			if ((bool)GameManager.Instance.Player_Mine().Weapon)
+			if (GameManager.Instance.Player_Mine().Weapon)
 			{
 				GameManager.Instance.Inventory.UnequipItem(EquipmentSlots.Weapon);
 			}
-			if ((bool)GameManager.Instance.Player_Mine().Shield)
+			if (GameManager.Instance.Player_Mine().Shield)
 			{
 				GameManager.Instance.Inventory.UnequipItem(EquipmentSlots.Shield);
 			}
-			if ((bool)GameManager.Instance.Player_Mine().Body)
+			if (GameManager.Instance.Player_Mine().Body)
 			{
 				GameManager.Instance.Inventory.UnequipItem(EquipmentSlots.Body);
 			}
-			if ((bool)GameManager.Instance.Player_Mine().Head)
+			if (GameManager.Instance.Player_Mine().Head)
 			{
 				GameManager.Instance.Inventory.UnequipItem(EquipmentSlots.Head);
 			}
@@ -136,19 +136,19 @@ public class PassiveSkillsUI : MonoBehaviour
 				FileBasedPrefs.SetInt("bld_wzrd", 1);
 			}
 			FileBasedPrefs.SetInt("curChar", 2);
-			if ((bool)GameManager.Instance.Player_Mine().Weapon)
+			if (GameManager.Instance.Player_Mine().Weapon)
 			{
 				GameManager.Instance.Inventory.UnequipItem(EquipmentSlots.Weapon);
 			}
-			if ((bool)GameManager.Instance.Player_Mine().Shield)
+			if (GameManager.Instance.Player_Mine().Shield)
 			{
 				GameManager.Instance.Inventory.UnequipItem(EquipmentSlots.Shield);
 			}
-			if ((bool)GameManager.Instance.Player_Mine().Body)
+			if (GameManager.Instance.Player_Mine().Body)
 			{
 				GameManager.Instance.Inventory.UnequipItem(EquipmentSlots.Body);
 			}
-			if ((bool)GameManager.Instance.Player_Mine().Head)
+			if (GameManager.Instance.Player_Mine().Head)
 			{
 				GameManager.Instance.Inventory.UnequipItem(EquipmentSlots.Head);
 			}
