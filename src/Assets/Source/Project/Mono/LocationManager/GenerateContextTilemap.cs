@@ -72,7 +72,6 @@ public class GenerateContextTilemap : MonoBehaviour
         foreach (Vector3Int localPos in tilemap.cellBounds.allPositionsWithin)
         {
             Vector3Int localPlace = new Vector3Int(localPos.x, localPos.y, localPos.z);
-            Vector3 place = localPlace;
             if (tilemap.HasTile(localPlace))
             {
                 switch (location)
@@ -85,31 +84,31 @@ public class GenerateContextTilemap : MonoBehaviour
                         break;
 
                     case MapTypes.CATACOMBS:
-                        tilemap.SetTile(Vector3Int.CeilToInt(place),tile_Catacombs);
+                        tilemap.SetTile(localPlace,tile_Catacombs);
                         break;
 
                     case MapTypes.CRYPT:
-                        tilemap.SetTile(Vector3Int.CeilToInt(place), tile_Crypt);
+                        tilemap.SetTile(localPlace, tile_Crypt);
                         break;
 
                     case MapTypes.PRISON:
-                        tilemap.SetTile(Vector3Int.CeilToInt(place), tile_Prison);
+                        tilemap.SetTile(localPlace, tile_Prison);
                         break;
 
                     case MapTypes.TOMB:
-                        tilemap.SetTile(Vector3Int.CeilToInt(place), tile_Hill);
+                        tilemap.SetTile(localPlace, tile_Hill);
                         break;
 
                     case MapTypes.WATERDUNG:
-                        tilemap.SetTile(Vector3Int.CeilToInt(place), tile_Garden);
+                        tilemap.SetTile(localPlace, tile_Garden);
                         break;
 
                     case MapTypes.RUINs:
-                        tilemap.SetTile(Vector3Int.CeilToInt(place), tile_Borderlands);
+                        tilemap.SetTile(localPlace, tile_Borderlands);
                         break;
 
                     case MapTypes.PALACE:
-                        tilemap.SetTile(Vector3Int.CeilToInt(place), tile_Borderlands);
+                        tilemap.SetTile(localPlace, tile_Borderlands);
                         break;
                 }
             }
