@@ -84,6 +84,7 @@ public class ClassAttackTests
         Mob rat = Ambush(cls, skillKey, skill, 0); // a rat of level 0: the wizard's control takes mobs up to his level
         Character p = GameManager.Instance.Player_Mine(true);
         rat.HP_cur = rat.HP_max = 1000f; // lives through the swings a chance effect may take
+        p.Immortal = true; // and the player through the ambush's rats, whose bites could kill him and load the floor again
         for (int i = 0; i < 40 && !rat.buffsList.Concat(p.buffsList).Any(e => (e as Debuff)?.debuffType.ToString() == effect || (e as Buff)?.buffType.ToString() == effect); i++)
         {
             p.ST_cur = p.ST_max;
