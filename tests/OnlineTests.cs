@@ -289,6 +289,10 @@ public class OnlineTests
         Assert.Equal(2, GameManager.Instance.curDungLvl);
         Assert.True(gen.tilemap_Floor.HasTile(new Vector3Int(10, 8, 0)));
         Assert.False(gen.tilemap_Floor.HasTile(new Vector3Int(35, 20, 0)));
+
+        Container barrel = BoltNetwork.InstantiateRemote(Floors.Barrel, BoltNetwork.Server).GetComponent<Container>();
+        World.Frames(2);
+        Assert.Empty(barrel.droped); // the host's barrel: its loot is made by the host, not here
     }
 
     [Fact]

@@ -61,12 +61,12 @@ public class Container : MonoBehaviour {
 		price *= UnityEngine.Random.Range(0.5F, 1.5F) * GM.curDungLvl;
 		price  = Mathf.Clamp(price, 0, 25000);
 
-		GenerateLoot();
-
 		if (GetComponent<ContainerNetworkController>())
 			CNC = GetComponent<ContainerNetworkController>();
 		else if (transform.parent != null && transform.parent.GetComponent<ContainerNetworkController>())
 			CNC = transform.parent.GetComponent<ContainerNetworkController>();
+
+		GenerateLoot();
 	}
 
 	public void SetDamage(float dmg = 1f, bool notPlayerDamage = false, bool containerDestrEffect = false, BoltEntity source = null) {
