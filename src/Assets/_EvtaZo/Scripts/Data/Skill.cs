@@ -21,7 +21,7 @@ public class Skill : MonoBehaviour {
         upgrades = s.upgrades;
     }
     public static void CopySkill(Skill s2, out Skill s1){
-        s1 = new Skill(s2);
+        s1 = new GameObject(s2.name).AddComponent<Skill>();
         s1.nameID = s2.nameID;
         s1.lvl = s2.lvl;
         s1.icon = s2.icon;
